@@ -1,0 +1,6 @@
+namespace DORNEVAN.Bussiness.Api.AppUpdate;
+
+public class CleanupUpdateResponse
+{
+    
+}

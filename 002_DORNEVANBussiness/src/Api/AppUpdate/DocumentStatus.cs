@@ -1,0 +1,14 @@
+namespace DORNEVAN.Bussiness.Api.AppUpdate;
+
+public enum DownloadStatus
+{
+    Success,
+    HttpError,
+}
+
+public enum InstallUpdateStatus
+{
+    Success,
+    InvalidArchive,
+    UnableToCopy,
+}

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+using DORNEVAN.Bussiness.Api.AppUpdate;
+using DORNEVAN.Bussiness.Logic.AppUpdate;
+using DORNEVAN.Common;
+using DORNEVAN.Common.Compress.Archives;
+using DORNEVAN.Mediator;
+
+namespace DORNEVAN.Bussiness.Api.AppUpdate.Handlers;
+
+sealed class InstallUpdateHandler : IQueryHandler<InstallUpdateRequest, Result>
+{
+    private readonly IUpdateFileStorage updateFileStorage;
+
+    public InstallUpdateHandler(IUpdateFileStorage updateFileStorage)
+    {
+        this.updateFileStorage = updateFileStorage ?? throw new ArgumentNullException(nameof(updateFileStorage));
+    }
+
+    public async ValueTask<Result> HandleAsync(InstallUpdateRequest request, CancellationToken ct = default)
+    {
+        try
+        {
+            ct.ThrowIfCancellationRequested();
+
+            var binaryPath = updateFileStorage.GetFilePathFor(request.Info.File);
+            var unpackPath = updateFileStorage.GetUnpackPathFor(request.Info.File);
+
+            using var zip = ArchiveFactory.Open(binaryPath);
+            await zip.WriteToDirectory(unpackPath);
+
+            var currentDirecory = Environment.CurrentDirectory;
+
+            var libs = Directory.GetFiles(currentDirecory, "*.exe");
+            var deps = Directory.GetFiles(currentDirecory, "*.dll");
+            foreach (var file in libs.Concat(deps).ToArray())
+            {
+                File.Move(file, file + ".old", overwrite: true);
+            }
+
+            var unpackedLibs = Directory.GetFiles(unpackPath, "*.exe");
+            var unpackedDeps = Directory.GetFiles(unpackPath, "*.dll");
+            foreach (var file in unpackedLibs.Concat(unpackedDeps).ToArray())
+            {
+                var extractFrom = Path.GetFileName(file);
+                var extractTo = Path.Combine(currentDirecory, extractFrom);
+                File.Copy(file, extractTo);
+            }
+
+            return Result.Ok();
+        } catch (Exception e)
+        {
+            return Result.Error(e);
+        }
+    }
+}

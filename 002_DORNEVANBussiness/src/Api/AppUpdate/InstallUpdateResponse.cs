@@ -1,0 +1,11 @@
+namespace DORNEVAN.Bussiness.Api.AppUpdate;
+
+public sealed class InstallUpdateResponse
+{
+    public InstallUpdateStatus Status { get; }
+
+    public InstallUpdateResponse(InstallUpdateStatus status)
+    {
+        Status = status;
+    }
+}

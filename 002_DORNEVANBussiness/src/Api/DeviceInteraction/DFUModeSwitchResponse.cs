@@ -1,0 +1,11 @@
+namespace DORNEVAN.Bussiness.Api.DeviceInteraction
+{
+    /// <summary>
+    /// A two-way outcome of the DFU mode switch.
+    /// </summary>
+    public enum DFUModeSwitchResponse
+    {
+        Success,
+        Failure,
+    }
+}

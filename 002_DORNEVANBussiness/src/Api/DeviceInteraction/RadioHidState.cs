@@ -1,0 +1,8 @@
+namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
+
+public enum RadioHidState
+{
+    Unknown,
+    Classic,
+    Second
+}

@@ -1,0 +1,9 @@
+namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
+
+public enum ServiceModeType
+{
+    Unknown = 0,
+    EnableServiceMode,
+    DisableServiceMode,
+    TransportMode
+}

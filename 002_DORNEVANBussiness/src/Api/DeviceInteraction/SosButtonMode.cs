@@ -1,0 +1,7 @@
+namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
+
+public enum SosButtonMode
+{
+    Training,
+    Clear
+}

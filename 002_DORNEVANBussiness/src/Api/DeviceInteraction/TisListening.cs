@@ -1,0 +1,7 @@
+namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
+
+public enum TisListening
+{
+    Start,
+    Stop
+}

@@ -1,0 +1,10 @@
+namespace DORNEVAN.Bussiness.Domain.DeviceInteraction;
+
+public enum CalculationStage
+{
+    StageReadData = 0,
+    StageWaiting,
+    StageProcessing,
+    StageWriteData,
+    Done
+};

@@ -1,0 +1,7 @@
+namespace DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
+
+public enum FSEntryType
+{
+    File = 0,
+    Folder
+}

@@ -1,0 +1,38 @@
+namespace DORNEVAN.Bussiness.Domain.Firmware;
+
+/// <summary>
+/// External firmware file format.
+/// </summary>
+public enum FirmwareType
+{
+    /// <summary>
+    /// Underlying values follow declaration order, with XBin as 0, so reordering changes them.
+    /// </summary>
+    XBin,
+    Unknown,
+    Classic,
+    NordicDFU
+}
+
+public static partial class FirmwareTypeExtensions
+{
+    /// <summary>
+    /// The checks run in this order, and a missing or unknown extension gives Unknown. Matching is
+    /// case-sensitive, so ".BIN" is Unknown.
+    /// </summary>
+    public static FirmwareType SelectByExtension(string path)
+    {
+        if (IsXBinFileType(path))
+            return FirmwareType.XBin;
+        if (IsClassicFileType(path) || IsUnencryptedFileType(path))
+            return FirmwareType.Classic;
+        if (IsNordicDFUType(path))
+            return FirmwareType.NordicDFU;
+        return FirmwareType.Unknown;
+    }
+
+    public static bool IsXBinFileType(string path) => Path.GetExtension(path) == ".xbin";
+    public static bool IsClassicFileType(string path) => Path.GetExtension(path) == ".bin";
+    public static bool IsUnencryptedFileType(string path) => Path.GetExtension(path) == ".hex";
+    public static bool IsNordicDFUType(string path) => Path.GetExtension(path) == ".zip";
+}

@@ -1,0 +1,5 @@
+namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
+
+internal partial class IglaSession
+{
+}

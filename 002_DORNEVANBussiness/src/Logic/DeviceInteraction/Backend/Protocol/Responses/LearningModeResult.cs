@@ -1,0 +1,14 @@
+using static Author.GlobalConf;
+
+namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Responses
+{
+    /// <summary>
+    /// The learning-mode outcome; the values are implicit ordinals.
+    /// </summary>
+    public enum LearningModeResult
+    {
+        Started,
+        AlreadyRunning,
+        Error,
+    }
+}

@@ -1,0 +1,60 @@
+using DORNEVAN.Bussiness.Api.DeviceInteraction;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
+using DORNEVAN.Bussiness.Domain.DeviceInteraction;
+using DORNEVAN.Mediator;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
+{
+    internal class IgnoreButtonHandler : IQueryHandler<IgnoreButtonRequest, IgnoreButtonResponse>
+    {
+        private readonly IglaConnectionManager connectionManager;
+
+        public IgnoreButtonHandler(IglaConnectionManager connectionManager)
+        {
+            this.connectionManager = connectionManager ?? throw new ArgumentNullException(nameof(connectionManager));
+        }
+
+        /// <summary>
+        /// Every mode takes its session from whichever device is current when the call is made, so
+        /// a device change between two requests sends them to different sessions.
+        /// </summary>
+        public async ValueTask<IgnoreButtonResponse> HandleAsync(IgnoreButtonRequest request, CancellationToken ct)
+        {
+            var session = connectionManager.SessionFromCurrentDevice();
+
+            switch (request.Mode)
+            {
+                case IgnoreButtonMode.Clear:
+                {
+                    var result = await session.IgnoreButtonClearAsync(ct);
+                    // Clear, Deactivation and Status return only the session result, with a
+                    // default supplement and a zero third field; only Activation hands back a
+                    // response built by the session itself.
+                    return new IgnoreButtonResponse(result, default(IgnoreModeSupplement), 0);
+                }
+                case IgnoreButtonMode.Activation:
+                {
+                    var result = await session.IgnoreButtonStartAsync(DeviceTimings.Default, ct);
+                    return result;
+                }
+                case IgnoreButtonMode.Deactivation:
+                {
+                    var result = await session.IgnoreButtonStopAsync(DeviceTimings.Default, ct);
+                    return new IgnoreButtonResponse(result, default(IgnoreModeSupplement), 0);
+                }
+                case IgnoreButtonMode.Status:
+                {
+                    var result = await session.IgnoreButtonStatusAsync(DeviceTimings.Default, ct);
+                    return new IgnoreButtonResponse(result, default(IgnoreModeSupplement), 0);
+                }
+                // A mode outside the four handled values fails loudly instead of returning an
+                // empty response.
+                default:
+                    throw new InvalidOperationException("Unknown request type");
+            }
+        }
+    }
+}

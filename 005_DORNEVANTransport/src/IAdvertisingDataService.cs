@@ -1,0 +1,20 @@
+namespace DORNEVAN.Transport;
+
+using Author.GlobalConf;
+
+public enum DeviceServiceType
+{
+    RunCheckSpeed,
+    Bootloader,
+    DFU
+}
+
+public interface IAdvertisingDataService
+{
+    string LocalName { get; }
+    bool IsDFU { get; }
+    /// <summary>
+    /// Nullable, so callers must handle a missing device type before using it.
+    /// </summary>
+    DEVICE? DeviceType { get; }
+}

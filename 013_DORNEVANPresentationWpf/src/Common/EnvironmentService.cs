@@ -1,0 +1,18 @@
+using System;
+using DORNEVAN.Bussiness.Common;
+using DORNEVAN.Common;
+
+namespace DORNEVAN.Presentation.Wpf.Common;
+
+public class EnvironmentService : IEnvironmentService
+{
+    public Version Version => EnvironmentInfo.Version;
+
+    public ApplicationBranding Branding => ApplicationBranding.SoldaTo;
+
+    public string FullVersion => EnvironmentInfo.FullVersion.ToString();
+
+    public string ShortVersion => EnvironmentInfo.Version.ToString(2);
+
+    public string ApplicationName => "FABRIKAM Flasher";
+}

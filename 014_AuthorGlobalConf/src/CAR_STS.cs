@@ -1,0 +1,71 @@
+namespace Author.GlobalConf
+{
+    /// <summary>
+    /// Vehicle state codes, stored as short. Values run without gaps from 0 (NA).
+    /// </summary>
+    public enum CAR_STS : short
+    {
+        CAR_STS_NA = 0x00000000,
+        CAR_STS_BTN_FIX = 0x00000001,
+        CAR_STS_BTN = 0x00000002,
+        CAR_STS_DRIVER_DOOR = 0x00000003,
+        CAR_STS_PASS_DOOR = 0x00000004,
+        CAR_STS_F_LEFT_DOOR = 0x00000005,
+        CAR_STS_F_RIGHT_DOOR = 0x00000006,
+        CAR_STS_R_LEFT_DOOR = 0x00000007,
+        CAR_STS_R_RIGHT_DOOR = 0x00000008,
+        CAR_STS_TRUNK = 0x00000009,
+        CAR_STS_HOOD = 0x0000000A,
+        CAR_STS_FLEFT_WIN = 0x0000000B,
+        CAR_STS_FRIGHT_WIN = 0x0000000C,
+        CAR_STS_RLEFT_WIN = 0x0000000D,
+        CAR_STS_RRIGHT_WIN = 0x0000000E,
+        CAR_STS_TRUNK_WIN = 0x0000000F,
+        CAR_STS_SUNROOF = 0x00000010,
+        CAR_STS_KEY_IN_DOOR = 0x00000011,
+        CAR_STS_KEY_IN_HOLE = 0x00000012,
+        CAR_STS_BTN_START_STOP = 0x00000013,
+        CAR_STS_ACC = 0x00000014,
+        CAR_STS_IGN = 0x00000015,
+        CAR_STS_STARTER = 0x00000016,
+        CAR_STS_BRAKE_PEDAL = 0x00000017,
+        CAR_STS_PARK_BRAKE = 0x00000018,
+        CAR_STS_ARM = 0x00000019,
+        CAR_STS_DISARM = 0x0000001A,
+        CAR_STS_PANIC = 0x0000001B,
+        CAR_STS_ALARM = 0x0000001C,
+        CAR_STS_LOCK = 0x0000001D,
+        CAR_STS_HAZARD_LIGHT = 0x0000001E,
+        CAR_STS_OPEN_TRUNK = 0x0000001F,
+        CAR_STS_ARM_LONG_PRESS = 0x00000020,
+        CAR_STS_MARKER_LIGHT = 0x00000021,
+        CAR_STS_LOW_BEAM = 0x00000022,
+        CAR_STS_FULL_BEAM = 0x00000023,
+        CAR_STS_SEATBELT = 0x00000024,
+        CAR_STS_GEARBOX_R = 0x00000025,
+        CAR_STS_GEARBOX_P = 0x00000026,
+        CAR_STS_GEARBOX_N = 0x00000027,
+        CAR_STS_GEARBOX_D = 0x00000028,
+        CAR_STS_GEARBOX_S = 0x00000029,
+        CAR_STS_GEARBOX_M = 0x0000002A,
+        CAR_STS_GEARBOX_3 = 0x0000002B,
+        CAR_STS_GEARBOX_2 = 0x0000002C,
+        CAR_STS_GEARBOX_1 = 0x0000002D,
+        CAR_STS_ACCEL_LITE = 0x0000002E,
+        CAR_STS_ACCEL_FULL = 0x0000002F,
+        CAR_STS_CLUTCH = 0x00000030,
+        CAR_STS_PREHEATER = 0x00000031,
+        CAR_STS_KEY_WRITE_TRY = 0x00000032,
+        CAR_STS_STD_AZ = 0x00000033,
+        CAR_STS_KL_ARM = 0x00000034,
+        CAR_STS_KL_DISARM = 0x00000035,
+        CAR_STS_KL_OPEN_TRUNK = 0x00000036,
+        CAR_STS_REARM = 0x00000037,
+        CAR_STS_ECO = 0x00000038,
+        /// <summary>
+        /// Always equals the number of entries before it (0x39 = 57, counting NA). Add new states
+        /// just above this entry and raise it by one.
+        /// </summary>
+        CAR_STS_CNT = 0x00000039,
+    }
+}

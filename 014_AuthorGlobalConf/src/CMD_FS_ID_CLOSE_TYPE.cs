@@ -1,0 +1,11 @@
+namespace Author.GlobalConf
+{
+    /// <summary>
+    /// Result of a close. 0 means OK, so a default value reads as success.
+    /// </summary>
+    public enum CMD_FS_ID_CLOSE_TYPE : short
+    {
+        CMD_FS_ID_CLOSE_OK = 0x00000000,
+        CMD_FS_ID_CLOSE_ERR = 0x00000001,
+    }
+}

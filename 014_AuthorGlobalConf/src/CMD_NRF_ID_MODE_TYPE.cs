@@ -1,0 +1,17 @@
+namespace Author.GlobalConf
+{
+    /// <summary>
+    /// Modes set with CMD_NRF_ID_MODE. 0 is NORMAL, so a default value selects normal mode.
+    /// </summary>
+    public enum CMD_NRF_ID_MODE_TYPE : short
+    {
+        CMD_NRF_ID_MODE_NORMAL = 0x00000000,
+        CMD_NRF_ID_MODE_OPEN = 0x00000001,
+        CMD_NRF_ID_MODE_ADD_SMARTPHONE = 0x00000002,
+        CMD_NRF_ID_MODE_ADD_TAG_BONDING = 0x00000003,
+        CMD_NRF_ID_MODE_BOOT_BLE = 0x00000004,
+        CMD_NRF_ID_MODE_RADIO_OFF = 0x00000005,
+        CMD_NRF_ID_MODE_BOOT_UART = 0x00000006,
+        CMD_NRF_ID_MODE_SINGLE = 0x00000007,
+    }
+}

@@ -1,0 +1,34 @@
+using System.Runtime.CompilerServices;
+
+namespace Author.GlobalConf;
+
+/// <summary>
+/// Helper-методы для глобальной конфигурации.
+/// </summary>
+public static class GlobalConfExtensions
+{
+    /// <summary>
+    /// Перевод кода серверного устройства в код клиенотского устройства.
+    /// </summary>
+    public static CLIENT_CODE_TYPE ToClientCode(this SERVER_CODE_TYPE self) => (CLIENT_CODE_TYPE)self;
+    /// <summary>
+    /// Перевод кода клиенотского устройства в код серверного устройства.
+    /// </summary>
+    public static SERVER_CODE_TYPE ToServerCode(this CLIENT_CODE_TYPE self) => (SERVER_CODE_TYPE)self;
+
+    /// <summary>
+    /// Является ли тип данных параметра числовым.
+    /// </summary>
+    public static bool IsNumericType(this PARAM_DATA_TYPE self)
+    {
+        // Only CHAR, INT and UINT count as numeric; every other value, including one no member
+        // defines, gives false.
+        return self switch
+        {
+            PARAM_DATA_TYPE.PARAM_TYPE_CHAR => true,
+            PARAM_DATA_TYPE.PARAM_TYPE_INT => true,
+            PARAM_DATA_TYPE.PARAM_TYPE_UINT => true,
+            _ => false
+        };
+    }
+}

@@ -1,0 +1,612 @@
+using System.Linq;
+
+namespace Author.GlobalConf
+{
+    //  Package is intended for:
+    //      - decouple app from preprocessor
+    //      - decompose monolite
+
+    //  Example:
+    //      t1          --- TYPE_ID_STATE
+    //      id2         --- &PARAM_ID_SERVICE_MODE
+    //      id1         --- &PARAM_ID_PIN
+    //      value1      --- 1234
+    //      id          --- 0
+
+    public enum ALT_SERV_SIG_TYPE
+    {
+        /// <summary>
+        /// No base type is given, so this enum is int.
+        /// </summary>
+        ALT_SERV_SIG_NA = 0,
+        ALT_SERV_SIG_AUTH = 1,
+        ALT_SERV_SIG_STARTER = 2,
+        ALT_SERV_SIG_UNLOCK_SPECIAL = 3,
+    }
+    public enum GYRO_ALARM_HANDLE_TYPE
+    {
+        GYRO_ALARM_HANDLE_IMMO = 0,
+        GYRO_ALARM_HANDLE_SIREN_ONLY = 1,
+    }
+
+    // CODES
+    // ---------------------------------------------------------
+
+    public enum UART_CMD_SECTION_TYPE : short
+    {
+        UART_CMD_SECTION_SETT,
+    }
+    public enum UART_CMD_RESULT_TYPE : short
+    {
+        UART_CMD_RESULT_FAILED,
+        UART_CMD_RESULT_SUCCESS,
+    }
+    public enum PHY_IFACE_TYPE : short
+    {
+        PHY_IFACE_TYPE_NRF,
+        PHY_IFACE_TYPE_USB,
+        PHY_IFACE_TYPE_CAN,
+        /// <summary>
+        /// Equals 3, the number of interfaces before it. Add new interfaces above it so the count
+        /// stays right.
+        /// </summary>
+        PHY_IFACE_TYPE_CNT
+    }
+    public enum UART_CARSTATUS_TYPE : short
+    {
+        UART_CARSTATUS_NOT_ACCESS,
+        UART_CARSTATUS_NOT_ACTUAL,
+        UART_CARSTATUS_OFF,
+        UART_CARSTATUS_ON
+    }
+    public enum UART_AUTHORIZE_TYPE : short
+    {
+        UART_AUTHORIZE_FAIL,
+        UART_AUTHORIZE_SUCCESS,
+        UART_AUTHORIZE_TIMEOUT
+    }
+    public enum UART_NRF_MODE_TYPE : short
+    {
+        UART_NRF_MODE_NORMAL,
+        UART_NRF_MODE_PIN_REWRITE,
+        UART_NRF_MODE_ADD_TAGS_PHONE,
+        UART_NRF_MODE_ADD_TAGS_HW,
+        UART_NRF_MODE_BOOT,
+        UART_NRF_MODE_OFF,
+        /// <summary>
+        /// Value 6 is unused: OFF is 5 and SINGLE jumps to 7. Implicit members before it depend on
+        /// their order for values 0..5.
+        /// </summary>
+        UART_NRF_MODE_SINGLE = 7,
+        UART_NRF_MODE_NA = 8,
+        UART_NRF_MODE_WAIT = 9,
+    }
+
+
+    /// <summary>
+    /// Values are signed, so the underlying short is required. ZERO is listed second but is still
+    /// 0; declaration order does not matter here.
+    /// </summary>
+    public enum UART_NRF_POWER_TYPE : short
+    {
+        UART_NRF_POWER_UP_4 = 4,
+        UART_NRF_POWER_ZERO = 0,
+        UART_NRF_POWER_DOWN_4 = -4,
+        UART_NRF_POWER_DOWN_8 = -8,
+        UART_NRF_POWER_DOWN_12 = -12,
+        UART_NRF_POWER_DOWN_16 = -16,
+        UART_NRF_POWER_DOWN_20 = -20,
+        UART_NRF_POWER_DOWN_30 = -30,
+        UART_NRF_POWER_DOWN_40 = -40,
+    }
+
+    public enum TRG : short
+    {
+        NA = 0,
+        ON = 1,
+        OFF = 2,
+        ERR = 3,
+    }
+    public enum CHANGE_SYSTEM : short
+    {
+        NA = 0,
+        HOOD = 1,
+        LOCK = 2,
+    }
+
+    // Values
+    // ---------------------------------------------------------
+    public enum RF_MODE_TYPE : short
+    {
+        RF_MODE_NA = 0,
+        RF_MODE_NORMAL = 1,
+        RF_MODE_PIN = 2,
+        RF_MODE_ADD_RF_TAG = 3,
+        RF_MODE_ADD_PHONE_TAG = 4,
+        RF_MODE_NRF_BOOT = 5,
+        RF_MODE_RF_OFF = 6,
+    }
+    public enum AUTH_MODE_TYPE : short
+    {
+        AUTH_MODE_NA = 0,
+        AUTH_MODE_UART = 1,
+        AUTH_MODE_GSM_ONLY = 2,
+        AUTH_MODE_RESIST = 3,
+        AUTH_MODE_EXT_PIN = 4,
+        /// <summary>
+        /// Jumps from 4 to 8; the values 5 to 7 have no member.
+        /// </summary>
+        AUTH_MODE_FORCE_BLOCK = 8,
+    }
+    public enum APPL_AZ_METHOD_TYPE : short
+    {
+        AZ_METHOD_GENERAL = 0,
+        AZ_METHOD_FORCE_SWITCH = 1,
+        AZ_METHOD_STOP_MODE = 2,
+    }
+    /// <summary>
+    /// Members are distinct single bits (1, 2, 4), so they can be OR-ed together. 0 has no member.
+    /// </summary>
+    public enum APPL_IMMO_BLOCK_TYPE : short
+    {
+        IMMO_BLOCK_MANUAL_SERVICE = 1,
+        IMMO_BLOCK_REMOTE = 2,
+        IMMO_BLOCK_RTC = 4,
+    }
+    public enum HID_MODE_TYPE : short
+    {
+        HID_MODE_BLE,
+        HID_MODE_NRF24,
+    }
+    /// <summary>
+    /// No base type is given, so this enum is int, unlike most of the short enums here.
+    /// </summary>
+    public enum APPL_START_TYPE
+    {
+        APPL_START_SOFT = 0,
+        APPL_START_MED = 1,
+        /// <summary>
+        /// 0xF is 15; 2 to 14 have no member.
+        /// </summary>
+        APPL_START_HARD = 0xF,
+    }
+    /// <summary>
+    /// Every member after NA is numbered implicitly, so its value is its position in the list.
+    /// Inserting a state shifts all later ones.
+    /// </summary>
+    public enum PIN_CODE_STATUS_TYPE : short
+    {
+        PIN_CODE_STATUS_NA = 0,
+        PIN_CODE_STATUS_FIRST_INPUT, //BLINK
+		PIN_CODE_STATUS_BLINK_FOR_FIRST_INPUT_SUBMIT,
+        PIN_CODE_STATUS_REINPUT,
+        PIN_CODE_STATUS_CORRECT_BLINK,//BLINK
+        PIN_CODE_STATUS_UNCORRECT_BLINK,//BLINK
+        PIN_CODE_STATUS_SAVE,
+        PIN_CODE_STATUS_SECOND_FIRST_INPIT_WAITE,
+        PIN_CODE_STATUS_SECOND_FIRST_INPIT,
+        PIN_CODE_STATUS_SECOND_CORRECT_BLINK,//BLINK
+        PIN_CODE_STATUS_SECOND_UNCORRECT_BLINK,//BLINK
+        PIN_CODE_STATUS_SECOND_SAVE,
+        PIN_CODE_STATUS_SET,
+        PIN_CODE_STATUS_AUTORIZATION,
+        PIN_CODE_STATUS_AUTORIZATION_OK,//BLINK
+        PIN_CODE_STATUS_AUTORIZATION_NON,//BLINK
+        PIN_CODE_STATUS_MENU_INPUT,
+        PIN_CODE_STATUS_MENU_INPUT_BLINK,
+        PIN_CODE_STATUS_ADD_RFTAG_ENTRY,
+        PIN_CODE_STATUS_ADD_PHONE_TAG_ENTRY,
+        PIN_CODE_STATUS_REMOVE_PHONE_TAGS_REQ,
+        PIN_CODE_STATUS_REMOVE_PHONE_TAGS_ACK_BLINK,
+        PIN_CODE_STATUS_REMOVE_HW_TAGS_ACK_BLINK,
+        PIN_CODE_STATUS_NRF_BOOT,
+        PIN_CODE_STATUS_ADD_NEW_DEVICE,
+        PIN_CODE_STATUS_NO_TO_DO
+    }
+
+    public enum SCREEN_ROTATE_TYPE : short
+    {
+        SCREEN_ROTATE_NA = 0,
+        SCREEN_ROTATE_L_HAND = 1,
+        SCREEN_ROTATE_R_HAND = 2,
+        SCREEN_ROTATE_AUTO = 3
+    }
+
+    public enum ECO_MOD_TYPE : short
+    {
+        ECO_MOD_NA,
+        ECO_MOD_DYN,
+        ECO_MOD_ECO,
+        ECO_MOD_OPTIONAL, //turbo
+    }
+
+    public enum AVB_MODE_TYPE : short
+    {
+        NA,
+        OFF,
+        START_ONLY,
+        ON_OFF
+    }
+    public enum HB_CTL_MODE_TYPE : short
+    {
+        NA,
+        OFF,
+        T1_T2,
+        T1_T2_DELAY
+    }
+    public enum SERVICE_MODE_TYPE : short
+    {
+        SERVICE_MODE_OFF = 0,
+        SERVICE_MODE_ON = 1,
+        SERVICE_MODE_FIX = 2,
+        /// <summary>
+        /// 255 fits in short; it stands apart from 0..2 as the not-available marker.
+        /// </summary>
+        SERVICE_MODE_NA = 255,
+    }
+    public enum AZ_ENGINE_TYPE : short
+    {
+        AZ_ENGINE_TYPE_gasoline = 0,
+        AZ_ENGINE_TYPE_diesel = 1
+    }
+    public enum DOOR_LOCK_MODE : short
+    {
+        DOOR_LOCK_MODE_NA = 0,
+        DOOR_LOCK_MODE_SIGNAL,
+        DOOR_LOCK_MODE_INTERVAL
+    }
+    public enum TAG_ADVERTIZE_TYPE : short
+    {
+        TAG_ADVERTIZE_DEFAULT = 0,
+        TAG_ADVERTIZE_HIDE_NAME
+    }
+
+    public enum SIGNAL_INPT : short
+    {
+        SIGNAL_I_NA = 0,
+        SIGNAL_I_CUSTOM,
+        SIGNAL_I_SETT,
+        SIGNAL_I_IGN,
+        SIGNAL_I_ALARM,
+        SIGNAL_I_ASTRT,
+        SIGNAL_I_HOOD_END,
+        /// <summary>
+        /// Equals 7 and acts as the count of input roles. New roles go above it.
+        /// </summary>
+        SIGNAL_I_CNT
+    }
+
+    public enum SIGNAL_OUT : short
+    {
+        SIGNAL_O_NA = 0,
+        SIGNAL_O_CUSTOM,
+        SIGNAL_O_TEST_BLINK,
+        SIGNAL_O_AEB_NC,
+        SIGNAL_O_AEB_NO,
+        SIGNAL_O_AVB, //5
+        SIGNAL_O_HB,
+        SIGNAL_O_HB_ALT_CTL,
+        SIGNAL_O_LOCK,
+        SIGNAL_O_UNLOCK,
+        SIGNAL_O_LOCK_ALT_CTL, //10
+        SIGNAL_O_SIREN,
+        SIGNAL_O_KLB,
+        SIGNAL_O_AUTH,
+        SIGNAL_O_IGN,
+        SIGNAL_O_STARTER,
+        SIGNAL_O_SS_BTN,
+        SIGNAL_O_BRAKE_PEDAL,
+        SIGNAL_O_DOOR_IMIT,
+        SIGNAL_O_KEY_BYPASS,
+        /// <summary>
+        /// Equals 19. New output roles go above it so the count and the //5 and //10 position notes
+        /// stay correct.
+        /// </summary>
+        SIGNAL_O_CNT
+    }
+
+    public enum SERVER_CODE_TYPE : short
+    {
+        SERVER_CODE_BROADCAST = 0,
+        SERVER_CODE_CAN_SUBSYSTEM,
+        SERVER_CODE_BLE_SUBSYSTEM,
+        SERVER_CODE_EXTERNAL_SOFT,
+        SERVER_CODE_RELAY,
+        SERVER_CODE_BLE_TAG,
+        SERVER_CODE_BLE_PHONE,
+        SERVER_CODE_MOBILE_SOFT,
+        SERVER_CODE_HL,
+        SERVER_CODE_TOR,
+        SERVER_CODE_KLB,
+        SERVER_CODE_ASTRT,
+        SERVER_CODE_GSM,
+        SERVER_CODE_IMMO,
+        SERVER_CODE_IMMO_SUB,
+        SERVER_CODE_ZVENO,
+        SERVER_CODE_BLE_SIREN,
+        /// <summary>
+        /// Equals 17. New subsystem codes go above it.
+        /// </summary>
+        SERVER_CODE_CNT
+    }
+    /// <summary>
+    /// 12288 is 0x3000.
+    /// </summary>
+    public enum STATE_ID_TYPE : short
+    {
+        STATE_ID_PING = 12288,
+    }
+
+    /// <summary>
+    /// Implicitly numbered from 0 (ACC_MODE is 0, MILAGE is 11). SHOCK2 precedes SHOCK1, so
+    /// reordering them changes both codes.
+    /// </summary>
+    public enum SENSOR_ID : short
+    {
+        SENSOR_ID_ACC_MODE,
+        SENSOR_ID_SHOCK2,
+        SENSOR_ID_SHOCK1,
+        SENSOR_ID_ROLL,
+        SENSOR_ID_SLOPE,
+        SENSOR_ID_EXT_TEMP,
+        SENSOR_ID_ENG_TEMP,
+        SENSOR_ID_ONBRD_TEMP,
+        SENSOR_ID_OUT_TEMP,
+        SENSOR_ID_FUEL_ABS,
+        SENSOR_ID_FUEL_REL,
+        SENSOR_ID_MILAGE
+    };
+
+    /// <summary>
+    /// Same numeric values as TRG (NA 0, ON 1, OFF 2, ERR 3). Changing one without the other makes
+    /// the two disagree.
+    /// </summary>
+    public enum PARAM_TRIGGER_TYPE : short
+    {
+        PARAM_TRIGGER_NA = 0,
+        PARAM_TRIGGER_ON = 1,
+        PARAM_TRIGGER_OFF = 2,
+        PARAM_TRIGGER_ERR = 3
+    };
+
+    /// <summary>
+    /// Most members take implicit values from the one before. Adding, removing or reordering a
+    /// member renumbers every later identifier, and the trailing numeric notes must then be updated
+    /// by hand.
+    /// </summary>
+    public enum PARAM_ID_TYPE : short
+    {
+        PARAM_ID_VERS = 0,
+        PARAM_ID_PIN = 1,
+        PARAM_ID_MIRR_CTL = 2,
+        PARAM_ID_COMFORT = 3,
+        PARAM_ID_WO = 4,
+        PARAM_ID_SPEED_LOCK = 5,
+        PARAM_ID_IGN_UNLOCK = 6,
+        PARAM_ID_P_ESB = 7,
+        PARAM_ID_AHJ = 8,
+        PARAM_ID_P_ADD = 9,
+        PARAM_ID_DBL_AUTH = 10,
+        PARAM_ID_SOFT_VER = 11,
+        PARAM_ID_PIN2 = 12,
+        PARAM_ID_SERVICE_MODE = 13, /* Service mode status */
+        /// <summary>
+        /// Explicit numbering stops here. Members from this one on count up by one (HL2 is 15,
+        /// AEB_TEST is 16 and so on), so the //NN notes are the only check against drift.
+        /// </summary>
+        PARAM_ID_HL1_ID = 14,
+        PARAM_ID_HL2_ID,
+        PARAM_ID_AEB_TEST,
+        PARAM_ID_TOR1_ID,
+        PARAM_ID_GSM1_ID,
+        PARAM_ID_ASTRT1_ID,
+        PARAM_ID_IGLA_ID,
+        PARAM_ID_AZ_TIME, //21
+        PARAM_ID_INDIC_BY_AZ,
+        PARAM_ID_AZ_CTL_SLAVE,
+        PARAM_ID_AZ_CTL_EXT_PIN,
+        PARAM_ID_AZL_IN,
+        PARAM_ID_AZL_OUT, //26
+        PARAM_ID_GYRO_ROLL_LEVEL,
+        PARAM_ID_GYRO_ROLL_TIME,
+        PARAM_ID_GYRO_SLOPE_LEVEL,
+        PARAM_ID_GYRO_SLOPE_TIME,
+        PARAM_ID_GYRO_SHOCK1_LEVEL,
+        PARAM_ID_GYRO_SHOCK1_TIME,
+        PARAM_ID_GYRO_SHOCK2_LEVEL,
+        PARAM_ID_GYRO_SHOCK2_TIME,
+        PARAM_ID_GYRO_ON,//35
+        PARAM_ID_AUTH_MODE,
+        PARAM_ID_IMMO_BLOCK,
+        PARAM_ID_OUT_LOCK_INVERT,
+        PARAM_ID_OUT_AUTH_INVERT, // 39
+        PARAM_ID_OUT_SIREN_INVERT,
+        PARAM_ID_CAR_FIND_SIREN,
+        PARAM_ID_SWINF_PREAMBLE,
+        PARAM_ID_SWINF_REV, //43
+        PARAM_ID_SWINF_MEMSIZE,
+        PARAM_ID_SWINF_FLSHR_VER,
+        PARAM_ID_SWINF_NRF_VER,
+        PARAM_ID_SWINF_SETT_ADDR,
+        PARAM_ID_SWINF_RES_ADDR,
+        PARAM_ID_SWINF_DEV_TYPE,
+        PARAM_ID_SWINF_FLAGS,
+        PARAM_ID_SWINF_DESC_ID,
+        PARAM_ID_SWINF_DESC_NAME,
+        PARAM_ID_ALT_SERV_BTN, //53
+        PARAM_ID_GEARBOX_IS_MT,
+        PARAM_ID_KLB_ID,
+        PARAM_ID_GSM1_IFACE,
+        PARAM_ID_ASTRT1_IFACE,
+        PARAM_ID_HID_MODE,//58
+        PARAM_ID_MONITOR_MODE,
+        PARAM_ID_KLB_IFACE, //60
+        PARAM_ID_SERIAL_NUM, //61
+        PARAM_ID_PARENT_SERIAL,
+        PARAM_ID_HW_TAGS_COUNT,
+        PARAM_ID_SW_TAGS_COUNT,
+        PARAM_ID_SOFT_VER_STR, //65
+        PARAM_ID_SWINF_FLAG_ION,
+        PARAM_ID_SWINF_FLAG_15MIN,
+        PARAM_ID_RADIO_DFLT_OFF,
+        PARAM_ID_AZ_STOP_MODE, //69
+        PARAM_ID_PREAMBLE, //70
+        PARAM_ID_HWINF_REV, //71
+        PARAM_ID_MQTT_LOGIN, //72
+        PARAM_ID_MQTT_PASS,
+        PARAM_ID_MQTT_ADDR,
+        PARAM_ID_MQTT_PORT,
+        PARAM_ID_TLS_PSK,
+        PARAM_ID_SNTP_ADDR,
+        PARAM_ID_SNTP_PORT, //78
+        PARAM_ID_GSM_BOUND_CODES,
+        PARAM_ID_FW_AES,
+        PARAM_ID_PROD_DATE,
+        PARAM_ID_HW_REV, //82
+        PARAM_ID_COM_BARCODE, //83
+        PARAM_ID_USR_REV, //84
+        PARAM_ID_AZ_SUPPORT, //85
+        PARAM_ID_AZ_U_MIN, //86
+        PARAM_ID_AZL_OK, //87
+        PARAM_ID_DOOR_LOCK_MODE, //88
+        PARAM_ID_TRACK_TOUT,
+        PARAM_ID_BEACON_TOUT,
+        PARAM_ID_APN_AUTO,
+        PARAM_ID_APN_NAME, //92
+        PARAM_ID_APN_LOGIN,
+        PARAM_ID_APN_PASS, //94
+        PARAM_ID_GSM_BOUND_HST, //95
+        PARAM_ID_SERV_ALT_OUT, //96
+        PARAM_ID_EB_ALT_AT,
+        PARAM_ID_EB_ALT_ACCEL,
+        PARAM_ID_SIREN_INFO_SIGNAL,
+        PARAM_ID_PIN_BTN_IGNOR, //100
+        PARAM_ID_ECO_MOD, //Options
+        PARAM_ID_AZ_CTL_MODE,
+        PARAM_ID_SWINF_APPL_START,
+        PARAM_ID_ARM_DISARM_CTL,
+        PARAM_ID_PERIMETER_GUARD, //105
+        PARAM_ID_SL_OFF_TAG_DETECT, //106
+        PARAM_ID_SL_TAG_DTCT_TOUT, //107
+        PARAM_ID_AZ_METHOD,
+        PARAM_ID_GYRO_ALARM_HNDL,
+        PARAM_ID_ESB_AFTER_EB_OPT,
+        PARAM_ID_ESB_AFTER_EB_RUN,
+        PARAM_ID_ALARM_BTN, //112
+        PARAM_ID_AVB_MODE,
+        PARAM_ID_HB_CTL_MODE,
+        PARAM_ID_AOUT_SERV_TOUT,
+        PARAM_ID_SM_AOUT_RST_TOUT,
+        PARAM_ID_BLOCK_CAR, //117
+        PARAM_ID_ANALOG_SIREN_ON,
+        PARAM_ID_IWM_DEV_ROLE_SLAVE,
+        PARAM_ID_IN_ALARM_NOFF,
+        PARAM_ID_NO_INDIC_BY_AUTH, //121
+        PARAM_ID_KLB_AUTH_MODE, //122
+        PARAM_ID_HB_IN_KLB_CTL, //123
+        PARAM_ID_KLB_EXT_PIN_AUTH, //124
+        PARAM_ID_AZ_NEUTR_USER_END,
+        PARAM_ID_HL_SOURCE,
+        PARAM_ID_DESCR_CONFIG_ID,
+        PARAM_ID_USER_WARNING_BTN,
+        PARAM_ID_AHJ_PER_TAG, //129
+        PARAM_ID_MICROBOOT_VER,
+        PARAM_ID_BOOT_VER,
+        PARAM_ID_GSM_HW_MODEL,
+        PARAM_ID_GSM_SW_VER,
+        PARAM_ID_IGLA_IFACE,
+        PARAM_ID_ASIREN_BEEP_TOUT,
+        PARAM_ID_AEB_LOGIC,
+        PARAM_ID_AB_ACTIV_BY_SERV,
+        PARAM_ID_SPD_OVER_WRNG,
+        PARAM_ID_SPD_OVER_WRNG_VAL,
+        PARAM_ID_SPD_WRNG_HIST_RST,
+        PARAM_ID_HANDSFREE,
+        PARAM_ID_TAG_SENSITIVITY,
+        PARAM_ID_TAG_ADVERTIZE,
+        PARAM_ID_DESCR_CONFIG_DICT,
+        PARAM_ID_SOFT_START,
+        PARAM_ID_ROAMING_BEHV,
+        PARAM_ID_DESCR_CONFIG_NAME,
+        PARAM_ID_AZ_ENGINE_TYPE,
+        PARAM_ID_TURBOTIMER, //Options
+        PARAM_ID_DIGITAL_INDIC,
+        PARAM_ID_KEY_HACK,
+
+        /// <summary>
+        /// IO_BEGIN and IO_00 share the value 152, and IO_00..IO_31 occupy 152..183 contiguously.
+        /// Inserting any member above this point shifts every IO identifier and everything after
+        /// it.
+        /// </summary>
+        PARAM_ID_IO_BEGIN,
+        /// <summary>
+        /// Each IO slot's trailing comment gives its direction. Whether a slot takes SIGNAL_INPT or
+        /// SIGNAL_OUT codes follows that note, not the slot number.
+        /// </summary>
+        PARAM_ID_IO_00 = PARAM_ID_IO_BEGIN, // SIGNAL_OUT 
+        PARAM_ID_IO_01, // SIGNAL_IN
+        PARAM_ID_IO_02, // SIGNAL_IN
+        PARAM_ID_IO_03, // SIGNAL_IN
+        PARAM_ID_IO_04, // SIGNAL_IN
+        PARAM_ID_IO_05, // SIGNAL_IN
+        PARAM_ID_IO_06, // SIGNAL_IN
+        PARAM_ID_IO_07, // SIGNAL_IN
+        PARAM_ID_IO_08, // SIGNAL_IN
+        PARAM_ID_IO_09, // SIGNAL_IN
+        PARAM_ID_IO_10, // SIGNAL_OUT 
+        PARAM_ID_IO_11, // SIGNAL_IN
+        PARAM_ID_IO_12, // SIGNAL_OUT 
+        PARAM_ID_IO_13, // SIGNAL_IN
+        PARAM_ID_IO_14, // SIGNAL_OUT 
+        PARAM_ID_IO_15, // SIGNAL_IN
+        PARAM_ID_IO_16, // SIGNAL_IN
+        PARAM_ID_IO_17, // SIGNAL_IN
+        PARAM_ID_IO_18, // SIGNAL_OUT 
+        PARAM_ID_IO_19, // SIGNAL_OUT 
+        PARAM_ID_IO_20, // SIGNAL_OUT 
+        PARAM_ID_IO_21, // SIGNAL_OUT 
+        PARAM_ID_IO_22, // SIGNAL_IN
+        PARAM_ID_IO_23, // SIGNAL_OUT 
+        PARAM_ID_IO_24, // SIGNAL_IN
+        PARAM_ID_IO_25, // SIGNAL_OUT 
+        PARAM_ID_IO_26, // SIGNAL_OUT 
+        PARAM_ID_IO_27, // SIGNAL_OUT 
+        PARAM_ID_IO_28, // SIGNAL_OUT 
+        PARAM_ID_IO_29, // SIGNAL_OUT 
+        PARAM_ID_IO_30, // SIGNAL_OUT 
+        PARAM_ID_IO_31, // SIGNAL_IN
+
+        /// <summary>
+        /// An alias of IO_31 (183), not a new value. The next member therefore continues at 184, so
+        /// IO_END marks an inclusive upper bound.
+        /// </summary>
+        PARAM_ID_IO_END = PARAM_ID_IO_31,
+
+        PARAM_ID_DIAG_BLOCK,
+        PARAM_ID_BUZZ_VOL,
+        PARAM_ID_BUZZ_TRG,
+        PARAM_ID_SLEEP_DELAY,
+        PARAM_ID_SHUTDOWN_DELAY,
+        PARAM_ID_SAVEMOD_WHEN_SLEEP,
+        PARAM_ID_SCREEN_ROTATE,
+        PARAM_ID_PULSE_PERIOD,
+        PARAM_ID_LIGHT_BTN_TOUT,
+        PARAM_ID_LIGHT_ACC_TOUT,
+        PARAM_ID_CURR_MODE,
+
+        /// <summary>
+        /// Equals 195: IO_31 is 183 and the ten members after it run from 184 to 194. Use it as the
+        /// number of regular identifiers; anything added after it is not counted.
+        /// </summary>
+        PARAM_ID_COUNT /*= 195*/,
+        /// <summary>
+        /// Sits past PARAM_ID_COUNT (196), so code that walks 0..PARAM_ID_COUNT never reaches it.
+        /// </summary>
+        PARAM_ID_AZL_STD,
+        /// <summary>
+        /// The highest value that fits in 11 bits (0x7FF = 2047), so it can never collide with a
+        /// real identifier. Keep every other member below it.
+        /// </summary>
+        PARAM_ID_NA = 0x7FF /* PARAM_ID == 11 bits */
+    };
+}
