@@ -3,7 +3,7 @@ namespace Author.GlobalConf
     /// <summary>
     /// Top-level command groups. The *_ID enums that follow hold the commands within each group.
     /// </summary>
-    public enum CMD_GROUP_ID : short
+    public enum CMD_GROUP_ID : byte
     {
         CMD_GROUP_ID_PARAM = 0x00000000,
         CMD_GROUP_ID_CAN_CTL = 0x00000001,

@@ -21,13 +21,14 @@ public static class GlobalConfExtensions
     /// </summary>
     public static bool IsNumericType(this PARAM_DATA_TYPE self)
     {
-        // Only CHAR, INT and UINT count as numeric; every other value, including one no member
-        // defines, gives false.
+        // Only the 1-, 2-, 4- and 8-byte integers count as numeric; every other value, including
+        // one no member defines, gives false.
         return self switch
         {
-            PARAM_DATA_TYPE.PARAM_TYPE_CHAR => true,
-            PARAM_DATA_TYPE.PARAM_TYPE_INT => true,
-            PARAM_DATA_TYPE.PARAM_TYPE_UINT => true,
+            PARAM_DATA_TYPE.PARAM_DATA_1_BYTE => true,
+            PARAM_DATA_TYPE.PARAM_DATA_2_BYTE => true,
+            PARAM_DATA_TYPE.PARAM_DATA_4_BYTE => true,
+            PARAM_DATA_TYPE.PARAM_DATA_8_BYTE => true,
             _ => false
         };
     }

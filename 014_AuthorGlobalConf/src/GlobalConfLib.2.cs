@@ -50,7 +50,25 @@ namespace Author.GlobalConf
         /// Equals 3, the number of interfaces before it. Add new interfaces above it so the count
         /// stays right.
         /// </summary>
-        PHY_IFACE_TYPE_CNT
+        PHY_IFACE_TYPE_CNT,
+        // Other spellings of the same interfaces (the PHY_IFACE alias of 002, 004-007, 013).
+        wireless = PHY_IFACE_TYPE_NRF,
+        BLE = PHY_IFACE_TYPE_NRF,
+        IFACE_BLE = PHY_IFACE_TYPE_NRF,
+        PHY_BTLE = PHY_IFACE_TYPE_NRF,
+        BLUETOOTH_ID = PHY_IFACE_TYPE_NRF,
+        COM_IFACE_BLUEGIGA = PHY_IFACE_TYPE_NRF,
+        usb = PHY_IFACE_TYPE_USB,
+        PHY_USB = PHY_IFACE_TYPE_USB,
+        IFACE_USB = PHY_IFACE_TYPE_USB,
+        can = PHY_IFACE_TYPE_CAN,
+        PHY_CAN = PHY_IFACE_TYPE_CAN,
+        IFACE_CAN = PHY_IFACE_TYPE_CAN,
+        /// <summary>
+        /// No interface: the command keeps the interface it already names (never packed).
+        /// </summary>
+        PHY_NONE = -1,
+        UNDEFINED = PHY_NONE,
     }
     public enum UART_CARSTATUS_TYPE : short
     {
@@ -100,7 +118,7 @@ namespace Author.GlobalConf
         UART_NRF_POWER_DOWN_40 = -40,
     }
 
-    public enum TRG : short
+    public enum TRG : byte
     {
         NA = 0,
         ON = 1,
@@ -125,18 +143,6 @@ namespace Author.GlobalConf
         RF_MODE_ADD_PHONE_TAG = 4,
         RF_MODE_NRF_BOOT = 5,
         RF_MODE_RF_OFF = 6,
-    }
-    public enum AUTH_MODE_TYPE : short
-    {
-        AUTH_MODE_NA = 0,
-        AUTH_MODE_UART = 1,
-        AUTH_MODE_GSM_ONLY = 2,
-        AUTH_MODE_RESIST = 3,
-        AUTH_MODE_EXT_PIN = 4,
-        /// <summary>
-        /// Jumps from 4 to 8; the values 5 to 7 have no member.
-        /// </summary>
-        AUTH_MODE_FORCE_BLOCK = 8,
     }
     public enum APPL_AZ_METHOD_TYPE : short
     {
@@ -220,20 +226,6 @@ namespace Author.GlobalConf
         ECO_MOD_OPTIONAL, //turbo
     }
 
-    public enum AVB_MODE_TYPE : short
-    {
-        NA,
-        OFF,
-        START_ONLY,
-        ON_OFF
-    }
-    public enum HB_CTL_MODE_TYPE : short
-    {
-        NA,
-        OFF,
-        T1_T2,
-        T1_T2_DELAY
-    }
     public enum SERVICE_MODE_TYPE : short
     {
         SERVICE_MODE_OFF = 0,
@@ -243,11 +235,6 @@ namespace Author.GlobalConf
         /// 255 fits in short; it stands apart from 0..2 as the not-available marker.
         /// </summary>
         SERVICE_MODE_NA = 255,
-    }
-    public enum AZ_ENGINE_TYPE : short
-    {
-        AZ_ENGINE_TYPE_gasoline = 0,
-        AZ_ENGINE_TYPE_diesel = 1
     }
     public enum DOOR_LOCK_MODE : short
     {
@@ -603,6 +590,17 @@ namespace Author.GlobalConf
         /// Sits past PARAM_ID_COUNT (196), so code that walks 0..PARAM_ID_COUNT never reaches it.
         /// </summary>
         PARAM_ID_AZL_STD,
+        // Names 016 (StmX settings records) uses; TERMINATE, the record that ends the list, is NA (0x7FF).
+        PARAM_ID_PREAMB = PARAM_ID_SWINF_PREAMBLE,
+        PARAM_ID_DEV_TYPE = PARAM_ID_SWINF_DEV_TYPE,
+        PARAM_ID_DSCR_CODE = PARAM_ID_SWINF_DESC_ID,
+        PARAM_ID_DSCR_NAME = PARAM_ID_SWINF_DESC_NAME,
+        PARAM_ID_MIN_FLSH_VER = PARAM_ID_SWINF_FLSHR_VER,
+        PARAM_ID_MIN_NRF_VER = PARAM_ID_SWINF_NRF_VER,
+        PARAM_ID_START_ADDR = PARAM_ID_SWINF_APPL_START,
+        PARAM_ID_TERMINATE = PARAM_ID_NA,
+        // Name 002 (firmware requirements check) uses.
+        PAR_STM32_HW_REVISION = PARAM_ID_HW_REV,
         /// <summary>
         /// The highest value that fits in 11 bits (0x7FF = 2047), so it can never collide with a
         /// real identifier. Keep every other member below it.

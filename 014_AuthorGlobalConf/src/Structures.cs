@@ -786,5 +786,11 @@ public enum PARAM_DATA_TYPE : short
     PARAM_DATA_2_BYTE = 5, /* !< Parameter data type: 2 bytes. */
     PARAM_DATA_4_BYTE = 6, /* !< Parameter data type: 4 bytes. */
     PARAM_DATA_8_BYTE = 7, /* !< Parameter data type: 8 bytes. */
+    // Names 016 (StmX parameter records) uses.
+    PARAM_8_t = PARAM_DATA_1_BYTE,
+    PARAM_16_t = PARAM_DATA_2_BYTE,
+    PARAM_32_t = PARAM_DATA_4_BYTE,
+    PARAM_64_t = PARAM_DATA_8_BYTE,
+    PARAM_BLB_t = PARAM_DATA_BLOB,
 }
 }

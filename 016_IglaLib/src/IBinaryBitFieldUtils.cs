@@ -43,6 +43,13 @@ namespace IglaLib
         public byte Length { get; private set; }
     }
 
+    /// <summary>
+    /// Marks a type whose BitFieldInfo properties pack into one value.
+    /// </summary>
+    public interface IBitField
+    {
+    }
+
     public static class IBitFieldExtensions
     {
         /// <summary>
@@ -148,6 +155,9 @@ namespace IglaLib
 
             return (T)objT;
         }
+
+        public static T CreateBitField<T>(this uint value)
+            where T : struct => CreateBitField<T>((UInt64)value);
 
     }
 }

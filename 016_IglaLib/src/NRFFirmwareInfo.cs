@@ -1,5 +1,4 @@
 using HexLib;
-using IglaLib.Structs;
 using System;
 using System.Linq;
 using System.Text;

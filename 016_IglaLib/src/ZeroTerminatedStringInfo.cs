@@ -36,6 +36,11 @@ namespace IglaLib
             return Text;
         }
 
+        public string ToStringOrDefault(string defaultText)
+        {
+            return string.IsNullOrEmpty(Text) ? defaultText : Text;
+        }
+
         public byte[] toByteArray(int maxTextLengthWithTerminator)
         {
             byte[] data = new byte[maxTextLengthWithTerminator];

@@ -5,7 +5,7 @@ namespace IglaLib.StmX
 	/// </summary>
 	internal static class Extensions
 	{
-		public static ushort GetBitsFromShort(ushort input, int firstBit, int bitsCount)
+		public static ushort GetBitsFromShort(this ushort input, int firstBit, int bitsCount)
 		{
 			// Example: input 0x3A00, firstBit 11, 2 bits gives (0x3A00>>11)&3 = 3.
 			return (ushort)(((1 << bitsCount) - 1) & (input >> firstBit));

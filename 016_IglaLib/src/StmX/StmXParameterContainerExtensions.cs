@@ -13,5 +13,7 @@ namespace IglaLib.StmX
 
             return null;
         }
+
+        public static byte AsU8(this StmXParameterContainer self) => self.Value[0];
     }
 }

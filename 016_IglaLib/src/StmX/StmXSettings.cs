@@ -79,6 +79,12 @@ namespace IglaLib.StmX
 
         public StmXParameterContainer GetById(PARAM_ID_TYPE id) => Items.FirstOrDefault(id);
 
+        public bool TryGetById(PARAM_ID_TYPE id, out StmXParameterContainer parameter)
+        {
+            parameter = GetById(id);
+            return parameter != null;
+        }
+
         public byte[] ToByteArray()
         {
             var header_data = new List<byte>();

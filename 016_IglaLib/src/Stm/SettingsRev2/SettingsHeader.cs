@@ -1,4 +1,3 @@
-using BitFields;
 using System;
 
 namespace IglaLib.Stm.SettingsRev2
