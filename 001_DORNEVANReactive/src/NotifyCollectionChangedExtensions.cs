@@ -55,6 +55,19 @@ public static class NotifyCollectionChangedExtensions
             return h;
         });
 
+    /// <summary>
+    /// Typed forms of ToCollectionChanged, ObserveAddChanged and ObserveRemoveChanged: the item type
+    /// comes from the collection, so callers name no type argument.
+    /// </summary>
+    public static IObservable<CollectionChanged<T>> ToCollectionChanged<T>(this ObservableCollection<T> self)
+        => ((INotifyCollectionChanged)self).ToCollectionChanged<T>();
+
+    public static IObservable<T> ObserveAddChanged<T>(this ObservableCollection<T> source)
+        => ((INotifyCollectionChanged)source).ObserveAddChanged<T>();
+
+    public static IObservable<T> ObserveRemoveChanged<T>(this ObservableCollection<T> source)
+        => ((INotifyCollectionChanged)source).ObserveRemoveChanged<T>();
+
     public static IObservable<NotifyCollectionChangedEventArgs> CollectionChangedAsObservable<T>(this T source)
         where T : INotifyCollectionChanged
     {

@@ -1,5 +1,6 @@
 using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
+using DORNEVAN.Common.Threading;
 using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Reactive;
 using Author.GlobalConf;
@@ -128,12 +129,12 @@ internal sealed class StmVirtualComLowLevelDevice : ILowLevelDevice
         }
         this.logger?.ZeroLogDebug("Closing port [{0}]", portName);
         return IsConnected
-            ? this.asyncCommunication.CloseAsync()
+            ? this.asyncCommunication.CloseAsync().ToResult()
             : Result.Ok();
     }
 
     public async ValueTask<Result> PushToUARTAsync(DeviceData data,
-                                                   Boolean fastPath,
+                                                   Boolean hdlcProtocolRequired,
                                                    TimeSpan timeout,
                                                    CancellationToken ct)
     {

@@ -8,4 +8,7 @@ public enum BootloaderState
     BootloaderUnknownDevice = 0,
     BootloaderWithDevice = 0x01,
     Application = 0x02,
+    // Names 002 uses: a DFU-advertising device whose type is known, and one whose type is not.
+    Bootloader = BootloaderWithDevice,
+    Preupdate = BootloaderUnknownDevice,
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using DORNEVAN.Common.Threading;
+using DORNEVAN.Common.Async;
 using Author.GlobalConf;
 
 namespace DORNEVAN.Transport;

@@ -9,5 +9,22 @@ public enum DeviceManagerStatus
     UnableToInitialize,
     ConnectionEstablished,
     ConnectionLost,
-    Detached
+    Detached,
+    /// <summary>
+    /// Nothing to set up (a USB virtual COM manager): scanning can start at any time.
+    /// </summary>
+    Idle,
+    None,
+    Waiting,
+    // Names the transports (007) and the app (013) use for the same states.
+    Found = Starting,
+    Ready = ConnectionEstablished,
+    OK = Ready,
+    NotPresent = UnableToInitialize,
+    NotFound = NotPresent,
+    NoDevices = NotPresent,
+    BT_DONGLE_NOT_FIND = NotPresent,
+    Lost = ConnectionLost,
+    BT_CONN_LOST_CONN = Lost,
+    BT_CONN_LOST_DONGLE_BREAK = Lost,
 }

@@ -2,13 +2,6 @@ namespace DORNEVAN.Transport;
 
 using Author.GlobalConf;
 
-public enum DeviceServiceType
-{
-    RunCheckSpeed,
-    Bootloader,
-    DFU
-}
-
 public interface IAdvertisingDataService
 {
     string LocalName { get; }

@@ -5,7 +5,9 @@ using Author.GlobalConf;
 public enum InterfacePriority
 {
     High,
-    Low
+    Normal,
+    Low,
+    RfBluetooth = Normal,
 }
 
 public interface IDeviceRegistrationPoint

@@ -45,5 +45,5 @@ public interface ILowLevelDevice : IDisposable
     /// Both a timeout and a cancellation token bound the push, and the outcome comes back as a
     /// Result.
     /// </summary>
-    ValueTask<Result> PushToUARTAsync(DeviceData bytes, bool fastPath, TimeSpan timeout, CancellationToken ct);
+    ValueTask<Result> PushToUARTAsync(DeviceData bytes, bool hdlcProtocolRequired, TimeSpan timeout, CancellationToken ct);
 }

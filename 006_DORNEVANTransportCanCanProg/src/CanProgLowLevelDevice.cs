@@ -174,14 +174,14 @@ internal sealed class CanProgLowLevelDevice : ILowLevelDevice, System.IDisposabl
 
         logger?.ZeroLogDebug("Closinng port [{0}]", asyncCommunication.Port.Name);
         if (IsConnected)
-            return asyncCommunication.CloseAsync();
+            return asyncCommunication.CloseAsync().ToResult();
         return new ValueTask<Result>(Result.Ok());
     }
     /// <summary>
     /// This sends one message, then waits for one reply message. The timeout applies to each frame
     /// wait separately, not to the exchange as a whole.
     /// </summary>
-    public async ValueTask<Result> PushToUARTAsync(DeviceData data, bool fastPath, TimeSpan timeout, CancellationToken ct)
+    public async ValueTask<Result> PushToUARTAsync(DeviceData data, bool hdlcProtocolRequired, TimeSpan timeout, CancellationToken ct)
     {
         if (ct.IsCancellationRequested) return new OperationCanceledException(ct);
         if (data.IsEmpty) return new InvalidOperationException("Unable to send empty data to device");

@@ -11,7 +11,7 @@ static class BledConverters {
     /// <summary>
     /// преобразование причины отключения устройства в понятный вид
     /// </summary>
-    public static DeviceDisconnectReason ConvertBleDisconnectReason(DisconnectedEventArgs ev) {
+    public static DeviceDisconnectReason ConvertBleDisconnectReason(this DisconnectedEventArgs ev) {
         switch (ev.reason) {
             case 390: return DeviceDisconnectReason.NotConnected;
             case 520: return DeviceDisconnectReason.ConnectionTimeout;
@@ -24,7 +24,7 @@ static class BledConverters {
     /// <summary>
     /// преобразование типа запрашиваемых данных к типу характеристики
     /// </summary>
-    public static CharacteristicType ConvertDataServiceType(DataServiceType dataServiceType) {
+    public static CharacteristicType ConvertDataServiceType(this DataServiceType dataServiceType) {
         switch (dataServiceType) {
             case DataServiceType.SoftRevision: return CharacteristicType.SoftRevision;
             case DataServiceType.SoftVersion: return CharacteristicType.SoftVersion;

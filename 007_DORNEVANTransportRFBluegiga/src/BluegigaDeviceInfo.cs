@@ -22,7 +22,7 @@ internal sealed class BluegigaDeviceInfo
   public bool Dispatched { get; set; }
 
   #region Object override methods
-  public override bool Equals(object? obj) => obj is BluegigaDeviceInfo other && ReferenceEquals(Address, other.Address);
+  public override bool Equals(object? obj) => obj is BluegigaDeviceInfo other && Equals(Address, other.Address);
   public override int GetHashCode() => Address.GetHashCode();
   #endregion
 }

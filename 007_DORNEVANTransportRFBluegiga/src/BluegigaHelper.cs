@@ -20,7 +20,7 @@ static class BluegigaHelper {
     /// </summary>
     /// <param name="self">байты адреса</param>
     /// <returns>конверированный адрес</returns>
-    public static PhysicalAddress ToPhysicalAddress(byte[] self) {
+    public static PhysicalAddress ToPhysicalAddress(this byte[] self) {
         if (self == null) {
             throw new ArgumentNullException(nameof(self));
         }

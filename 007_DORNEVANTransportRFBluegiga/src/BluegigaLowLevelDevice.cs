@@ -1,10 +1,8 @@
 using DORNEVAN.Common;
 using DORNEVAN.Common.Buffers;
 using DORNEVAN.Common.Collections;
-using DORNEVAN.Common.Extensions;
 using DORNEVAN.Common.Logging;
 using DORNEVAN.Common.Threading;
-using DORNEVAN.Logging;
 using DORNEVAN.Transport.Extensions;
 using DORNEVAN.Transport.RF.Bluegiga.DFU;
 using DORNEVAN.Transport.RF.Extensions;
@@ -388,7 +386,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         var slsCharacteristic = slsCharacteristicValue.Value;
 
         // Write attribute path: waits for the procedure-completed event for this handle.
-        return await WriteToAttributeAsync(data, slsCharacteristic.Handle, timeout, false, cancellationToken: cancellationToken);
+        return await WriteToAttributeAsync(data, slsCharacteristic.Handle, timeout, false, ct: cancellationToken);
     }
 
     /// <summary>
@@ -447,7 +445,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         if (!IsConnected) { var result = await ConnectAsync(cancellationToken).ConfigureAwait(false); if (!result) return new InvalidOperationException("Failed to connect to device to set emergency battery level", result.Exception); }
 
         var data = new byte[] { level };
-        return await WriteToAttributeAsync(data, blsCharacteristic.Handle, timeout, false, cancellationToken: cancellationToken);
+        return await WriteToAttributeAsync(data, blsCharacteristic.Handle, timeout, false, ct: cancellationToken);
     }
 
     /// <summary>
@@ -1003,7 +1001,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         else return new InvalidOperationException("Invalid value for Client Characteristic Control");
 
         // The CCC bytes go to the CCC descriptor handle, not to the characteristic's value handle.
-        var writeResult = await WriteToAttributeAsync(cccBytes, handle.CccNativeHandle, timeout, false, cancellationToken: cancellationToken).ConfigureAwait(false);
+        var writeResult = await WriteToAttributeAsync(cccBytes, handle.CccNativeHandle, timeout, false, ct: cancellationToken).ConfigureAwait(false);
         if (!writeResult) return new InvalidOperationException($"Failed to set Client Characteristic Control for [{handle.Type}] characteristic");
 
         // The cached CCC state changes only after a confirmed write; the IsNotifying and

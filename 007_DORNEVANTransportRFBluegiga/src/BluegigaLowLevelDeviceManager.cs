@@ -25,9 +25,9 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 		readonly BluegigaModuleManager moduleManager;
 		readonly ILoggerFactory loggerFactory;
 		readonly ILogger<BluegigaLowLevelDeviceManager> logger;
-		readonly Subject<ILowLevelDevice> deviceFoundSubject = [];
+		readonly Subject<ILowLevelDevice> deviceFoundSubject = new();
 		/// <summary>
-		/// Plain ints so Volatile and InterlockedEx can operate on them. The bool properties map
+		/// Plain ints so Volatile and Interlocked can operate on them. The bool properties map
 		/// true and false to 1 and 0.
 		/// </summary>
 		int currentDiscoveryMode = (int)DiscoveryModeStatus.None;
@@ -45,25 +45,25 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 		public DiscoveryModeStatus CurrentDiscoveryMode
 		{
 			get => (DiscoveryModeStatus)Volatile.Read(ref currentDiscoveryMode);
-			private set => InterlockedEx.Exchange(ref currentDiscoveryMode, (int)value);
+			private set => Interlocked.Exchange(ref currentDiscoveryMode, (int)value);
 		}
 
 		public bool IsInScanning
 		{
 			get => Volatile.Read(ref isInScanning) != 0;
-			private set => InterlockedEx.Exchange(ref isInScanning, value ? 1 : 0);
+			private set => Interlocked.Exchange(ref isInScanning, value ? 1 : 0);
 		}
 
 		public bool IsDisposed
 		{
 			get => Volatile.Read(ref isDisposed) != 0;
-			private set => InterlockedEx.Exchange(ref isDisposed, value ? 1 : 0);
+			private set => Interlocked.Exchange(ref isDisposed, value ? 1 : 0);
 		}
 
 		bool ScanningModeEnabled
 		{
 			get => Volatile.Read(ref scanningModeEnabled) != 0;
-			set => InterlockedEx.Exchange(ref scanningModeEnabled, value ? 1 : 0);
+			set => Interlocked.Exchange(ref scanningModeEnabled, value ? 1 : 0);
 		}
 
 		internal BluegigaModuleConnection ModuleConnection { get; }
@@ -132,7 +132,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 				// scan-response data.
 				BluegigaAdvertisingInfoService advertisingInfo = new(advertisingData, advertisingData);
 				ILowLevelDevice rssd = new BluegigaLowLevelDevice(this, new PhysicalAddress(e.sender), e.address_type, advertisingInfo, e.rssi, loggerLLD);
-				return rssd;
+				return Result.Ok(rssd);
 			}
 			finally
 			{
@@ -186,7 +186,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 				ILogger<BluegigaLowLevelDevice> loggerLLD = loggerFactory.CreateLogger<BluegigaLowLevelDevice>();
 				BluegigaAdvertisingInfoService advertisingInfo = new(advertisingData, advertisingData);
 				ILowLevelDevice rssd = new BluegigaLowLevelDevice(this, new PhysicalAddress(e.sender), e.address_type, advertisingInfo, e.rssi, loggerLLD);
-				return rssd;
+				return Result.Ok(rssd);
 			}
 			finally
 			{

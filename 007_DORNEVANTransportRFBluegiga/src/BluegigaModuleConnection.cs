@@ -12,6 +12,7 @@ using Bluegiga.BLE.Events.GAP;
 using Bluegiga.BLE.Responses.GAP;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Threading;
+using DORNEVAN.Common.Async;
 using Microsoft.Extensions.Logging;
 
 namespace DORNEVAN.Transport.RF.Bluegiga;
@@ -279,9 +280,8 @@ internal class BluegigaModuleConnection : IDisposable
         // Because ManagedStatus replays its current value, subscribing while already Ready yields
         // one Unit at once.
         connectionEstablished = ManagedStatus.Where(e => e == DeviceManagerStatus.Ready).Select(e => Unit.Default);
-        // This stream emits only on NotFound. The module handler below never produces NotFound,
-        // and a Lost status does not appear here.
-        connectionLost = ManagedStatus.Where(e => e == DeviceManagerStatus.NotFound).Select(e => Unit.Default);
+        // This stream emits when the module's port is lost.
+        connectionLost = ManagedStatus.Where(e => e == DeviceManagerStatus.Lost).Select(e => Unit.Default);
 
         this.moduleManager.ModuleStatus += ModuleManager_ModuleStatus;
     }

@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 
 using DORNEVAN.Common;
 using DORNEVAN.Common.Threading;
+using DORNEVAN.Common.Async;
 using DORNEVAN.Driver.ComPort;
 
 using Microsoft.Extensions.Logging;
@@ -23,7 +24,7 @@ internal sealed class BluegigaModuleManager : IAsyncDisposable
     private readonly CancellationTokenSource        cancellationTokenSource = new();
     private readonly ICommunicationEnumerator       communicationEnumerator;
     private readonly BGLibDataStream                bglibDataStream;
-    private readonly InterlockedManualResetEvent    deviceReadyEvent        = new(isSet: false);
+    private readonly InterlockedManualResetEvent    deviceReadyEvent        = new(initialState: false);
     private readonly ConcurrentQueue<BluegigaPacket> queue = new();
     private readonly Task                           maintainerTask;
     private          int                            currentStatus;
@@ -88,7 +89,7 @@ internal sealed class BluegigaModuleManager : IAsyncDisposable
         }
         
         var result = await deviceReadyEvent.WaitAsync(cancellationToken);
-        return !result ? result : await Task.Delay(DelayBeforeContinue, cancellationToken).ToResult();
+        return !result ? new OperationCanceledException(cancellationToken) : await Task.Delay(DelayBeforeContinue, cancellationToken).ToResult();
     }
 
     /// <summary>
@@ -150,7 +151,7 @@ internal sealed class BluegigaModuleManager : IAsyncDisposable
         var deviceHasBeenFound = false;
         while (!cancellationToken.IsCancellationRequested)
         {
-            var portInfo = await communicationEnumerator.PullAllAsync().FirstOrDefaultAsync(CancellationToken.None);
+            var portInfo = communicationEnumerator.PullAll().FirstOrDefault();
             if (portInfo is null)
             {
                 // Losing a port that was seen before reports Lost. Otherwise NotFound is reported.

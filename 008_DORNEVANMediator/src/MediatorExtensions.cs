@@ -32,10 +32,9 @@ namespace DORNEVAN.Mediator
         }
 
         /// <summary>
-        /// Not an extension method: call it as MediatorExtensions.ObserveNotifications(mediator,
-        /// func). The token is checked only before func starts, since func cannot receive it.
+        /// The token is checked only before func starts, since func cannot receive it.
         /// </summary>
-        public static IDisposable ObserveNotifications<TNotification>([NotNull] MediatorService self, [NotNull] Func<TNotification, Task> func)
+        public static IDisposable ObserveNotifications<TNotification>([NotNull] this MediatorService self, [NotNull] Func<TNotification, Task> func)
             where TNotification : INotification
         {
             var handler = new AnonymousNotificationHandler<TNotification>(func);
@@ -43,9 +42,9 @@ namespace DORNEVAN.Mediator
         }
 
         /// <summary>
-        /// Not an extension method either; state is passed to func on every notification.
+        /// state is passed to func on every notification.
         /// </summary>
-        public static IDisposable ObserveNotifications<TState, TNotification>([NotNull] MediatorService self, [NotNull] TState state, [NotNull] Func<TState, TNotification, Task> func)
+        public static IDisposable ObserveNotifications<TState, TNotification>([NotNull] this MediatorService self, [NotNull] TState state, [NotNull] Func<TState, TNotification, Task> func)
             where TNotification : INotification
         {
             var handler = new AnonymousNotificationHandlerWithState<TState, TNotification>(state, func);

@@ -116,7 +116,7 @@ public static class PropertyFactory
     }
 
     public static LightweightObservableOneWayProperty<T> CreateLightweightOneWayPropertyNotifyOnMain<T>(
-        IObservable<T> source,
+        this IObservable<T> source,
         T? initialValue = default,
         PropertyMode mode = PropertyMode.DistinctUntilChanged | PropertyMode.RaiseLatestValueOnSubscribe,
         IEqualityComparer<T>? equalityComparer = null)
@@ -138,7 +138,7 @@ public static class PropertyFactory
     }
 
 
-    public static ProxyObservableOneWayProperty<T> CreateProxyOneWayPropertyNotifyOnMain<T>(IObservable<T> source)
+    public static ProxyObservableOneWayProperty<T> CreateProxyOneWayPropertyNotifyOnMain<T>(this IObservable<T> source)
     {
         // Main-thread shortcut for the proxy property. The proxy factories take only a source and
         // a scheduler, with no initial value, mode or comparer.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using System.Runtime.CompilerServices;
@@ -32,6 +33,7 @@ namespace DORNEVAN.Driver.ComPort
         private readonly ManualResetEvent deviceDisconnectedEvent = new (true);
         
         private readonly CompositeDisposable disposables = new ();
+        private readonly ConcurrentDictionary<IDataStream, IDisposable> dataStreams = new();
         /// <summary>
         /// BehaviorSubject replays the latest state to new subscribers and starts at None.
         /// </summary>
@@ -73,8 +75,17 @@ namespace DORNEVAN.Driver.ComPort
         {
             // The subscription and the stream both go into the shared disposables and live until
             // DisposeAsync.
-            ReceivedBytes.Subscribe(e => dataStream.ReceiveData(e)).DisposeWith(disposables);
-            dataStream.DisposeWith(disposables);
+            var subscription = ReceivedBytes.Subscribe(e => dataStream.ReceiveData(e)).DisposeWith(disposables);
+            dataStreams[dataStream] = subscription;
+            if (dataStream is IDisposable disposable) disposable.DisposeWith(disposables);
+        }
+
+        /// <inheritdoc />
+        public void UnregisterDataStream(IDataStream dataStream)
+        {
+            // Only the subscription ends here; the stream is not disposed by this call.
+            if (dataStreams.TryRemove(dataStream, out var subscription))
+                disposables.Remove(subscription);
         }
 
         /// <inheritdoc />

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Async;
+using DORNEVAN.Common.Threading;
 
 namespace DORNEVAN.Driver.ComPort
 {
@@ -100,7 +101,7 @@ namespace DORNEVAN.Driver.ComPort
             while (!ct.IsCancellationRequested)
             {
                 var currentDevices = GetCurrentDevices();
-                var communications = PortsEnumerator.GetAllSerialPortsAsync(vid, pid);
+                var communications = PortsEnumerator.GetAllSerialPorts(vid, pid);
                 
                 // With nothing known yet, everything found counts as new.
                 if (!currentDevices.Any())

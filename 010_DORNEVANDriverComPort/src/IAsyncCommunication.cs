@@ -1,4 +1,5 @@
 using DORNEVAN.Common;
+using DORNEVAN.Common.Async;
 
 namespace DORNEVAN.Driver.ComPort
 {
@@ -21,5 +22,10 @@ namespace DORNEVAN.Driver.ComPort
         ValueTask<Result> OpenAsync(CancellationToken cancellationToken);
         ValueTask CloseAsync();
         ValueTask<Result> WriteAsync(ReadOnlyMemory<byte> bytes, CancellationToken cancellationToken);
+        /// <summary>
+        /// Hands every block of received bytes to the stream until it is unregistered.
+        /// </summary>
+        void RegisterDataStream(IDataStream dataStream);
+        void UnregisterDataStream(IDataStream dataStream);
     }
 }

@@ -1,4 +1,5 @@
 using DORNEVAN.Common.Async;
+using DORNEVAN.Common.Threading;
 
 namespace DORNEVAN.Driver.ComPort
 {

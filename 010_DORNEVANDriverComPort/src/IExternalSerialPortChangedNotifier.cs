@@ -1,4 +1,5 @@
 using DORNEVAN.Common;
+using DORNEVAN.Common.Async;
 
 namespace DORNEVAN.Driver.ComPort
 {

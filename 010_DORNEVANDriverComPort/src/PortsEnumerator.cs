@@ -1,4 +1,5 @@
 using DORNEVAN.Common;
+using DORNEVAN.Common.Buffers;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
@@ -12,13 +13,40 @@ namespace DORNEVAN.Driver.ComPort
     public static class PortsEnumerator
     {
         private const int BUFFER_SIZE = 1024;
+
         /// <summary>
-        /// Returns an empty sequence off Windows; despite the name the work is synchronous.
+        /// The setting (environment variable) that names the serial ports off Windows: entries
+        /// <c>path,vid,pid,description</c> separated by <c>;</c>, vid and pid as four hexadecimal
+        /// digits, e.g. <c>/dev/pts/3,0483,5740,STM Virtual COM;/dev/pts/4,0483,5740,CanProg</c>.
         /// </summary>
-        public static IEnumerable<SerialPortInfo> GetAllSerialPortsAsync(ushort vid, ushort pid)
+        public const string SerialPortsVariable = "DORNEVAN_SERIAL_PORTS";
+
+        /// <summary>
+        /// Off Windows the ports come from the <see cref="SerialPortsVariable"/> setting, filtered
+        /// by the same vid and pid.
+        /// </summary>
+        public static IEnumerable<SerialPortInfo> GetAllSerialPorts(ushort vid, ushort pid)
         {
             var hasWindowsAdmin = OperatingSystem.IsWindows();
-            return hasWindowsAdmin ? GetAllSerialPortsWindowsAsync(vid, pid) : Enumerable.Empty<SerialPortInfo>();
+            return hasWindowsAdmin ? GetAllSerialPortsWindowsAsync(vid, pid) : GetAllSerialPortsFromSetting(vid, pid);
+        }
+
+        private static List<SerialPortInfo> GetAllSerialPortsFromSetting(ushort vid, ushort pid)
+        {
+            var serialPorts = new List<SerialPortInfo>();
+            var setting = Environment.GetEnvironmentVariable(SerialPortsVariable) ?? string.Empty;
+            foreach (var entry in setting.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                var fields = entry.Split(',', 4, StringSplitOptions.TrimEntries);
+                if (fields.Length < 3) continue;
+                var parsePidVid = Parse($"vid_{fields[1]}&pid_{fields[2]}");
+                if (!parsePidVid.HasValue) continue;
+                var (poolVid, poolPid) = parsePidVid.Value;
+                if (poolPid == pid && poolVid == vid)
+                    serialPorts.Add(new SerialPortInfo(fields[0], IsSerialPortAccessible(fields[0]), fields.Length > 3 ? fields[3] : string.Empty));
+            }
+
+            return serialPorts;
         }
 
         private static List<string> GetPorts()
@@ -94,12 +122,12 @@ namespace DORNEVAN.Driver.ComPort
                                 if (requiredSize <= BUFFER_SIZE)
                                 {
                                     var isOk = SetupAPI.SetupDiGetDeviceRegistryProperty((SetupAPI.HDEVINFO)hDevInfo, ref sttDevInfo,
-                                        SetupAPI.SPDRP.SPDRP_HARDWAREID, ref propertyReferenceType, unmanagedBuffer.Ptr, (uint)BUFFER_SIZE, ref requiredSize);
+                                        SetupAPI.SPDRP.SPDRP_HARDWAREID, ref propertyReferenceType, unmanagedBuffer.Pointer, (uint)BUFFER_SIZE, ref requiredSize);
                                     if (isOk)
                                     {
                                         // Only the first string of the multi-string hardware id
                                         // list is read, lowercased before parsing.
-                                        var results = Marshal.PtrToStringAuto(unmanagedBuffer.Ptr)!.ToLowerInvariant();
+                                        var results = Marshal.PtrToStringAuto(unmanagedBuffer.Pointer)!.ToLowerInvariant();
 
                                         var parsePidVid = Parse(results);
                                         if (parsePidVid.HasValue)
@@ -114,10 +142,10 @@ namespace DORNEVAN.Driver.ComPort
                                                 // overwritten by the next query.
                                                 var result1 = SetupAPI.SetupDiGetDeviceRegistryProperty((SetupAPI.HDEVINFO)hDevInfo, ref sttDevInfo, SetupAPI.SPDRP.SPDRP_DEVTYPE,
                                                     ref propertyReferenceType,
-                                                    unmanagedBuffer.Ptr, 1024, ref requiredSize);
+                                                    unmanagedBuffer.Pointer, 1024, ref requiredSize);
                                                 if (result1)
                                                 {
-                                                    deviceDescription = Marshal.PtrToStringAuto(unmanagedBuffer.Ptr)!;
+                                                    deviceDescription = Marshal.PtrToStringAuto(unmanagedBuffer.Pointer)!;
                                                 }
 
                                                 var busReportedDescription = string.Empty;
@@ -125,10 +153,10 @@ namespace DORNEVAN.Driver.ComPort
                                                 // The bus reported description is what ends up in
                                                 // SerialPortInfo.Description.
                                                 var result2 = SetupAPI.SetupDiGetDeviceProperty((SetupAPI.HDEVINFO)hDevInfo, ref sttDevInfo, in DEVPKEY_Device_BusReportedDeviceDesc, ref propertyType,
-                                                    unmanagedBuffer.Ptr, 1024, ref requiredSize, 0);
+                                                    unmanagedBuffer.Pointer, 1024, ref requiredSize, 0);
                                                 if (result2)
                                                 {
-                                                    busReportedDescription = Marshal.PtrToStringAuto(unmanagedBuffer.Ptr)!;
+                                                    busReportedDescription = Marshal.PtrToStringAuto(unmanagedBuffer.Pointer)!;
                                                 }
 
                                                 var comName = string.Empty;
@@ -179,12 +207,13 @@ namespace DORNEVAN.Driver.ComPort
         }
         /// <summary>
         /// Opens the port exclusively and closes it straight away; a port held open elsewhere
-        /// reports false.
+        /// reports false. Off Windows a port is accessible when its path exists.
         /// </summary>
         internal static bool IsSerialPortAccessible(string portName)
         {
             // Rejects blank names before building the device path.
             if (string.IsNullOrWhiteSpace(portName)) throw new ArgumentException("Port name cannot be null, empty or whitespace");
+            if (!OperatingSystem.IsWindows()) return File.Exists(portName);
             var result = false;
             using var safeHandle = Kernel32.CreateFile(
                                   @"\\.\" + portName,

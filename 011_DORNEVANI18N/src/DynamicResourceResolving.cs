@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
+using System.Reflection;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using DORNEVAN.I18N.AppBase;
@@ -51,6 +52,19 @@ public static class DynamicResourceResolving
         }
 
         return null;
+    }
+
+    /// <summary>
+    /// For a type resolved at run time (a XAML type name): the registered manager, else the type's
+    /// own static ResourceManager property; throws when it has neither.
+    /// </summary>
+    public static ResourceManager GetRuntimeResourceManagerFromResourceType(Type type)
+    {
+        ArgumentNullException.ThrowIfNull(type);
+
+        return GetStaticResourceManagerFromResourceType(type)
+               ?? type.GetProperty(nameof(ResourceManager), BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as ResourceManager
+               ?? throw new InvalidOperationException($"There is not resource manager associated with {type}");
     }
 
     /// <summary>

@@ -20,6 +20,7 @@ namespace DORNEVAN.Reactive.Ui.Wpf
 			shortLifeDisposables = new CompositeDisposable();
 			longLifeDisposables = new CompositeDisposable();
 			DataContext = this; ;
+			Unloaded += ReactiveView_Unloaded;
 		}
 
 		/// <summary>

@@ -26,5 +26,9 @@ namespace Author.GlobalConf
         /// One past the last client code (0x11 = 17). Add new codes just above this entry.
         /// </summary>
         CLIENT_CODE_CNT = 0x00000011,
+        // Names the device protocol of 002 uses: this program
+        SOURCE_CODE_PC = CLIENT_CODE_EXTERNAL_SOFT,
+        HOST_APP = CLIENT_CODE_EXTERNAL_SOFT,
+        D3 = CLIENT_CODE_EXTERNAL_SOFT,
     }
 }

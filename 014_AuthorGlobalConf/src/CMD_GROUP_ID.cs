@@ -19,5 +19,24 @@ namespace Author.GlobalConf
         /// Number of groups (10). Any new group must go just above this entry.
         /// </summary>
         CMD_GROUP_ID_CNT = 0x0000000A,
+        // Names the device protocol of 002 uses
+        DEBUG = CMD_GROUP_ID_PARAM,
+        NRF = CMD_GROUP_ID_NRF,
+        CMD_GRP_NRF = CMD_GROUP_ID_NRF,
+        CMD_GR_NRF = CMD_GROUP_ID_NRF,
+        STM = CMD_GROUP_ID_STM,
+        CMD_GROUP2_STM = CMD_GROUP_ID_STM,
+        CMD_GR_STM = CMD_GROUP_ID_STM,
+        STMCOMMAND = CMD_GROUP_ID_STM,
+        cgSTM = CMD_GROUP_ID_STM,
+        FS = CMD_GROUP_ID_FS,
+        CMD_GRP_FS = CMD_GROUP_ID_FS,
+        CMD_GROUP3_FS = CMD_GROUP_ID_FS,
+        cgFile = CMD_GROUP_ID_FS,
+        BOOT = CMD_GROUP_ID_BOOT,
+        CMD_GROUP_ID_WORK = CMD_GROUP_ID_BOOT,
+        SYSTEM = CMD_GROUP_ID_BOOT,
+        FLASHING = CMD_GROUP_ID_BOOT,
+        CMD_GROUP_FLASH_MEMORY = CMD_GROUP_ID_BOOT,
     }
 }

@@ -13,5 +13,8 @@ namespace Author.GlobalConf
         /// Number of reset kinds (4).
         /// </summary>
         CMD_ID_PARAM_RES_CNT = 0x00000004,
+        // Names the device protocol of 002 uses
+        CMD_ID_PARAMS_FW = CMD_ID_PARAM_RES_USER,
+        CMD_ID_PARAMS_ALL = CMD_ID_PARAM_RES_ALL,
     }
 }

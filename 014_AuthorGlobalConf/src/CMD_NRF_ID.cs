@@ -12,5 +12,13 @@ namespace Author.GlobalConf
         CMD_NRF_ID_TAG_BTN = 0x00000004,
         CMD_NRF_ID_TAG_LED = 0x00000005,
         CMD_NRF_ID_DEFAULT_SETT = 0x00000006,
+        // Names the device protocol of 002 uses
+        PHONE_CLEAR = CMD_NRF_ID_REMOVE_ALL_PHONE,
+        DEVICES_CLEAR = CMD_NRF_ID_REMOVE_ALL_TAGS,
+        MODE_CH = CMD_NRF_ID_MODE,
+        CMD_NRF_GET_STATE = CMD_NRF_ID_MODE,
+        CMD_RESET_NRF_SETTINGS = CMD_NRF_ID_DEFAULT_SETT,
+        SIREN_CLEAR = 0x00000007,
+        RELAY_CLEAR = 0x00000008,
     }
 }

@@ -13,5 +13,12 @@ namespace Author.GlobalConf
         CMD_NRF_ID_MODE_RADIO_OFF = 0x00000005,
         CMD_NRF_ID_MODE_BOOT_UART = 0x00000006,
         CMD_NRF_ID_MODE_SINGLE = 0x00000007,
+        // Names the device protocol of 002 uses
+        NRF_APPLICATION = CMD_NRF_ID_MODE_NORMAL,
+        ID_NRF_APP = CMD_NRF_ID_MODE_NORMAL,
+        ModeSlaveBlockedSystem = CMD_NRF_ID_MODE_NORMAL,
+        NRF_APPLICATION_TO_BOOTLOADER = CMD_NRF_ID_MODE_BOOT_BLE,
+        ID_NRF_APP_BOOTLOADER = CMD_NRF_ID_MODE_BOOT_BLE,
+        ModeSlaveNoConnectionBootloader = CMD_NRF_ID_MODE_BOOT_BLE,
     }
 }

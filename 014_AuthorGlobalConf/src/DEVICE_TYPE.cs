@@ -176,5 +176,7 @@ namespace Author.GlobalConf
         /// it by one.
         /// </summary>
         DEVICE_CNT = 0x0000003B,
+        // Names the device protocol of 002 uses: a development kit, whose context is kept
+        DevKit_noReplace = UNKNOWN,
     }
 }

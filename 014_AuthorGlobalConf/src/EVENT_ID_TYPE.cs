@@ -166,6 +166,13 @@ namespace Author.GlobalConf
         /// Always one past the last event (0x1172). New events take this value, and MAX then moves
         /// up by one.
         /// </summary>
-        EVENT_ID_MAX	             = 0x00001172
+        EVENT_ID_MAX	             = 0x00001172,
+        // Names the device protocol of 002 uses
+        TRG_0 = EVENT_ID_PIN_BTN_IGNOR_MODE_START,
+        TRG_1 = EVENT_ID_PIN_BTN_IGNOR_LIST_CLEAR,
+        SET_SETTINGS_TO_DEFAULT = EVENT_ID_USER_SETT_IN_DFLT_SET,
+        SET_TRAINING_MODE = EVENT_ID_ALARM_BTN_LEARN,
+        TRAIN_USER_DISTURBANCE_BUTTON = EVENT_ID_USER_WARNING_BTN_LEARN,
+        SET_ALL_SETTINGS_TO_DEFAULT = 0x00001173,
     }
 }

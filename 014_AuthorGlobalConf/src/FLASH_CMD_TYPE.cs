@@ -12,5 +12,9 @@ namespace Author.GlobalConf
         /// Number of operations (3).
         /// </summary>
         FLASH_CMD_CNT = 0x00000003,
+        // Names the device protocol of 002 uses
+        ERASE = FLASH_CMD_ERASE,
+        WRITE = FLASH_CMD_PROGRAM,
+        WRITE_CRC = FLASH_CMD_CHECK,
     }
 }

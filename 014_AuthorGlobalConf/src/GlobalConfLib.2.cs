@@ -124,6 +124,22 @@ namespace Author.GlobalConf
         ON = 1,
         OFF = 2,
         ERR = 3,
+        // Names the device protocol of 002 uses: event values sent, and the answers of the UIMP 1.0 commands, erase/jump (2.0) and the autostart check
+        START = ON,
+        TRIGGERED = ON,
+        STOP = OFF,
+        SUBSCRIBE = NA,
+        TRG_READY = ON,
+        TRG_ERROR = OFF,
+        TRG_CANCELED = ERR,
+        TRG_MY_ERROR = NA,
+        OK = ON,
+        INVALID_REQUEST = OFF,
+        UNKNOWN = ERR,
+        CHECK_SET = ON,
+        CHECK_RESET = OFF,
+        CHECK_UNVAILABLE_ON_PLATFORM = NA,
+        ERROR = ERR,
     }
     public enum CHANGE_SYSTEM : short
     {
@@ -314,7 +330,31 @@ namespace Author.GlobalConf
         /// <summary>
         /// Equals 17. New subsystem codes go above it.
         /// </summary>
-        SERVER_CODE_CNT
+        SERVER_CODE_CNT,
+        // Names 002 (Domain) uses: the NRF (BLE chip) of a device, also of the NRF-only devices.
+        DEST_NRF = SERVER_CODE_BLE_SUBSYSTEM,
+        UI_SIGNALING = SERVER_CODE_BLE_SUBSYSTEM,
+        UI_ACCESS = SERVER_CODE_BLE_SUBSYSTEM,
+        UI_ALARM = SERVER_CODE_BLE_SUBSYSTEM,
+        // Names the device protocol of 002 uses: the main controller (STM), the radio (NRF), the autostart module
+        STM = SERVER_CODE_CAN_SUBSYSTEM,
+        DEST_STM = SERVER_CODE_CAN_SUBSYSTEM,
+        MAIN_CPU = SERVER_CODE_CAN_SUBSYSTEM,
+        DEST_CODE_PANEL_RTU = SERVER_CODE_CAN_SUBSYSTEM,
+        PRIMARY_BLOCK = SERVER_CODE_CAN_SUBSYSTEM,
+        DEST_DEVICE = SERVER_CODE_CAN_SUBSYSTEM,
+        DEST_LOADER = SERVER_CODE_CAN_SUBSYSTEM,
+        BOOTLOADER = SERVER_CODE_CAN_SUBSYSTEM,
+        IGLA = SERVER_CODE_CAN_SUBSYSTEM,
+        LOCAL = SERVER_CODE_CAN_SUBSYSTEM,
+        NRF = SERVER_CODE_BLE_SUBSYSTEM,
+        BLUETOOTH = SERVER_CODE_BLE_SUBSYSTEM,
+        RADIO_MODULE = SERVER_CODE_BLE_SUBSYSTEM,
+        DEST_NRF_CODE = SERVER_CODE_BLE_SUBSYSTEM,
+        dcNRF52 = SERVER_CODE_BLE_SUBSYSTEM,
+        SECONDARY_BLOCK = SERVER_CODE_BLE_SUBSYSTEM,
+        DEST_IGLAX = SERVER_CODE_BLE_SUBSYSTEM,
+        UIM = SERVER_CODE_ASTRT,
     }
     /// <summary>
     /// 12288 is 0x3000.
@@ -605,6 +645,26 @@ namespace Author.GlobalConf
         /// The highest value that fits in 11 bits (0x7FF = 2047), so it can never collide with a
         /// real identifier. Keep every other member below it.
         /// </summary>
-        PARAM_ID_NA = 0x7FF /* PARAM_ID == 11 bits */
+        PARAM_ID_NA = 0x7FF /* PARAM_ID == 11 bits */,
+        // Names the device protocol of 002 uses
+        PARAM_FAM_VERSIONS = PARAM_ID_VERS,
+        DEVICE_SW = PARAM_ID_SOFT_VER,
+        PARAM_ID_FIRMWARE_DEVICE_OLD = PARAM_ID_SOFT_VER,
+        PARAM_ID_FIRMWARE_DEVICE_REVISION_OLD = PARAM_ID_SWINF_REV,
+        PARAM_ID_FIRMWARE_DEVICE_DESCRIPTION_OLD = PARAM_ID_SWINF_DESC_NAME,
+        PARAM_DEVICEID = PARAM_ID_SWINF_DEV_TYPE,
+        PARAM_ID_SERIAL_NUMBER = PARAM_ID_SERIAL_NUM,
+        PARAM_ID_PRODUCTION_NAME = PARAM_ID_COM_BARCODE,
+        PARAM_BOARD_REVISION = PARAM_ID_HW_REV,
+        PARAM_ENABLE_CUSTOM_DESCRIPTION = PARAM_ID_DESCR_CONFIG_ID,
+        RF_FIRMWARE_VERSION = PARAM_ID_SWINF_NRF_VER,
+        RF_FIRMWARE_REVISION = PARAM_ID_SOFT_VER_STR,
+        SLE_SLAVE_RCU_COUNT = PARAM_ID_PIN_BTN_IGNOR,
+        PARAM_ID_UIM_AUTOSTART_MODE = PARAM_ID_AZ_CTL_MODE,
+        PARAM_ID_UIM_AUTOSTART_TRG_IN = PARAM_ID_AZL_IN,
+        PARAM_ID_UIM_AUTOSTART_TRG_OUT = PARAM_ID_AZL_OUT,
+        PARAM_ID_UIM_AUTOSTART_TRG_STD = PARAM_ID_AZL_STD,
+        PARAM_ID_UIM_CCD_Autostart = PARAM_ID_ASTRT1_ID,
+        UNDEFINED = PARAM_ID_NA,
     };
 }

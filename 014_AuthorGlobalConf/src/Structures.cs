@@ -19,6 +19,11 @@ public enum FW_VERSION_TYPE : short
     FW_VERSION_STM = 1,/*мк*/ /* !< Firmware version for STM microcontroller. */
     FW_VERSION_BOOT = 2,/*загрузчик*/ /* !< Firmware version for bootloader. */
     FW_VERSION_NRF = 3,/*тег*/ /* !< Firmware version for NRF. */
+    // Names the device protocol of 002 uses
+    Revision = FW_VERSION_STM,
+    FW_TYPE_APP = FW_VERSION_STM,
+    FW_TYPE_BOOT = FW_VERSION_BOOT,
+    Version = FW_VERSION_NRF,
 }
         /* GET_COORD_TYPE */
 public enum GET_COORD_TYPE : short
@@ -769,6 +774,9 @@ public enum PARAM_ACCESS_TYPE : short
     PARAM_ACCESS_NO = 0, /* !< No access to the parameter. */
     PARAM_ACCESS_RO = 1, /* !< Read-only access to the parameter. */
     PARAM_ACCESS_RW = 2, /* !< Read-write access to the parameter. */
+    // Names the device protocol of 002 uses
+    NONE = PARAM_ACCESS_NO,
+    _U = PARAM_ACCESS_NO,
 }
         /* PARAM_DATA_TYPE */
 public enum PARAM_DATA_TYPE : short
@@ -792,5 +800,7 @@ public enum PARAM_DATA_TYPE : short
     PARAM_32_t = PARAM_DATA_4_BYTE,
     PARAM_64_t = PARAM_DATA_8_BYTE,
     PARAM_BLB_t = PARAM_DATA_BLOB,
+    // Names the device protocol of 002 uses
+    UNDEF = PARAM_DATA_TRIGGER_NA,
 }
 }

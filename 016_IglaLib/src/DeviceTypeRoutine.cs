@@ -48,6 +48,11 @@ namespace IglaLib
                 t == DEVICE_TYPE.IGLA2_C;
         }
 
+        /// <summary>
+        /// A type with a BLE advertising name carries an NRF (the BLE chip).
+        /// </summary>
+        public static bool hasNRFOnDevice(this DEVICE_TYPE t) => AdvertisingNames.ContainsKey(t);
+
         public static bool is2CANDevice(DEVICE_TYPE t)
         {
             return

@@ -33,6 +33,12 @@ namespace IglaLib
         /// </summary>
         public FirmwareNumericVersion(short major, short minor, short patch) : this(major, minor, patch, ' ') { }
 
+        public FirmwareNumericVersion(short major, short minor) : this(major, minor, 0) { }
+
+        // 002 compares versions with tuples: version >= (3, 9), version >= (8, 2, 1).
+        public static implicit operator FirmwareNumericVersion((int Major, int Minor) version) => new((short)version.Major, (short)version.Minor, 0);
+        public static implicit operator FirmwareNumericVersion((int Major, int Minor, int Patch) version) => new((short)version.Major, (short)version.Minor, (short)version.Patch);
+
         public FirmwareNumericVersion(short major, short minor, short patch, char postfix)
         {
             MajorVersion = major;

@@ -7,5 +7,13 @@ public enum DataServiceType
 {
     RFRevisionService,
     RFVersionService,
-    RFSerialNumberService
+    RFSerialNumberService,
+    // Names 002 and 007 use: the device information characteristics (software revision,
+    // firmware version, serial number / manufactory info).
+    SoftRevision = RFRevisionService,
+    SoftwareRevision = RFRevisionService,
+    SoftVersion = RFVersionService,
+    FirmwareVersion = RFVersionService,
+    SerialNumber = RFSerialNumberService,
+    ManufactoryInfo = RFSerialNumberService,
 }

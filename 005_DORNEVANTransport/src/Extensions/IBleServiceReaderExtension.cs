@@ -5,13 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Common;
 
-public enum DataServiceType
-{
-    RFRevisionService,
-    RFVersionService,
-    RFSerialNumberService
-}
-
 public interface IBleServiceReaderExtension
 {
     /// <summary>

@@ -6,6 +6,7 @@ namespace DORNEVAN.Transport.Can.CanProg.Internal;
 enum ErrorStatus
 {
     Mode,
+    None = Mode,
     Send,
     BufferRx,
     BufferTx,

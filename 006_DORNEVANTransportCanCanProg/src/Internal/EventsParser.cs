@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using DORNEVAN.Common;
 using DORNEVAN.Common.IO;
-using DORNEVAN.Common.Utils;
+using DORNEVAN.Common.Async;
 using Microsoft.Extensions.Logging;
 
 namespace DORNEVAN.Transport.Can.CanProg.Internal;
@@ -10,7 +10,7 @@ namespace DORNEVAN.Transport.Can.CanProg.Internal;
 /// Classifies adapter reply lines by their leading bytes and raises the matching event. With no
 /// subscriber, a trigger does nothing.
 /// </summary>
-internal class EventsParser
+internal partial class EventsParser
 {
     private readonly ILogger logger;
 

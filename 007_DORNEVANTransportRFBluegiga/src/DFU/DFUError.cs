@@ -37,4 +37,12 @@ namespace DORNEVAN.Transport.RF.Bluegiga.DFU
             return Result.Ok();
         }
     }
+
+    /// <summary>
+    /// Status byte (index 2) of a secure DFU control point reply.
+    /// </summary>
+    internal enum DFUResponseCode : byte
+    {
+        Succes_1 = 0x01
+    }
 }

@@ -1,4 +1,5 @@
 using System.Buffers;
+using CommunityToolkit.HighPerformance.Buffers;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Buffers;
 using DORNEVAN.Common.Threading;
@@ -52,7 +53,7 @@ internal sealed class DfuInitPacketExecutor(BluegigaLowLevelDevice device, Chara
         if (info.Offset > 0 && info.Offset <= imageSize)
         {
             using var buffer =
-                new MemoryOwner<byte>(ArrayPool<byte>.Shared, info.Offset);
+                MemoryOwner<byte>.Allocate(info.Offset, ArrayPool<byte>.Shared);
             var memory = buffer.Memory.Slice(0, info.Offset);
             // The seek result is not wrapped here, so a seek failure throws instead of coming back
             // as a Result.

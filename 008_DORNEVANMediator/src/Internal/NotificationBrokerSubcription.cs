@@ -33,7 +33,7 @@ namespace DORNEVAN.Mediator.Internal
             }
 
             // Removing the node from its owner stops later notifications to this handler.
-            Owner!.Remove(this);
+            Owner?.Remove(this);
 
             // Marked after removal, so a second Dispose returns early.
             Interlocked.Exchange(ref isDisposed, 1);

@@ -10,6 +10,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
+using DORNEVAN.Common;
 using DORNEVAN.Reactive.Disposables;
 using DORNEVAN.Reactive.Ui.Internal;
 

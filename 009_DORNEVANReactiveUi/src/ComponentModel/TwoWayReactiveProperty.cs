@@ -27,6 +27,10 @@ namespace DORNEVAN.Reactive.Ui.ComponentModel
         RaiseLatestValueOnSubscribe = 1 << 1,
         IgnoreInitialValidationError = 1 << 2,
         IgnoreException = 1 << 3,
+        /// <summary>
+        /// Neither distinct nor replaying: every value set reaches every observer.
+        /// </summary>
+        Multicast = 1 << 4,
     }
 
     /// <summary>Predefined default pattern. DistinctUntilChanged | RaiseLatestValueOnSubscribe.</summary>

@@ -3322,5 +3322,60 @@ namespace DORNEVAN.I18N.AppBase {
                 return ResourceManager.GetString("WOTitle", resourceCulture);
             }
         }
+    
+
+        public static string ChancelWarningTitle {
+            get {
+                return ResourceManager.GetString("ChancelWarningTitle", resourceCulture);
+            }
+        }
+
+        public static string GyroShock1LevelTitle {
+            get {
+                return ResourceManager.GetString("GyroShock1LevelTitle", resourceCulture);
+            }
+        }
+
+        public static string GyroShock2LevelTitle {
+            get {
+                return ResourceManager.GetString("GyroShock2LevelTitle", resourceCulture);
+            }
+        }
+
+        public static string LearningModeCleanPopupRestoreTitle {
+            get {
+                return ResourceManager.GetString("LearningModeCleanPopupRestoreTitle", resourceCulture);
+            }
+        }
+
+        public static string OkButtonTitle {
+            get {
+                return ResourceManager.GetString("OkButtonTitle", resourceCulture);
+            }
+        }
+
+        public static string PanicButtonLearningResetTextTitle {
+            get {
+                return ResourceManager.GetString("PanicButtonLearningResetTextTitle", resourceCulture);
+            }
+        }
+
+        public static string ResetAllSettingsButtonTitle {
+            get {
+                return ResourceManager.GetString("ResetAllSettingsButtonTitle", resourceCulture);
+            }
+        }
+
+        public static string ResetUserSettingsButtonTitle {
+            get {
+                return ResourceManager.GetString("ResetUserSettingsButtonTitle", resourceCulture);
+            }
+        }
+
+        public static string ServiceModeSwitchTitle {
+            get {
+                return ResourceManager.GetString("ServiceModeSwitchTitle", resourceCulture);
+            }
+        }
     }
 }

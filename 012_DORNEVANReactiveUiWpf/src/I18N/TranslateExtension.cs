@@ -1,6 +1,6 @@
-using DORNEVAN.Common.Async;
+using DORNEVAN.Common.Threading;
 using DORNEVAN.I18N;
-using DORNEVAN.Reactive.Sources.I18n;
+using DORNEVAN.Reactive.Ui.ComponentModel;
 using System;
 using System.ComponentModel;
 using System.Windows.Data;
@@ -59,7 +59,7 @@ namespace DORNEVAN.Reactive.Ui.Wpf.I18N
 				resourceManager,
 				strMemberAccessor);
 
-			var ret = new Binding(nameof(ObservableI18n.Value))
+			var ret = new Binding(nameof(IObservableOneWayProperty.Value))
 			{
 				Source = observable,
 				Mode = BindingMode.OneWay

@@ -1,5 +1,4 @@
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.DfuProcess;
 
 namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
 

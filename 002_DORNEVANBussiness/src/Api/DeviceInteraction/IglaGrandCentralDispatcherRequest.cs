@@ -3,7 +3,7 @@ using DORNEVAN.Mediator;
 
 using System;
 
-using static Author.GlobalConf;
+using Author.GlobalConf;
 
 namespace DORNEVAN.Bussiness.Api.DeviceInteraction
 {

@@ -4,6 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 
+using DORNEVAN.Bussiness.Api.DeviceInteraction;
+
 namespace DORNEVAN.Bussiness.Domain.DeviceInteraction
 {
     public static class AutostartDataFlagsExtensions
@@ -33,7 +35,7 @@ public unsafe static bool HasFlagFastUnsafe(this AutostartDataFlags e, Autostart
 [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
 public unsafe static bool HasFlagFastUnsafe(AutostartDataFlags* e, AutostartDataFlags* flag)
 {
-    return (Int32)(*e & *flag) == (Int32)*flag;
+    return (Int32)(*e & *flag) == (Int32)(*flag);
 }
 
 /// <summary>

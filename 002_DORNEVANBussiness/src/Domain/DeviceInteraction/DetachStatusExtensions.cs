@@ -3,6 +3,8 @@ using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
+using DORNEVAN.Bussiness.Api.DeviceInteraction;
+
 namespace DORNEVAN.Bussiness.Domain.DeviceInteraction
 {
     public static class DetachStatusExtensions
@@ -31,7 +33,7 @@ public unsafe static bool HasFlagFastUnsafe(this DetachStatus e, DetachStatus fl
 [MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
 public unsafe static bool HasFlagFastUnsafe(DetachStatus* e, DetachStatus* flag)
 {
-    return (Int32)(*e & *flag) == (Int32)*flag;
+    return (Int32)(*e & *flag) == (Int32)(*flag);
 }
 
 /// <summary>

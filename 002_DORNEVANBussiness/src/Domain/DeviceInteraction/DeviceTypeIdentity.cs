@@ -8,13 +8,13 @@ namespace DORNEVAN.Bussiness.Domain.DeviceInteraction;
 /// <summary>
 /// Data type to identify device by type.
 /// </summary>
-/// <see cref="GlobalConf.DEVICE"/>
+/// <see cref="DEVICE"/>
 [StructLayout(LayoutKind.Auto)]
 public readonly struct DeviceTypeIdentity : IEquatable<DeviceTypeIdentity>
 {
-    public readonly GlobalConf.DEVICE DeviceType;
+    public readonly DEVICE DeviceType;
 
-    public DeviceTypeIdentity(GlobalConf.DEVICE deviceType)
+    public DeviceTypeIdentity(DEVICE deviceType)
     {
         DeviceType = deviceType;
     }
@@ -22,32 +22,32 @@ public readonly struct DeviceTypeIdentity : IEquatable<DeviceTypeIdentity>
     /// <summary>
     /// Conversions work both ways, so a DEVICE can be passed wherever an identity is expected.
     /// </summary>
-    public static implicit operator GlobalConf.DEVICE(DeviceTypeIdentity param) => param.DeviceType;
-    public static implicit operator DeviceTypeIdentity(GlobalConf.DEVICE param) => new(param);
+    public static implicit operator DEVICE(DeviceTypeIdentity param) => param.DeviceType;
+    public static implicit operator DeviceTypeIdentity(DEVICE param) => new(param);
 
     /// <summary>
     /// _FORCE_ENUM_SIZE_INT marks an unknown device; CheckFirmwareModel.CreateInvalid uses it.
     /// </summary>
-    public bool IsUnknownDescriptor => DeviceType == GlobalConf.DEVICE._FORCE_ENUM_SIZE_INT;
+    public bool IsUnknownDescriptor => DeviceType == DEVICE._FORCE_ENUM_SIZE_INT;
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public bool Equals(DeviceTypeIdentity other) => DeviceType == other.DeviceType;
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public bool IsDeviceType(GlobalConf.DEVICE type) => DeviceType == type;
+    public bool IsDeviceType(DEVICE type) => DeviceType == type;
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public bool IsDeviceType(GlobalConf.DEVICE arg0, GlobalConf.DEVICE arg1) =>
+    public bool IsDeviceType(DEVICE arg0, DEVICE arg1) =>
         DeviceType == arg0 || DeviceType == arg1;
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public bool IsDeviceType(GlobalConf.DEVICE arg0, GlobalConf.DEVICE arg1, GlobalConf.DEVICE arg2) =>
+    public bool IsDeviceType(DEVICE arg0, DEVICE arg1, DEVICE arg2) =>
         DeviceType == arg0 || DeviceType == arg1 || DeviceType == arg2;
 
     /// <summary>
     /// Returns false when no types are passed.
     /// </summary>
-    public bool IsDeviceType(params ReadOnlySpan<GlobalConf.DEVICE> devices)
+    public bool IsDeviceType(params ReadOnlySpan<DEVICE> devices)
     {
         foreach (var device in devices)
             if (DeviceType == device)

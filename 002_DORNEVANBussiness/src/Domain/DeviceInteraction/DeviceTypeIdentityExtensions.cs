@@ -14,9 +14,9 @@ public static class DeviceTypeIdentityExtensions
     /// </summary>
     public static bool IsPlatformXFileSystemFlashingSupported(this DeviceTypeIdentity self) => self.DeviceType switch
     {
-        Author.GlobalConf.DEVICE.IGLA_X => true,
-        Author.GlobalConf.DEVICE.IGLA_X2_1 => true,
-        Author.GlobalConf.DEVICE.IGLA_X2_2 => true,
+        DEVICE.IGLA_X => true,
+        DEVICE.IGLA_X2_1 => true,
+        DEVICE.IGLA_X2_2 => true,
         _ => false
     };
 
@@ -25,11 +25,11 @@ public static class DeviceTypeIdentityExtensions
     /// </summary>
     public static bool IsPlatformXFlashMemoryFlashingSupported(this DeviceTypeIdentity self) => self.DeviceType switch
     {
-        Author.GlobalConf.DEVICE.IGLA_X_ALARM => true,
-        Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1 => true,
-        Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_1 => true,
-        Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_2 => true,
-        Author.GlobalConf.DEVICE.AUTOSTART_FD4G => true,
+        DEVICE.IGLA_X_ALARM => true,
+        DEVICE.IGLA_X2_ALARM_1 => true,
+        DEVICE.IGLA_X2_S1_RPP_1 => true,
+        DEVICE.IGLA_X2_S1_RPP_2 => true,
+        DEVICE.AUTOSTART_FD4G => true,
         _ => false
     };
 
@@ -42,12 +42,12 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_TOR_NRF: return true;
-            case Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF: return true;
+            case DEVICE.IGLA_TOR_NRF: return true;
+            case DEVICE.PELVITIX_TASB_NRF: return true;
 
             default:
                 {
-                    if (deviceType == Author.GlobalConf.DEVICE.PELVITIX_X_NRF)
+                    if (deviceType == DEVICE.PELVITIX_X_NRF)
                     {
                         return true;
                     }
@@ -70,44 +70,44 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_TOR_NRF:
-            case Author.GlobalConf.DEVICE.SIMPLE_INFO_RELAY:
-            case Author.GlobalConf.DEVICE.KEY_CALCULATOR:
-            case Author.GlobalConf.DEVICE.PRO:
-            case Author.GlobalConf.DEVICE.KEYLESS_BLOCK_LINUX:
-            case Author.GlobalConf.DEVICE.IGLA_KL2:
-            case Author.GlobalConf.DEVICE.AUTOSTART:
-            case Author.GlobalConf.DEVICE.SLAVE:
-            case Author.GlobalConf.DEVICE.IGLA_C:
-            case Author.GlobalConf.DEVICE.PELVITIX_TASB:
-            case Author.GlobalConf.DEVICE.IGLA_C_NRF52:
-            case Author.GlobalConf.DEVICE.IGLA_X:
-            case Author.GlobalConf.DEVICE.IGLA_X_ALARM:
-            case Author.GlobalConf.DEVICE.ZOND_T:
-            case Author.GlobalConf.DEVICE.SLAVE2:
-            case Author.GlobalConf.DEVICE.KEYLESS_BLOCK:
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1_C:
-            case Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_2_C:
-            case Author.GlobalConf.DEVICE.IGLA_V:
-            case Author.GlobalConf.DEVICE.IGLA_V2:
-            case Author.GlobalConf.DEVICE.ZOND_BT:
-            case Author.GlobalConf.DEVICE.IGLA_M:
-            case Author.GlobalConf.DEVICE.IGLA_M2:
-            case Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF:
-            case Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO:
-            case Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_1_C:
-            case Author.GlobalConf.DEVICE.SIGNALIZER:
-            case Author.GlobalConf.DEVICE.SLAVE3:
-            case Author.GlobalConf.DEVICE.PELVITIX_X_NRF:
-            case Author.GlobalConf.DEVICE.SLAVE4:
-            case Author.GlobalConf.DEVICE.IGLA_X2_1:
-            case Author.GlobalConf.DEVICE.IGLA_X2_2:
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1:
-            case Author.GlobalConf.DEVICE.AUTOSTART_FD4G:
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_1:
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_2:
-            case Author.GlobalConf.DEVICE.PELVITIX_MA:
-            case Author.GlobalConf.DEVICE.MULTISERV_FD4G:
+            case DEVICE.IGLA_TOR_NRF:
+            case DEVICE.SIMPLE_INFO_RELAY:
+            case DEVICE.KEY_CALCULATOR:
+            case DEVICE.PRO:
+            case DEVICE.KEYLESS_BLOCK_LINUX:
+            case DEVICE.IGLA_KL2:
+            case DEVICE.AUTOSTART:
+            case DEVICE.SLAVE:
+            case DEVICE.IGLA_C:
+            case DEVICE.PELVITIX_TASB:
+            case DEVICE.IGLA_C_NRF52:
+            case DEVICE.IGLA_X:
+            case DEVICE.IGLA_X_ALARM:
+            case DEVICE.ZOND_T:
+            case DEVICE.SLAVE2:
+            case DEVICE.KEYLESS_BLOCK:
+            case DEVICE.IGLA_X2_ALARM_1_C:
+            case DEVICE.IGLA_X2_SIMPLE_2_C:
+            case DEVICE.IGLA_V:
+            case DEVICE.IGLA_V2:
+            case DEVICE.ZOND_BT:
+            case DEVICE.IGLA_M:
+            case DEVICE.IGLA_M2:
+            case DEVICE.PELVITIX_TASB_NRF:
+            case DEVICE.SIMPLE_INFO_TABLO:
+            case DEVICE.IGLA_X2_SIMPLE_1_C:
+            case DEVICE.SIGNALIZER:
+            case DEVICE.SLAVE3:
+            case DEVICE.PELVITIX_X_NRF:
+            case DEVICE.SLAVE4:
+            case DEVICE.IGLA_X2_1:
+            case DEVICE.IGLA_X2_2:
+            case DEVICE.IGLA_X2_ALARM_1:
+            case DEVICE.AUTOSTART_FD4G:
+            case DEVICE.IGLA_X2_S1_RPP_1:
+            case DEVICE.IGLA_X2_S1_RPP_2:
+            case DEVICE.PELVITIX_MA:
+            case DEVICE.MULTISERV_FD4G:
                 return true;
 
             default:
@@ -136,11 +136,11 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_M:
-            case Author.GlobalConf.DEVICE.IGLA_M2:
-            case Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO:
-            case Author.GlobalConf.DEVICE.KEYLESS_START:
-            case Author.GlobalConf.DEVICE.MULTISERV_FD4G:
+            case DEVICE.IGLA_M:
+            case DEVICE.IGLA_M2:
+            case DEVICE.SIMPLE_INFO_TABLO:
+            case DEVICE.KEYLESS_START:
+            case DEVICE.MULTISERV_FD4G:
                 return true;
 
             default:
@@ -162,12 +162,12 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_TOR_NRF: return true;
-            case Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF: return true;
+            case DEVICE.IGLA_TOR_NRF: return true;
+            case DEVICE.PELVITIX_TASB_NRF: return true;
 
             default:
                 {
-                    if (deviceType == Author.GlobalConf.DEVICE.PELVITIX_X_NRF)
+                    if (deviceType == DEVICE.PELVITIX_X_NRF)
                     {
                         return true;
                     }
@@ -189,21 +189,21 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_TOR_NRF: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X_ALARM: return true;
-            case Author.GlobalConf.DEVICE.IGLA_M: return true;
-            case Author.GlobalConf.DEVICE.IGLA_M2: return true;
-            case Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO: return true;
-            case Author.GlobalConf.DEVICE.MULTISERV_FD4G: return true;
-            case Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF: return true;
-            case Author.GlobalConf.DEVICE.PELVITIX_X_NRF: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_2: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1: return true;
-            case Author.GlobalConf.DEVICE.AUTOSTART_FD4G: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_2: return true;
+            case DEVICE.IGLA_TOR_NRF: return true;
+            case DEVICE.IGLA_X: return true;
+            case DEVICE.IGLA_X_ALARM: return true;
+            case DEVICE.IGLA_M: return true;
+            case DEVICE.IGLA_M2: return true;
+            case DEVICE.SIMPLE_INFO_TABLO: return true;
+            case DEVICE.MULTISERV_FD4G: return true;
+            case DEVICE.PELVITIX_TASB_NRF: return true;
+            case DEVICE.PELVITIX_X_NRF: return true;
+            case DEVICE.IGLA_X2_1: return true;
+            case DEVICE.IGLA_X2_2: return true;
+            case DEVICE.IGLA_X2_ALARM_1: return true;
+            case DEVICE.AUTOSTART_FD4G: return true;
+            case DEVICE.IGLA_X2_S1_RPP_1: return true;
+            case DEVICE.IGLA_X2_S1_RPP_2: return true;
 
             default: return false;
         }
@@ -215,14 +215,14 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_X: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_2: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_2: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X_ALARM: return true;
-            case Author.GlobalConf.DEVICE.AUTOSTART_FD4G: return true;
+            case DEVICE.IGLA_X: return true;
+            case DEVICE.IGLA_X2_1: return true;
+            case DEVICE.IGLA_X2_2: return true;
+            case DEVICE.IGLA_X2_ALARM_1: return true;
+            case DEVICE.IGLA_X2_S1_RPP_1: return true;
+            case DEVICE.IGLA_X2_S1_RPP_2: return true;
+            case DEVICE.IGLA_X_ALARM: return true;
+            case DEVICE.AUTOSTART_FD4G: return true;
 
             default: return false;
         }
@@ -233,9 +233,9 @@ public static class DeviceTypeIdentityExtensions
         var deviceType = self.DeviceType;
 
         if (
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_1||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_2)
+            deviceType == DEVICE.IGLA_X||
+            deviceType == DEVICE.IGLA_X2_1||
+            deviceType == DEVICE.IGLA_X2_2)
         {
             return true;
         }
@@ -249,7 +249,7 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.IGLA_X;
+        return deviceType == DEVICE.IGLA_X;
     }
 
     public static bool IsIglaX2FamilyDescriptor(this DeviceTypeIdentity self)
@@ -257,8 +257,8 @@ public static class DeviceTypeIdentityExtensions
         var deviceType = self.DeviceType;
 
         if (
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_1 ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_2)
+            deviceType == DEVICE.IGLA_X2_1 ||
+            deviceType == DEVICE.IGLA_X2_2)
         {
             return true;
         }
@@ -272,9 +272,9 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        if (deviceType == Author.GlobalConf.DEVICE.COMFORT ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_S ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_S2)
+        if (deviceType == DEVICE.COMFORT ||
+            deviceType == DEVICE.IGLA_S ||
+            deviceType == DEVICE.IGLA_S2)
         {
             return true;
         }
@@ -289,9 +289,9 @@ public static class DeviceTypeIdentityExtensions
         var deviceType = self.DeviceType;
 
         if (
-            deviceType == Author.GlobalConf.DEVICE.IGLA_M ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_M2 ||
-            deviceType == Author.GlobalConf.DEVICE.MULTISERV_FD4G)
+            deviceType == DEVICE.IGLA_M ||
+            deviceType == DEVICE.IGLA_M2 ||
+            deviceType == DEVICE.MULTISERV_FD4G)
         {
             return true;
         }
@@ -306,8 +306,8 @@ public static class DeviceTypeIdentityExtensions
         var deviceType = self.DeviceType;
 
         if (
-            deviceType == Author.GlobalConf.DEVICE.IGLA_V ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_V2)
+            deviceType == DEVICE.IGLA_V ||
+            deviceType == DEVICE.IGLA_V2)
         {
             return true;
         }
@@ -321,22 +321,22 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.AUTOSTART;
+        return deviceType == DEVICE.AUTOSTART;
     }
 
     public static bool IsAutostartFDFamilyDescriptor(this DeviceTypeIdentity self)
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.AUTOSTART_FD4G;
+        return deviceType == DEVICE.AUTOSTART_FD4G;
     }
 
     public static bool IsKeylessBlockFamilyDescriptor(this DeviceTypeIdentity self)
     {
         var deviceType = self.DeviceType;
 
-        if (deviceType == Author.GlobalConf.DEVICE.KEY_CALCULATOR ||
-            deviceType == Author.GlobalConf.DEVICE.KEYLESS_BLOCK_LINUX)
+        if (deviceType == DEVICE.KEY_CALCULATOR ||
+            deviceType == DEVICE.KEYLESS_BLOCK_LINUX)
         {
             return true;
         }
@@ -357,28 +357,28 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.ANY: return true;
-            case Author.GlobalConf.DEVICE.TOR: return true;
-            case Author.GlobalConf.DEVICE.PRO: return true;
-            case Author.GlobalConf.DEVICE.IGLA_KL2: return true;
-            case Author.GlobalConf.DEVICE.SLAVE: return true;
-            case Author.GlobalConf.DEVICE.IGLA_C: return true;
-            case Author.GlobalConf.DEVICE.IGLA_C_NRF52: return true;
-            case Author.GlobalConf.DEVICE.ZOND_T: return true;
-            case Author.GlobalConf.DEVICE.SLAVE2: return true;
-            case Author.GlobalConf.DEVICE.BT3: return true;
-            case Author.GlobalConf.DEVICE.KEYLESS_BLOCK: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1_C: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_2_C: return true;
-            case Author.GlobalConf.DEVICE.IGLA_V: return true;
-            case Author.GlobalConf.DEVICE.IGLA_V2: return true;
-            case Author.GlobalConf.DEVICE.IGLA_M: return true;
-            case Author.GlobalConf.DEVICE.IGLA_M2: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_1_C: return true;
-            case Author.GlobalConf.DEVICE.SIGNALIZER: return true;
-            case Author.GlobalConf.DEVICE.SLAVE3: return true;
-            case Author.GlobalConf.DEVICE.SLAVE4: return true;
-            case Author.GlobalConf.DEVICE.MULTISERV_FD4G: return true;
+            case DEVICE.ANY: return true;
+            case DEVICE.TOR: return true;
+            case DEVICE.PRO: return true;
+            case DEVICE.IGLA_KL2: return true;
+            case DEVICE.SLAVE: return true;
+            case DEVICE.IGLA_C: return true;
+            case DEVICE.IGLA_C_NRF52: return true;
+            case DEVICE.ZOND_T: return true;
+            case DEVICE.SLAVE2: return true;
+            case DEVICE.BT3: return true;
+            case DEVICE.KEYLESS_BLOCK: return true;
+            case DEVICE.IGLA_X2_ALARM_1_C: return true;
+            case DEVICE.IGLA_X2_SIMPLE_2_C: return true;
+            case DEVICE.IGLA_V: return true;
+            case DEVICE.IGLA_V2: return true;
+            case DEVICE.IGLA_M: return true;
+            case DEVICE.IGLA_M2: return true;
+            case DEVICE.IGLA_X2_SIMPLE_1_C: return true;
+            case DEVICE.SIGNALIZER: return true;
+            case DEVICE.SLAVE3: return true;
+            case DEVICE.SLAVE4: return true;
+            case DEVICE.MULTISERV_FD4G: return true;
 
             default: return false;
         }
@@ -390,10 +390,10 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.SLAVE: return true;
-            case Author.GlobalConf.DEVICE.SLAVE3: return true;
-            case Author.GlobalConf.DEVICE.SLAVE2: return true;
-            case Author.GlobalConf.DEVICE.SLAVE4: return true;
+            case DEVICE.SLAVE: return true;
+            case DEVICE.SLAVE3: return true;
+            case DEVICE.SLAVE2: return true;
+            case DEVICE.SLAVE4: return true;
 
             default: return false; 
         }       
@@ -403,22 +403,22 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.PRO;
+        return deviceType == DEVICE.PRO;
     }
 
     public static bool IsZondFamilyDecriptor(this DeviceTypeIdentity self)
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.ZOND_BT;
+        return deviceType == DEVICE.ZOND_BT;
     }
 
     public static bool IsPelvitixLegacyFamilyDecriptor(this DeviceTypeIdentity self)
     {
         var deviceType = self.DeviceType;
 
-        if (deviceType == Author.GlobalConf.DEVICE.PELVITIX_TASB ||
-            deviceType == Author.GlobalConf.DEVICE.PELVITIX_MA)
+        if (deviceType == DEVICE.PELVITIX_TASB ||
+            deviceType == DEVICE.PELVITIX_MA)
         {
             return true;
         }
@@ -433,14 +433,14 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.KVDEV3;
+        return deviceType == DEVICE.KVDEV3;
     }
 
     public static bool IsTorBtFamilyDecriptor(this DeviceTypeIdentity self)
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.IGLA_TOR_BT;
+        return deviceType == DEVICE.IGLA_TOR_BT;
     }
 
     /// <summary>
@@ -456,8 +456,8 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        if (deviceType == Author.GlobalConf.DEVICE.IGLA_C ||
-            deviceType == Author.GlobalConf.DEVICE.KEYLESS_BLOCK)
+        if (deviceType == DEVICE.IGLA_C ||
+            deviceType == DEVICE.KEYLESS_BLOCK)
         {
             return true;
         }
@@ -471,16 +471,16 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.IGLA_C_NRF52;
+        return deviceType == DEVICE.IGLA_C_NRF52;
     }
 
     public static bool IsIglaCFamilyDevice(this DeviceTypeIdentity self)
     {
         var deviceType = self.DeviceType;
 
-        if (deviceType == Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1_C ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_2_C ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_1_C)
+        if (deviceType == DEVICE.IGLA_X2_ALARM_1_C ||
+            deviceType == DEVICE.IGLA_X2_SIMPLE_2_C ||
+            deviceType == DEVICE.IGLA_X2_SIMPLE_1_C)
         {
             return true;
         }
@@ -496,11 +496,11 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1: return true;
-            case Author.GlobalConf.DEVICE.AUTOSTART_FD4G: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X_ALARM: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_2: return true;
+            case DEVICE.IGLA_X2_ALARM_1: return true;
+            case DEVICE.AUTOSTART_FD4G: return true;
+            case DEVICE.IGLA_X_ALARM: return true;
+            case DEVICE.IGLA_X2_S1_RPP_1: return true;
+            case DEVICE.IGLA_X2_S1_RPP_2: return true;
 
             default: return false;
         }
@@ -516,8 +516,8 @@ public static class DeviceTypeIdentityExtensions
         var deviceType = self.DeviceType;
 
         if (
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_1)
+            deviceType == DEVICE.IGLA_X2_ALARM_1||
+            deviceType == DEVICE.IGLA_X2_S1_RPP_1)
         {
             return true;
         }
@@ -532,8 +532,8 @@ public static class DeviceTypeIdentityExtensions
         var deviceType = self.DeviceType;
 
         if (
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X_ALARM ||
-            deviceType == Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_2)
+            deviceType == DEVICE.IGLA_X_ALARM ||
+            deviceType == DEVICE.IGLA_X2_S1_RPP_2)
         {
             return true;
         }
@@ -547,7 +547,7 @@ public static class DeviceTypeIdentityExtensions
     {
         var deviceType = self.DeviceType;
 
-        return deviceType == Author.GlobalConf.DEVICE.AUTOSTART_FD4G;
+        return deviceType == DEVICE.AUTOSTART_FD4G;
     }
 
     #endregion
@@ -558,11 +558,11 @@ public static class DeviceTypeIdentityExtensions
     /// IsNRFPrimaryFirmareFlashingSupported. Any other type throws InvalidOperationException, so
     /// callers should check IsDeviceNRFOnly first, and the three lists must change together.
     /// </summary>
-    public static Author.GlobalConf.DEST_CODE NRFDeviceTypeToServerCode(this DeviceTypeIdentity self) => self.DeviceType switch
+    public static DEST_CODE NRFDeviceTypeToServerCode(this DeviceTypeIdentity self) => self.DeviceType switch
     {
-        Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF => Author.GlobalConf.DEST_CODE.UI_SIGNALING,
-        Author.GlobalConf.DEVICE.IGLA_TOR_NRF => Author.GlobalConf.DEST_CODE.UI_ACCESS,
-        Author.GlobalConf.DEVICE.PELVITIX_X_NRF => Author.GlobalConf.DEST_CODE.UI_ALARM,
+        DEVICE.PELVITIX_TASB_NRF => DEST_CODE.UI_SIGNALING,
+        DEVICE.IGLA_TOR_NRF => DEST_CODE.UI_ACCESS,
+        DEVICE.PELVITIX_X_NRF => DEST_CODE.UI_ALARM,
         _ => throw new InvalidOperationException()
     };
 
@@ -623,7 +623,7 @@ public static class DeviceTypeIdentityExtensions
         // PELVITIX_TASB_NRF needs main 1.1, while the other two NRF-only types accept 1.0.
         if (IsDeviceNRFOnly(self))
         {
-            if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+            if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
             {
                 return stm >= (1, 1);
             }
@@ -631,7 +631,7 @@ public static class DeviceTypeIdentityExtensions
             return stm.GreatherOrEqualsTo(1, 0);
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_C_NRF52, Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_1_C))
+        if (self.IsDeviceType(DEVICE.IGLA_C_NRF52, DEVICE.IGLA_X2_SIMPLE_1_C))
         {
             var a0 = stm >= (3, 13);
             var a1 = nrf >= (7, 1);
@@ -677,7 +677,7 @@ public static class DeviceTypeIdentityExtensions
             return true;
         }
 
-        if(self.IsDeviceType(Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO))
+        if(self.IsDeviceType(DEVICE.SIMPLE_INFO_TABLO))
         {
             return true;
         }
@@ -705,7 +705,7 @@ public static class DeviceTypeIdentityExtensions
 
         if (IsDeviceNRFOnly(self))
         {
-            if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+            if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
             {
                 return stm >= (1, 1);
             }
@@ -713,7 +713,7 @@ public static class DeviceTypeIdentityExtensions
             return stm >= (1, 0);
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_C_NRF52, Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_1_C))
+        if (self.IsDeviceType(DEVICE.IGLA_C_NRF52, DEVICE.IGLA_X2_SIMPLE_1_C))
         {
             var a0 = stm >= (3, 13);
             var a1 = nrf >= (7, 1);
@@ -757,7 +757,7 @@ public static class DeviceTypeIdentityExtensions
             return true;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO))
+        if (self.IsDeviceType(DEVICE.SIMPLE_INFO_TABLO))
         {
             return true;
         }
@@ -769,17 +769,17 @@ public static class DeviceTypeIdentityExtensions
     {
         // PELVITIX_TASB_NRF is the only NRF-only type with this reset. The default at the end is true
         // for every type not named.
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return stm >= (1, 1);
         }
@@ -831,11 +831,11 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.AUTOSTART: return true;
-            case Author.GlobalConf.DEVICE.AUTOSTART_FD4G: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_2: return true;
+            case DEVICE.AUTOSTART: return true;
+            case DEVICE.AUTOSTART_FD4G: return true;
+            case DEVICE.IGLA_X: return true;
+            case DEVICE.IGLA_X2_1: return true;
+            case DEVICE.IGLA_X2_2: return true;
 
             default: return false;
         }
@@ -847,11 +847,11 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.AUTOSTART: return true;
-            case Author.GlobalConf.DEVICE.AUTOSTART_FD4G: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_1: return true;
-            case Author.GlobalConf.DEVICE.IGLA_X2_2: return true;
+            case DEVICE.AUTOSTART: return true;
+            case DEVICE.AUTOSTART_FD4G: return true;
+            case DEVICE.IGLA_X: return true;
+            case DEVICE.IGLA_X2_1: return true;
+            case DEVICE.IGLA_X2_2: return true;
 
             default: return false;
         }
@@ -866,18 +866,18 @@ public static class DeviceTypeIdentityExtensions
 
         switch (deviceType)
         {
-            case Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO: return false;
+            case DEVICE.SIMPLE_INFO_TABLO: return false;
 
-            case Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF: return false;
+            case DEVICE.PELVITIX_TASB_NRF: return false;
 
-            case Author.GlobalConf.DEVICE.IGLA_C: return false;
+            case DEVICE.IGLA_C: return false;
 
-            case Author.GlobalConf.DEVICE.KEYLESS_BLOCK: return false;
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1_C: return false;
-            case Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_2_C: return false;
+            case DEVICE.KEYLESS_BLOCK: return false;
+            case DEVICE.IGLA_X2_ALARM_1_C: return false;
+            case DEVICE.IGLA_X2_SIMPLE_2_C: return false;
 
-            case Author.GlobalConf.DEVICE.IGLA_C_NRF52: return false;
-            case Author.GlobalConf.DEVICE.IGLA_X2_SIMPLE_1_C: return false;
+            case DEVICE.IGLA_C_NRF52: return false;
+            case DEVICE.IGLA_X2_SIMPLE_1_C: return false;
 
             default: return true;
         }
@@ -897,17 +897,17 @@ public static class DeviceTypeIdentityExtensions
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return stm >= (1, 1);
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return stm >= (1, 0);
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return stm >= (1, 0);
         }
@@ -952,19 +952,19 @@ public static class DeviceTypeIdentityExtensions
             // IsSettingsResetSupported and IsRunResetAllSettingsFeatureSupported. Below main 3.13
             // only this one is true, and from 3.13 only those two are. Moving one threshold
             // without the others leaves a version with both resets or with neither.
-            case Author.GlobalConf.DEVICE.AUTOSTART:
+            case DEVICE.AUTOSTART:
                 {
                     return stm < (3, 13);
                 }
 
             // Legacy Pelvitix types always use this path. IsSettingsResetSupported and
             // IsRunResetAllSettingsFeatureSupported both return false for them.
-            case Author.GlobalConf.DEVICE.PELVITIX_TASB:
+            case DEVICE.PELVITIX_TASB:
                 {
                     return true;
                 }
 
-            case Author.GlobalConf.DEVICE.PELVITIX_MA:
+            case DEVICE.PELVITIX_MA:
                 {
                     return true;
                 }
@@ -1040,22 +1040,22 @@ public static class DeviceTypeIdentityExtensions
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO))
+        if (self.IsDeviceType(DEVICE.SIMPLE_INFO_TABLO))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return false;
         }
 
-        if(self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if(self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
@@ -1130,22 +1130,22 @@ public static class DeviceTypeIdentityExtensions
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO))
+        if (self.IsDeviceType(DEVICE.SIMPLE_INFO_TABLO))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
@@ -1165,17 +1165,17 @@ public static class DeviceTypeIdentityExtensions
     /// </summary>
     public static bool IsKeyFobsPairingFeatureSupported(this DeviceTypeIdentity self)
     {
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return true;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
@@ -1210,12 +1210,12 @@ public static class DeviceTypeIdentityExtensions
             return false;
         }
 
-        if(self.IsDeviceType(Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO))
+        if(self.IsDeviceType(DEVICE.SIMPLE_INFO_TABLO))
         {
             return false;
         }
 
-        if(self.IsDeviceType(Author.GlobalConf.DEVICE.SLAVE4))
+        if(self.IsDeviceType(DEVICE.SLAVE4))
         {
             return false;
         }
@@ -1225,12 +1225,12 @@ public static class DeviceTypeIdentityExtensions
 
     public static bool IsPhonesPairingFeatureSupported(this DeviceTypeIdentity self, IglaLib.FirmwareNumericVersion nrfVersion)
     {
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
@@ -1276,22 +1276,22 @@ public static class DeviceTypeIdentityExtensions
     /// </summary>
     public static bool IsModernPairingFeatureSupported(this DeviceTypeIdentity self, IglaLib.FirmwareNumericVersion nrfVersion)
     {
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO))
+        if (self.IsDeviceType(DEVICE.SIMPLE_INFO_TABLO))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.SLAVE4))
+        if (self.IsDeviceType(DEVICE.SLAVE4))
         {
             return false;
         }
@@ -1316,17 +1316,17 @@ public static class DeviceTypeIdentityExtensions
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return nrfVersion >= (1, 0);
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return nrfVersion >= (1, 0);
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return nrfVersion >= (1, 0);
         }
@@ -1341,17 +1341,17 @@ public static class DeviceTypeIdentityExtensions
 
     public static bool IsUserWarningButtonFeatureSupported(this DeviceTypeIdentity self, IglaLib.FirmwareNumericVersion stmVersion)
     {
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
@@ -1392,7 +1392,7 @@ public static class DeviceTypeIdentityExtensions
         {
             return false;
         }
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.SIMPLE_INFO_TABLO))
+        if (self.IsDeviceType(DEVICE.SIMPLE_INFO_TABLO))
         {
             return false;
         }
@@ -1422,17 +1422,17 @@ public static class DeviceTypeIdentityExtensions
 
     public static bool IsSirenPairingSupported(this DeviceTypeIdentity self, IglaLib.FirmwareNumericVersion nrfVersion, IglaLib.FirmwareNumericVersion stmVersion)
     {
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return false;
         }
 
-        if(self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if(self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
@@ -1493,12 +1493,12 @@ public static class DeviceTypeIdentityExtensions
         // point gets false.
         if (stmVersion >= (3, 12, 2))
         {
-            if (self.IsDeviceType(Author.GlobalConf.DEVICE.PRO))
+            if (self.IsDeviceType(DEVICE.PRO))
             {
                 return true;
             }
 
-            if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_KL2, Author.GlobalConf.DEVICE.SIGNALIZER))
+            if (self.IsDeviceType(DEVICE.IGLA_KL2, DEVICE.SIGNALIZER))
             {
                 return true;
             }
@@ -1514,17 +1514,17 @@ public static class DeviceTypeIdentityExtensions
     /// </summary>
     public static bool IsTorBtPairingSupported(this DeviceTypeIdentity self, IglaLib.FirmwareNumericVersion nrfVersion, IglaLib.FirmwareNumericVersion stmVersion)
     {
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_X_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_X_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.IGLA_TOR_NRF))
+        if (self.IsDeviceType(DEVICE.IGLA_TOR_NRF))
         {
             return false;
         }
 
-        if (self.IsDeviceType(Author.GlobalConf.DEVICE.PELVITIX_TASB_NRF))
+        if (self.IsDeviceType(DEVICE.PELVITIX_TASB_NRF))
         {
             return false;
         }
@@ -1536,15 +1536,15 @@ public static class DeviceTypeIdentityExtensions
 
         switch (self.DeviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1: return stmVersion >= (2, 5);
-            case Author.GlobalConf.DEVICE.IGLA_X_ALARM: return stmVersion >= (2, 5);
-            case Author.GlobalConf.DEVICE.IGLA_KL2: return stmVersion >= (3, 11);
-            case Author.GlobalConf.DEVICE.PRO: return stmVersion >= (3, 11);
-            case Author.GlobalConf.DEVICE.SLAVE: return stmVersion >= (3, 11);
-            case Author.GlobalConf.DEVICE.SLAVE2: return stmVersion >= (3, 11);
-            case Author.GlobalConf.DEVICE.IGLA_X: return stmVersion >= (2, 5);
-            case Author.GlobalConf.DEVICE.IGLA_X2_1: return stmVersion >= (2, 5);
-            case Author.GlobalConf.DEVICE.IGLA_X2_2: return stmVersion >= (2, 5);
+            case DEVICE.IGLA_X2_ALARM_1: return stmVersion >= (2, 5);
+            case DEVICE.IGLA_X_ALARM: return stmVersion >= (2, 5);
+            case DEVICE.IGLA_KL2: return stmVersion >= (3, 11);
+            case DEVICE.PRO: return stmVersion >= (3, 11);
+            case DEVICE.SLAVE: return stmVersion >= (3, 11);
+            case DEVICE.SLAVE2: return stmVersion >= (3, 11);
+            case DEVICE.IGLA_X: return stmVersion >= (2, 5);
+            case DEVICE.IGLA_X2_1: return stmVersion >= (2, 5);
+            case DEVICE.IGLA_X2_2: return stmVersion >= (2, 5);
 
             default: return false;
         }
@@ -1560,13 +1560,13 @@ public static class DeviceTypeIdentityExtensions
         // others need main 2.4.
         switch (self.DeviceType)
         {
-            case Author.GlobalConf.DEVICE.IGLA_X: return stmVersion >= (2, 4);
-            case Author.GlobalConf.DEVICE.IGLA_X2_1: return stmVersion >= (2, 4);
-            case Author.GlobalConf.DEVICE.IGLA_X2_2: return stmVersion >= (2, 4);
-            case Author.GlobalConf.DEVICE.IGLA_X2_ALARM_1: return stmVersion >= (2, 4);
-            case Author.GlobalConf.DEVICE.IGLA_X_ALARM: return stmVersion >= (2, 4);
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_1: return stmVersion >= (2, 4);
-            case Author.GlobalConf.DEVICE.IGLA_X2_S1_RPP_2: return stmVersion >= (2, 4);
+            case DEVICE.IGLA_X: return stmVersion >= (2, 4);
+            case DEVICE.IGLA_X2_1: return stmVersion >= (2, 4);
+            case DEVICE.IGLA_X2_2: return stmVersion >= (2, 4);
+            case DEVICE.IGLA_X2_ALARM_1: return stmVersion >= (2, 4);
+            case DEVICE.IGLA_X_ALARM: return stmVersion >= (2, 4);
+            case DEVICE.IGLA_X2_S1_RPP_1: return stmVersion >= (2, 4);
+            case DEVICE.IGLA_X2_S1_RPP_2: return stmVersion >= (2, 4);
 
             default: return false;
         }

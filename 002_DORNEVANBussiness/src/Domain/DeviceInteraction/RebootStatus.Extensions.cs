@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.Data;
 
 namespace DORNEVAN.Bussiness.Domain.DeviceInteraction
 {

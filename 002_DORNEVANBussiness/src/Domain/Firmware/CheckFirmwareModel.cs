@@ -16,12 +16,12 @@ public class CheckFirmwareModel : BaseCheckFirmwareModel
     /// <summary>
     /// This is the device kind, not the firmware file format enum of the same name.
     /// </summary>
-    public GlobalConf.DEVICE FirmwareType { get; }
+    public DEVICE FirmwareType { get; }
     public bool IsSupportedHardwareRevision { get; }
 
     public CheckFirmwareModel(bool isOutdated, string descriptor, string firmwareVersionDate, string firmwareVersion,
         IglaLib.FirmwareNumericVersion nrfMinVersion,
-        IglaLib.FirmwareNumericVersion minSupportedFlasher, GlobalConf.DEVICE firmwareType,
+        IglaLib.FirmwareNumericVersion minSupportedFlasher, DEVICE firmwareType,
         bool isSupportedHardwareRevision)
     {
         IsOutdatedFirmware = isOutdated;
@@ -46,6 +46,6 @@ public class CheckFirmwareModel : BaseCheckFirmwareModel
         firmwareVersion: "n/a",
         nrfMinVersion: new IglaLib.FirmwareNumericVersion(1, 0, 0),
         minSupportedFlasher: new IglaLib.FirmwareNumericVersion(1, 0, 0),
-        firmwareType: GlobalConf.DEVICE._FORCE_ENUM_SIZE_INT,
+        firmwareType: DEVICE._FORCE_ENUM_SIZE_INT,
         isSupportedHardwareRevision: false);
 }

@@ -20,7 +20,7 @@ public static partial class FirmwareTypeExtensions
     /// The checks run in this order, and a missing or unknown extension gives Unknown. Matching is
     /// case-sensitive, so ".BIN" is Unknown.
     /// </summary>
-    public static FirmwareType SelectByExtension(string path)
+    public static FirmwareType SelectByExtension(this string path)
     {
         if (IsXBinFileType(path))
             return FirmwareType.XBin;
@@ -31,8 +31,8 @@ public static partial class FirmwareTypeExtensions
         return FirmwareType.Unknown;
     }
 
-    public static bool IsXBinFileType(string path) => Path.GetExtension(path) == ".xbin";
-    public static bool IsClassicFileType(string path) => Path.GetExtension(path) == ".bin";
-    public static bool IsUnencryptedFileType(string path) => Path.GetExtension(path) == ".hex";
-    public static bool IsNordicDFUType(string path) => Path.GetExtension(path) == ".zip";
+    public static bool IsXBinFileType(this string path) => Path.GetExtension(path) == ".xbin";
+    public static bool IsClassicFileType(this string path) => Path.GetExtension(path) == ".bin";
+    public static bool IsUnencryptedFileType(this string path) => Path.GetExtension(path) == ".hex";
+    public static bool IsNordicDFUType(this string path) => Path.GetExtension(path) == ".zip";
 }

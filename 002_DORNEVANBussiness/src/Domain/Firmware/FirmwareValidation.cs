@@ -22,5 +22,10 @@ public enum FirmwareValidation
     ErrorInvalidRevision,
     ErrorInvalidMetadata,
     ErrorUnsupportedRevision,
-    ErrorUnsupportedHardwareRevision
+    ErrorUnsupportedHardwareRevision,
+
+    /// <summary>
+    /// Name the requirements check uses for an .xbin whose metadata revision is not above 0.
+    /// </summary>
+    FileIntegrityCheckFailed = ErrorInvalidRevision
 }

@@ -11,9 +11,9 @@ namespace DORNEVAN.Bussiness.Logic.AppUpdate
     public static string AsString(this RepositoryBranding self) =>
       self switch
       {
-        RepositoryBranding.Generic => "authorflasher",
-        RepositoryBranding.Export => "authorflasher-export",
-        RepositoryBranding.DalleRex => "ghostprogrammer",
+        RepositoryBranding.Generic => "soldato",
+        RepositoryBranding.Export => "soldato-export",
+        RepositoryBranding.AutoWatch => "ghostprogrammer",
         _ => throw new InvalidOperationException(),
       };
 

@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Configuration;
 
-namespace DORNEVAN.Common;
+namespace DORNEVAN.Common.Configuration;
 
 /// <summary>
 /// IConfiguration extensions

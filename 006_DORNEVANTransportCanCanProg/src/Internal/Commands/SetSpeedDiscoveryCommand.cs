@@ -133,7 +133,7 @@ internal sealed class SetSpeedDiscoveryCommand
             var result = await speedTcs.Task;
             // Both the timeout and caller cancellation during this stage map to Unknown, not to an
             // error.
-            if (result.IsFailed && result.IsCancelled())
+            if (result.IsFailed && Result.IsCancelled(result))
             {
                 // No speed received, it means, no CanAnalyzer is connected
                 return Result.Ok(CanSpeed.Unknown);

@@ -116,7 +116,7 @@ internal sealed class TransferDataCommand
 
                 Result<int> chunkBytesRead =
                     await file.ReadAsync(rentedArray.AsMemory(0, canRead), cancellationToken)
-                        .ToResult(propagateCancellation: true)
+                        .ToResult()
                         .ConfigureAwait(false);
 
                 if (!chunkBytesRead)
@@ -144,7 +144,7 @@ internal sealed class TransferDataCommand
                 await Task.Delay(1);
 
                 Result sent = await device.WriteToAttributeAsync(pending, characteristic.Handle,
-                    TimeSpan.FromSeconds(3), withConfirmation: true, cancellationToken).ConfigureAwait(false);
+                    TimeSpan.FromSeconds(3), useWriteCommand: true, cancellationToken).ConfigureAwait(false);
 
                 if (!sent)
                 {

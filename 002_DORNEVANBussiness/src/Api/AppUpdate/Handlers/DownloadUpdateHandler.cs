@@ -103,7 +103,7 @@ sealed class DownloadUpdateHandler : IQueryHandler<DownloadUpdateRequest, Result
         }
     }
 
-    private ValueTask TriggerProgressChangedAsync(long? totalDownloadSize, long totalBytesRead, bool skipData)
+    private ValueTask<Result> TriggerProgressChangedAsync(long? totalDownloadSize, long totalBytesRead, bool skipData)
     {
         var percent = 0f;
         if (totalDownloadSize.HasValue)

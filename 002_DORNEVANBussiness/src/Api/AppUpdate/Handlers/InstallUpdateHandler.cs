@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using DORNEVAN.Bussiness.Api.AppUpdate;
 using DORNEVAN.Bussiness.Logic.AppUpdate;
 using DORNEVAN.Common;
-using DORNEVAN.Common.Compress.Archives;
+using SharpCompress.Archives;
 using DORNEVAN.Mediator;
 
 namespace DORNEVAN.Bussiness.Api.AppUpdate.Handlers;
@@ -31,7 +31,7 @@ sealed class InstallUpdateHandler : IQueryHandler<InstallUpdateRequest, Result>
             var unpackPath = updateFileStorage.GetUnpackPathFor(request.Info.File);
 
             using var zip = ArchiveFactory.Open(binaryPath);
-            await zip.WriteToDirectory(unpackPath);
+            await zip.WriteToDirectoryAsync(unpackPath, cancellationToken: ct);
 
             var currentDirecory = Environment.CurrentDirectory;
 

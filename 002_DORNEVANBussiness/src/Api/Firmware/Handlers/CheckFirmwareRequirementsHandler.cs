@@ -123,14 +123,14 @@ sealed internal class CheckFirmwareRequirementsHandler : IQueryHandler<CheckFirm
         }
 
         var firmwareModel = new CheckFirmwareModel(
-            requiresEncryption: false,
-            deviceType: deviceType,
-            version: versionDate,
-            version2: version,
+            isOutdated: false,
+            descriptor: deviceType,
+            firmwareVersionDate: versionDate,
+            firmwareVersion: version,
             nrfMinVersion: nrfMinVersion,
-            flasherMinVersion: flasherMinVersion,
-            deviceTypeEnum: deviceTypeEnum,
-            flashingPossible: flashingStatus);
+            minSupportedFlasher: flasherMinVersion,
+            firmwareType: deviceTypeEnum,
+            isSupportedHardwareRevision: flashingStatus);
 
         // A revision of 0 or below marks the file as failed, but the filled model is still
         // returned with it.
@@ -181,17 +181,17 @@ sealed internal class CheckFirmwareRequirementsHandler : IQueryHandler<CheckFirm
             deviceTypeEnum = stmFirmwareInfo.DeviceType;
         }
 
-        // requiresEncryption is true only when FirmwareInfo is null. Info of any other type than
-        // STMFirmwareInfo leaves the defaults and requiresEncryption false.
+        // isOutdated is true only when FirmwareInfo is null. Info of any other type than
+        // STMFirmwareInfo leaves the defaults and isOutdated false.
         var firmwareModel = new CheckFirmwareModel(
-            requiresEncryption: classicFirmwareModel.FirmwareInfo is null,
-            deviceType: deviceType,
-            version: versionDate,
-            version2: version,
+            isOutdated: classicFirmwareModel.FirmwareInfo is null,
+            descriptor: deviceType,
+            firmwareVersionDate: versionDate,
+            firmwareVersion: version,
             nrfMinVersion: nrfMinVersion,
-            flasherMinVersion: flasherMinVersion,
-            deviceTypeEnum: deviceTypeEnum,
-            flashingPossible: true);
+            minSupportedFlasher: flasherMinVersion,
+            firmwareType: deviceTypeEnum,
+            isSupportedHardwareRevision: true);
 
         return new CheckFirmwareRequirementsResponse(FirmwareValidation.Valid, firmwareModel);
     }

@@ -18,5 +18,6 @@ public enum DeviceAdvancedOptionsCaps
     DFUMode = 1 << 9,
     SirenPairing = 1 << 10,
     TorBtPairing = 1 << 11,
-    UserAlternativeServiceButton = 1 << 12
+    UserAlternativeServiceButton = 1 << 12,
+    ResetAllSettingsV0 = 1 << 13,
 }

@@ -10,4 +10,5 @@ public enum DeviceCaps
     KeyCalculation = 1 << 0x1,
     AdvancedOptions = 1 << 0x2,
     KeyCalculationLearningMode = 1 << 0x3,
+    SupportsDescriptionConfig = 1 << 0x4,
 }

@@ -64,6 +64,13 @@ public interface IDeviceProperties
     IDevicePropertyDesc<string> ManufactoryInfoProperty { get; }
 }
 
+/// <summary>
+/// A device property, whatever its value type.
+/// </summary>
+public interface IDevicePropertyDesc
+{
+}
+
 public interface IDevicePropertyDesc<TValue> : IDevicePropertyDesc
 {
     IObservable<TValue> WatchChanges { get; }

@@ -1,5 +1,5 @@
 using DORNEVAN.Common;
-using DORNEVAN.Common.Threading;
+using DORNEVAN.Common.Async;
 using DORNEVAN.Transport;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;

@@ -4,7 +4,7 @@ using System;
 using System.Buffers;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using Microsoft.Toolkit.HighPerformance;
+using CommunityToolkit.HighPerformance;
 
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;

@@ -84,7 +84,7 @@ internal sealed class IglaConnectionManager : IDisposable
             var nrfDevice = CurrentUsableDevice.NRFDeviceType;
             // Units that are NRF-only get their destination type overridden with a code derived
             // from their NRF device type.
-            bool nrfDeviceFlag = DeviceTypeRoutine.isNRFOnlyDevice((Author.GlobalConf.DEVICE)nrfDevice);
+            bool nrfDeviceFlag = DeviceTypeRoutine.isNRFOnlyDevice((DEVICE)nrfDevice);
             if (nrfDeviceFlag)
                 session.OverrideDestType = nrfDevice.NRFDeviceTypeToServerCode();
 

@@ -11,6 +11,8 @@ using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
+using DeviceCaps = DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties.DeviceCaps;
+using DeviceAdvancedOptionsCaps = DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties.DeviceAdvancedOptionsCaps;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines;
 using DORNEVAN.Common;
@@ -22,7 +24,6 @@ using DORNEVAN.Transport;
 
 using Author.GlobalConf;
 
-using GlobalConfLib.Data;
 
 using Gress;
 

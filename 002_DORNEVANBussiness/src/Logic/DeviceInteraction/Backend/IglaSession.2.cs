@@ -1,33 +1,18 @@
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.Data;
-using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.Data.State;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Contents;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Contents.Escaped;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP10;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP11;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Firmware;
 using DORNEVAN.Common;
 using DORNEVAN.Mediator.Services.Logger;
 using DORNEVAN.Transport;
 using Author.GlobalConf;
-using GressLib;
-using GressLib.Vocabulary;
 using HexLib;
 using IglaLib;
-using IglaLib.Vocabulary;
-using CheckOtdData = IglaLib.CheckOtdData;
-using HEX = GressLib.Vocabulary.HEX;
-using ParamArgument = DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.ParamArgument;
-using ProtocolFlags = Author.GlobalConf.ProtocolFlags;
-using DlpCommandsContinious = DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.Data.DlpCommandsContinious;
-using ParamArgumentLong = DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.ParamArgumentLong;
-using ParamArgumentString = DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.ParamArgumentString;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 

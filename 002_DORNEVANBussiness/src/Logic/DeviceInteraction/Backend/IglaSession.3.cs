@@ -12,8 +12,6 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserializatio
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Parameters;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Serialization;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Util;
 using DORNEVAN.Common;
 using DORNEVAN.Transport;
 

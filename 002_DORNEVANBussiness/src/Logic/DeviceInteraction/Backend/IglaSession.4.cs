@@ -1,14 +1,12 @@
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.Data;
-using DORNEVAN.Bussiness.Domain.DeviceInteraction.Firmware;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP20;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Firmware;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Buffers;
 using DORNEVAN.Transport;
@@ -19,7 +17,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using static Author.GlobalConf.Globals;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
 {
@@ -28,16 +25,6 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
     /// </summary>
     internal partial class IglaSession
     {
-        /// <summary>
-        /// Gets or sets the IGLA device.
-        /// </summary>
-        public IglaDevice Device { get; set; }
-
-        /// <summary>
-        /// Gets or sets override destination device type. This will silently override the destination device type of the command.
-        /// </summary>
-        public DEST_CODE? OverrideDestType { get; set; }
-
         private async ValueTask<Result<int>> FileWriteV21Async(CommandArguments<FileWriteData> argument, CancellationToken cancellationToken)
         {
             // The token is checked before any message is built, so a cancelled call sends nothing

@@ -7,7 +7,6 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Messages;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Parameters;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Common;
@@ -18,8 +17,7 @@ using System.Threading;
 using System.Threading.Tasks;
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 
-internal partial class IglaSession<TLowLevelDevice>
-    where TLowLevelDevice : notnull, ILowLevelDevice
+internal partial class IglaSession
 {
     /// <summary>
     /// The link type decides the transport. The wireless variant takes no CommandArguments, so any
@@ -105,7 +103,7 @@ internal partial class IglaSession<TLowLevelDevice>
             return Result.Cancelled<SystemInfoStatus>(cancellationToken);
         }
 
-        var systemInfo = new SystemInfoUIMPCommand<TLowLevelDevice>(this.Device);
+        var systemInfo = new SystemInfoUIMPCommand(this.Device);
 
         // This path always sends from the PC source to the panel RTU destination. It ignores
         // OverrideSourceCode and OverrideDestType, so setting either one does not change where a
@@ -263,7 +261,7 @@ internal partial class IglaSession<TLowLevelDevice>
         // passed here, so the command chooses the destination itself.
         var withExtra = new GenericCommandParameters(OverrideSourceCode);
 
-        var command = new SettingReadUIMPCommand<TLowLevelDevice>(Device);
+        var command = new SettingReadUIMPCommand(Device);
 
         var result = await command.ExecuteAsync(request, withExtra, cancellationToken);
 
@@ -279,7 +277,7 @@ internal partial class IglaSession<TLowLevelDevice>
 
         var withExtra = new GenericCommandParameters(OverrideSourceCode);
 
-        var command = new SettingReadUIMPCommand<T, TLowLevelDevice>(Device);
+        var command = new SettingReadUIMPCommand<T>(Device);
 
         var result = await command.ExecuteAsync(request, withExtra, cancellationToken);
 
@@ -299,7 +297,7 @@ internal partial class IglaSession<TLowLevelDevice>
 
         var withExtra = new GenericCommandParameters(OverrideSourceCode);
 
-        var command = new SettingWriteUIMPCommand<TLowLevelDevice>(Device);
+        var command = new SettingWriteUIMPCommand(Device);
 
         var result = await command.ExecuteAsync(request, withExtra, cancellationToken);
 
@@ -315,7 +313,7 @@ internal partial class IglaSession<TLowLevelDevice>
 
         var withExtra = new GenericCommandParameters(OverrideSourceCode);
 
-        var command = new SettingWriteUIMPCommand<T, TLowLevelDevice>(Device);
+        var command = new SettingWriteUIMPCommand<T>(Device);
 
         var result = await command.ExecuteAsync(request, withExtra, cancellationToken);
 

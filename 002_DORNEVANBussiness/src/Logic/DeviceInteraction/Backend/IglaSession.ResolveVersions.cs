@@ -3,10 +3,8 @@ using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands.Data;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Contents;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Contents;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP10;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PostPass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Common;
@@ -82,8 +80,8 @@ partial class IglaSession
         // GetParamV2Async exchange.
         var getversionReq = new SettingReadRequest()
         {
-            Destination = OverrideDestType ?? GC.DEST_CODE.RADIO_MODULE,
-            Parameter = GC.PARAM_ID.RF_FIRMWARE_VERSION,
+            Destination = OverrideDestType ?? DEST_CODE.RADIO_MODULE,
+            Parameter = PARAM_ID.RF_FIRMWARE_VERSION,
             MaxRetryCount = argument.MaxRetryCount,
             Timeout = argument.Timeout
         };
@@ -153,8 +151,8 @@ partial class IglaSession
 
         var getversionReq = new SettingReadRequest()
         {
-            Destination = OverrideDestType ?? GC.DEST_CODE.RADIO_MODULE,
-            Parameter = GC.PARAM_ID.RF_FIRMWARE_REVISION,
+            Destination = OverrideDestType ?? DEST_CODE.RADIO_MODULE,
+            Parameter = PARAM_ID.RF_FIRMWARE_REVISION,
             MaxRetryCount = argument.MaxRetryCount,
             Timeout = argument.Timeout
         };
@@ -221,20 +219,20 @@ partial class IglaSession
         var input = argument.Input;
 
         var common = new
-            CompositeProtocolCommand<UIMP10Header<GC.COMMAND_CODE_NRF>, SetProtocolVersionContents10
+            CompositeProtocolCommand<UIMP10Header<COMMAND_CODE_NRF>, SetProtocolVersionContents10
             >(
-                new UIMP10Header<GC.COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
-                    new GC.DestinationPart(OverrideDestType ?? GC.DEST_CODE.RADIO_MODULE),
-                    GC.COMMAND_CODE_NRF.VERSION_SEL), new SetProtocolVersionContents10(input.Major, input.Minor)
+                new UIMP10Header<COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
+                    new GC.DestinationPart(OverrideDestType ?? DEST_CODE.RADIO_MODULE),
+                    COMMAND_CODE_NRF.VERSION_SEL), new SetProtocolVersionContents10(input.Major, input.Minor)
 
             );
 
 
         // The prepass is built from the header being sent, so any change to the request header
         // also affects how the reply is handled.
-        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>,
+        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<COMMAND_CODE_NRF>,
             SetProtocolParser10, NumericVersion>(
-            new UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>(common.Header), default
+            new UIMP10HeaderPrepass<COMMAND_CODE_NRF>(common.Header), default
         );
 
         var op = new DeviceOperation<NumericVersion>(Device);
@@ -256,21 +254,21 @@ partial class IglaSession
         var input = argument.Input;
 
         var common = new
-            CompositeProtocolCommand<UIMP10Header<GC.COMMAND_CODE_NRF>, JumpToBootloaderContents10
+            CompositeProtocolCommand<UIMP10Header<COMMAND_CODE_NRF>, JumpToBootloaderContents10
             >(
-                new UIMP10Header<GC.COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
-                    new GC.DestinationPart(OverrideDestType ?? GC.DEST_CODE.BOOTLOADER),
-                    GC.COMMAND_CODE_NRF.IN_RESET), new(input.Revision, input.Version.ToUInt(true))
+                new UIMP10Header<COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
+                    new GC.DestinationPart(OverrideDestType ?? DEST_CODE.BOOTLOADER),
+                    COMMAND_CODE_NRF.IN_RESET), new(input.Revision, input.Version.ToUInt(true))
 
             );
 
 
         // This pipeline has no content parser, so only the reply header is handled and the result
         // carries no value.
-        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>
+        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<COMMAND_CODE_NRF>
 
         >(
-            new UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>(common.Header)
+            new UIMP10HeaderPrepass<COMMAND_CODE_NRF>(common.Header)
         );
 
         var op = new DeviceOperation(Device);
@@ -287,13 +285,13 @@ partial class IglaSession
         // Erase sends a bare header with no contents. The same header value is given to the
         // prepass below.
         var common = new
-            UIMP10Header<GC.COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
-                new GC.DestinationPart(OverrideDestType ?? GC.DEST_CODE.BOOTLOADER),
-                GC.COMMAND_CODE_NRF.FLASH_ERASE);
+            UIMP10Header<COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
+                new GC.DestinationPart(OverrideDestType ?? DEST_CODE.BOOTLOADER),
+                COMMAND_CODE_NRF.FLASH_ERASE);
 
-        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>,
+        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<COMMAND_CODE_NRF>,
             EraseFlashParser10>(
-            new UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>(common), default);
+            new UIMP10HeaderPrepass<COMMAND_CODE_NRF>(common), default);
 
         var op = new DeviceOperation(Device);
         var deviceCommand = PrepareCommand.FromStruct(Device, in common);
@@ -311,20 +309,20 @@ partial class IglaSession
         // reach the device unchanged. Keep it in step with input.Bytes, which is appended after
         // the contents.
         var common = new
-            CompositeProtocolCommand<UIMP10Header<GC.COMMAND_CODE_NRF>, WriteFlashContentsBigEndian10
+            CompositeProtocolCommand<UIMP10Header<COMMAND_CODE_NRF>, WriteFlashContentsBigEndian10
             >(
-                new UIMP10Header<GC.COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
-                    new GC.DestinationPart(OverrideDestType ?? GC.DEST_CODE.BOOTLOADER),
-                    GC.COMMAND_CODE_NRF.FLASH_WRITE), new(input.StartAddress, (byte)input.Length)
+                new UIMP10Header<COMMAND_CODE_NRF>(new GC.SourcePart(OverrideSourceCode),
+                    new GC.DestinationPart(OverrideDestType ?? DEST_CODE.BOOTLOADER),
+                    COMMAND_CODE_NRF.FLASH_WRITE), new(input.StartAddress, (byte)input.Length)
 
             );
 
 
         // The reply body is parsed as a big-endian UInt16, but its value is not passed on. The
         // caller only gets success or failure.
-        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>,
+        var deserializationPipeline = new DeserializationPipeline<UIMP10HeaderPrepass<COMMAND_CODE_NRF>,
             UInt16BigEndianParserNoResult>(
-            new UIMP10HeaderPrepass<GC.COMMAND_CODE_NRF>(common.Header), default);
+            new UIMP10HeaderPrepass<COMMAND_CODE_NRF>(common.Header), default);
 
         var op = new DeviceOperation(Device);
         // Header and contents are serialized from the struct, and the raw flash bytes follow them

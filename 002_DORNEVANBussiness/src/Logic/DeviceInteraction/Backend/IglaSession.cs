@@ -17,10 +17,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using DORNEVAN.Bussiness.Domain.DeviceInteraction.Session;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Buttons;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Profiles;
 
 #pragma warning disable CA2022 // Avoid inexact read with 'Stream.Read'
 #pragma warning disable S125   // Sections of code should not be commented out
@@ -182,20 +179,6 @@ internal partial class IglaSession
     return this.GetNRFStateV2Async(arguments, cancellationToken);
   }
 
-  public ValueTask<Result<FirmwareNumericVersion>> GetNRFVersionAsync(CommandArguments argument, CancellationToken cancellationToken)
-  {
-    if (cancellationToken.IsCancellationRequested)
-      return Result.Cancelled<FirmwareNumericVersion>("NRF version request has been cancelled", cancellationToken);
-
-    // Unlike the other requests, this one is chosen by transport capability, not by device type. A
-    // low-level device that implements IBleServiceReaderExtension is read through the service, and
-    // any other device is asked with a command.
-    if (this.Device.LowLevelDevice is not IBleServiceReaderExtension)
-      return this.GetNRFVersionFromDeviceAsync(argument, cancellationToken);
-
-    return this.GetNRFVersionFromServiceAsync(argument, cancellationToken);
-  }
-
   public ValueTask<Result<DateTime>> GetNRFRevisionAsync(CommandArguments argument, CancellationToken cancellationToken)
   {
     if (cancellationToken.IsCancellationRequested)
@@ -290,39 +273,6 @@ internal partial class IglaSession
       return this.GetManufactoryInfoV1Async(argument, cancellationToken);
 
     return this.GetManufactoryInfoV2Async(argument, cancellationToken);
-  }
-
-  /// <summary>
-  /// The argument is never forwarded, so its retry count and timeout do not affect the serial
-  /// number read.
-  /// </summary>
-  public ValueTask<Result<string>> GetSerialNumberAsync(CommandArguments argument, CancellationToken cancellationToken)
-  {
-    if (cancellationToken.IsCancellationRequested)
-      return Result.Cancelled<string>("Serial number request has been cancelled", cancellationToken);
-
-    var deviceType = this.Device.NRFDeviceType;
-    var isUIMP20DeviceType = deviceType.IsUIMP20DeviceType();
-
-    // SAU devices with NRF only protocol version
-    if (deviceType.IsDeviceNRFOnly())
-      return GetSerialNumberFromNRFAsync(cancellationToken);
-
-    // This must stay ahead of the SAU branch below. Otherwise FD and Alarm FD platform family
-    // devices, which are UIMP20, would be sent a SAU read.
-    if (isUIMP20DeviceType)
-    {
-      // don't support SAU reading for Alarm-NF
-      if (deviceType.IsIglaFDPlatformFamilyDevice() || deviceType.IsIglaAlarmFDPlatformFamilyDevice())
-        return GetSerialNumberFromNRFAsync(cancellationToken);
-    }
-
-    // Only UIMP20 devices that are neither NRF-only nor in the FD families reach the SAU read. All
-    // non-UIMP20 devices fall through to NRF.
-    if (isUIMP20DeviceType)
-      return GetSerialNumberFromSAUAsync(cancellationToken);
-
-    return GetSerialNumberFromNRFAsync(cancellationToken);
   }
 
   #endregion DeviceInfo

@@ -5,7 +5,6 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Contents;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP20;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP21;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Common;

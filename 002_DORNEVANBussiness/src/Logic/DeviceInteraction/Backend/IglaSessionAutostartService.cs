@@ -6,7 +6,6 @@ using DORNEVAN.Common;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Formatting;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend

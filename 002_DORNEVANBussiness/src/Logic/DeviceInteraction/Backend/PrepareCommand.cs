@@ -17,7 +17,7 @@ internal static class PrepareCommand
         var helper = new CommandStructDataHelper<TStruct>(in command);
         // PHY_NONE keeps the interface already set in the command. Any other device type
         // overwrites it so replies come back over the same link.
-        if (targetInterface != Author.GlobalConf.PHY_IFACE.PHY_NONE)
+        if (targetInterface != PHY_IFACE.PHY_NONE)
         {
             helper.GetCommandRef<Author.GlobalConf.SourcePart>().Interface = targetInterface;
         }
@@ -41,7 +41,7 @@ internal static class PrepareCommand
         var helper = new CommandWithAdditionalPacketDataHelper<TStruct>(
             in command, ref additionalDataRef, additionalDataSize);
 
-        if (targetInterface != Author.GlobalConf.PHY_IFACE.PHY_NONE)
+        if (targetInterface != PHY_IFACE.PHY_NONE)
         {
             helper.GetCommandRef<Author.GlobalConf.SourcePart>().Interface = targetInterface;
         }

@@ -3,10 +3,11 @@ using DORNEVAN.Common.Logging;
 using DORNEVAN.Extension.System.Threading.Tasks;
 using DORNEVAN.Mediator;
 using Microsoft.Extensions.Logging;
-using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
-using Common = DORNEVAN.Common;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
+using Common = DORNEVAN.Common;
 
 internal sealed class AttachToDeviceHandler : IQueryHandler<Api.AttachToDeviceRequest, Common.Result>
 {

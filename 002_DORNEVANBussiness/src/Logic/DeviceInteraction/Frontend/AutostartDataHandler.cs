@@ -1,4 +1,3 @@
-using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Common;
@@ -6,6 +5,8 @@ using DORNEVAN.Mediator;
 using Author.GlobalConf;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 
 /// <summary>
 /// Reads only the remote-start parts chosen by the request flags. A part that fails to read keeps

@@ -3,9 +3,10 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Common;
 using DORNEVAN.Mediator;
 using Author.GlobalConf;
-using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 
 /// <summary>
 /// Resets the chosen remote-start parts. The returned flags hold only the parts whose reset

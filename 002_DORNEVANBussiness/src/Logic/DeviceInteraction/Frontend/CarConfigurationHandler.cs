@@ -5,10 +5,11 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Common;
 using DORNEVAN.Mediator;
 using Author.GlobalConf;
-using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
-using Common = DORNEVAN.Common;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
+using Common = DORNEVAN.Common;
 
 internal sealed class CarConfigurationHandler : IQueryHandler<Api.CarConfigurationRequest, Common.Result<Api.CarConfigurationResponse>>
 {

@@ -5,9 +5,10 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Common;
 using DORNEVAN.Mediator;
 using Author.GlobalConf;
-using Common = DORNEVAN.Common;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Common = DORNEVAN.Common;
 
 internal sealed class DFUModeSwitchHandler : IQueryHandler<DFUModeSwitchRequest, Common.Result>
 {

@@ -2,10 +2,11 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Mediator;
 using DORNEVAN.Common;
 using Microsoft.Extensions.Logging;
-using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Common.Logging;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 
 internal sealed class DetachFromDeviceHandler : IQueryHandler<Api.DetachFromDeviceRequest, Result>
 {

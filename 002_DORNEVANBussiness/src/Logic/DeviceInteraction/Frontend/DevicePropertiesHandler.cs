@@ -1,10 +1,11 @@
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Mediator;
-using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
-using Common = DORNEVAN.Common;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
+using Common = DORNEVAN.Common;
 
 internal sealed class DevicePropertiesHandler : IQueryHandler<Api.DevicePropertiesRequest, Common.Result<IDeviceProperties>>
 {

@@ -2,9 +2,10 @@ using System;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Common;
 using DORNEVAN.Mediator;
-using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+
+using Api = DORNEVAN.Bussiness.Api.DeviceInteraction;
 
 internal sealed class DeviceReloadInfoHandler : IQueryHandler<Api.DeviceReloadInfoRequest, Result>
 {

@@ -15,6 +15,8 @@ using DORNEVAN.Common;
 using DORNEVAN.Common.Buffers;
 using DORNEVAN.Common.Threading;
 
+using DotNext.Buffers;
+
 namespace DORNEVAN.Bussiness.Logic.Firmware.Internals;
 
 /// <summary>

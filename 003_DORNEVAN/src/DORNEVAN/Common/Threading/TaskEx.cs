@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace DORNEVAN.Common.Threading;
 
-public static class TaskEx
+public static partial class TaskEx
 {
     /// <summary>
     /// DefaultFactory carries an explicit scheduler, so the overloads that pass factory.Scheduler
@@ -60,13 +60,13 @@ public static class TaskEx
     [MethodImpl(MethodImplOptions.NoInlining), DebuggerStepThrough, DebuggerDisableUserUnhandledExceptions]
     public static Task<Result> ToResult(
         this Task self,
-        bool continueOnCapturedContext = true)
+        bool configureAwait = true)
     {
         // The flag does not choose a SynchronizationContext. True runs the mapping inline on the
         // thread that completes self; false forces continuations of the returned task to run
         // asynchronously. With no scheduler given, ContinueWith uses TaskScheduler.Current.
         var continuationOptions =
-            continueOnCapturedContext ?
+            configureAwait ?
                 TaskContinuationOptions.ExecuteSynchronously : TaskContinuationOptions.RunContinuationsAsynchronously;
         return self
         .ContinueWith(t =>
@@ -99,11 +99,11 @@ public static class TaskEx
     [MethodImpl(MethodImplOptions.NoInlining), DebuggerStepThrough, DebuggerDisableUserUnhandledExceptions]
     public static Task<Result<T>> ToResult<T>(
         this Task<T> self,
-        bool continueOnCapturedContext = true)
+        bool configureAwait = true)
     {
         // Same mapping of the flag to continuation options as the non-generic overload.
         var continuationOptions =
-            continueOnCapturedContext ?
+            configureAwait ?
                 TaskContinuationOptions.ExecuteSynchronously : TaskContinuationOptions.RunContinuationsAsynchronously;
         return self.ContinueWith(t =>
         {
@@ -132,7 +132,7 @@ public static class TaskEx
     [MethodImpl(MethodImplOptions.NoInlining), DebuggerStepThrough, DebuggerDisableUserUnhandledExceptions]
     public static async ValueTask<Result> ToResult(
         this ValueTask self,
-        bool continueOnCapturedContext = true)
+        bool configureAwait = true)
     {
         if (self.IsCompleted)
         {
@@ -161,7 +161,7 @@ public static class TaskEx
         // the completed path.
         try
         {
-            await self.ConfigureAwait(continueOnCapturedContext);
+            await self.ConfigureAwait(configureAwait);
 
             return Result.Ok();
         }
@@ -174,7 +174,7 @@ public static class TaskEx
     [MethodImpl(MethodImplOptions.NoInlining), DebuggerStepThrough, DebuggerDisableUserUnhandledExceptions]
     public static async ValueTask<Result<T>> ToResult<T>(
         this ValueTask<T> self,
-        bool continueOnCapturedContext = true)
+        bool configureAwait = true)
     {
         if (self.IsCompleted)
         {
@@ -204,7 +204,7 @@ public static class TaskEx
         {
             // A plain T is returned into Result<T> through an implicit conversion, so success
             // needs no explicit Result.Ok.
-            return await self.ConfigureAwait(continueOnCapturedContext);
+            return await self.ConfigureAwait(configureAwait);
         }
         catch (Exception exception)
         {

@@ -1,6 +1,5 @@
 using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
-using DORNEVAN.Common.Logging.SourceGenerators;
 using DORNEVAN.Transport;
 
 using Microsoft.Extensions.Logging;

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using GlobalConf = Author.GlobalConf;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 

@@ -15,7 +15,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
   internal readonly partial struct SettingReadLegacyCommand<T>(IglaDevice device) :
     IProtocolCommandWithParameters<SettingReadRequest<T>, SettingReadCommandLegacyParameters, SettingReadResponse<T>>
   {
-    private const GlobalConf.COMMAND_CODE_UIMP Command = GlobalConf.COMMAND_CODE_UIMP.GET_PARAM_COMMAND;
+    private const COMMAND_CODE_UIMP Command = COMMAND_CODE_UIMP.GET_PARAM_COMMAND;
     private const string FinalError = "Maximum retry count reached; no data while processing [{0}] GetParam";
     private const string CancelledError = "Cancelled while processing [{0}] GetParam request";
     private const string OperationTimeoutError = "Timeout while processing [{0}] GetParam request";
@@ -37,7 +37,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
       if (ct.IsCancellationRequested)
         return new OperationCanceledException(ct);
 
-      GlobalConf.PARAM_ID parameterId = request.Parameter;
+      PARAM_ID parameterId = request.Parameter;
       var deviceTimings = request.GetDeviceTimingsOrDefault(DeviceTimings.Default);
       // This limit (1500 ms by default) covers all attempts together. It is only checked at the
       // start of an attempt, so an attempt that has begun runs to the end of its own send and wait
@@ -105,11 +105,11 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
       return new InvalidOperationException(string.Format(FinalError, parameterId));
     }
 
-    private DeviceData StatePreparingCommand(GlobalConf.SOURCE_CODE source, SettingReadRequest<T> request)
+    private DeviceData StatePreparingCommand(SOURCE_CODE source, SettingReadRequest<T> request)
     {
       var destination = request.Destination;
       var paramId = request.Parameter;
-      var command = new CompositeProtocolCommand<UIMP10Header<GlobalConf.COMMAND_CODE_UIMP>, GlobalConf.PARAM_ID>(
+      var command = new CompositeProtocolCommand<UIMP10Header<COMMAND_CODE_UIMP>, PARAM_ID>(
           header: new(sender: new(source), receiver: new(destination), Command),
           content: paramId);
       return PrepareCommand.FromStruct(device, in command);
@@ -119,11 +119,11 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
     /// This builds the same frame as StatePreparingCommand, but one extra byte set to 0 follows the
     /// parameter id. It is chosen only when parameters.UseNRF7dot2Workaround is set.
     /// </summary>
-    private DeviceData StatePreparingCommandWithWorkaroundForNRF72(GlobalConf.SOURCE_CODE source, SettingReadRequest<T> request)
+    private DeviceData StatePreparingCommandWithWorkaroundForNRF72(SOURCE_CODE source, SettingReadRequest<T> request)
     {
       var destination = request.Destination;
       var paramId = request.Parameter;
-      var command = new CompositeProtocolCommand<UIMP10Header<GlobalConf.COMMAND_CODE_UIMP>, AdditionalData<GlobalConf.PARAM_ID, byte>>(
+      var command = new CompositeProtocolCommand<UIMP10Header<COMMAND_CODE_UIMP>, AdditionalData<PARAM_ID, byte>>(
           header: new(sender: new(source), receiver: new(destination), Command),
           content: new(paramId, 0));
       return PrepareCommand.FromStruct(device, in command);
@@ -136,7 +136,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
       if (cancellationToken.IsCancellationRequested)
         return Result.Cancelled(message: "Setting read procedure has been cancelled", cancellationToken);
 
-      return device.LowLevelDevice.ReconnectAsync(shouldRetryIfConnected: false, cancellationToken);
+      return device.LowLevelDevice.ReconnectAsync(forceReconnect: false, cancellationToken);
     }
 
     private ValueTask<Result> StateSendingData(

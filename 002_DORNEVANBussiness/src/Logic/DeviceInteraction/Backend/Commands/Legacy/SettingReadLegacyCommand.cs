@@ -21,7 +21,7 @@ internal readonly struct SettingReadLegacyCommand :
     /// The same code is used to build the request and to validate the reply header. Changing it
     /// affects both.
     /// </summary>
-    private const COMMAND_CODE_UIMP Command = COMMAND_CODE_UIMP.CMD_UIMP_SETPARAM;
+    private const COMMAND_CODE_UIMP Command = COMMAND_CODE_UIMP.GET_PARAM_COMMAND;
     private const string FinalError = "Maximum retry count reached; no data while processing [{0}] GetParam";
     private const string CancelledError = "Cancelled while processing [{0}] GetParam request";
     private const string OperationTimeoutError = "Timeout while processing [{0}] GetParam request";

@@ -61,7 +61,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
         {
           // Cancellation here is not returned at once. A failed reconnect only moves on to the
           // next attempt, where the token is checked.
-          var step1 = await device.LowLevelDevice.ReconnectAsync(shouldRetryIfConnected: false, cancellationToken: ct);
+          var step1 = await device.LowLevelDevice.ReconnectAsync(forceReconnect: false, cancellationToken: ct);
           if (currentRetry >= maxRetry && !step1)
             return new InvalidOperationException(string.Format(ReconnectionError, parameterId));
 

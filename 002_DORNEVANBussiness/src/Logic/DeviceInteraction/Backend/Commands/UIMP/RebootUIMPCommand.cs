@@ -36,18 +36,18 @@ internal readonly struct RebootUIMPCommand : IProtocolCommandWithParameters<Comm
         
         // Any status not listed, including ones added to RebootStatus later, maps to
         // START_IMMEDIATE_TO_NONE. isFSDevice only matters for RequestApplicationMode.
-        Author.GlobalConf.BOOT_STATE bootState = request.Input.Status switch
+        BOOT_STATE bootState = request.Input.Status switch
         {
-            RebootStatus.RequestBootloaderMode => Author.GlobalConf.BOOT_STATE.BOOT_MODE_BOOT_START_IMMEDIATE,
+            RebootStatus.RequestBootloaderMode => BOOT_STATE.BOOT_MODE_BOOT_START_IMMEDIATE,
             RebootStatus.RequestApplicationMode => isFSDevice
-                ? Author.GlobalConf.BOOT_STATE.BOOT_MODE_APPLICATION_START_IMMEDIATE_TO_FS_APP
-                : Author.GlobalConf.BOOT_STATE.BOOT_MODE_APPLICATION_START_IMMEDIATE_TO_APP,
+                ? BOOT_STATE.BOOT_MODE_APPLICATION_START_IMMEDIATE_TO_FS_APP
+                : BOOT_STATE.BOOT_MODE_APPLICATION_START_IMMEDIATE_TO_APP,
 
-            RebootStatus.RebootSaveSession => Author.GlobalConf.BOOT_STATE.BOOT_MODE_BOOT_START_DORMANT,
-            _ => Author.GlobalConf.BOOT_STATE.BOOT_MODE_APPLICATION_START_IMMEDIATE_TO_NONE
+            RebootStatus.RebootSaveSession => BOOT_STATE.BOOT_MODE_BOOT_START_DORMANT,
+            _ => BOOT_STATE.BOOT_MODE_APPLICATION_START_IMMEDIATE_TO_NONE
         };
         
-        var requestInstance = new RunCommandV2<Author.GlobalConf.CMD_STM_ID, Author.GlobalConf.BOOT_STATE>(
+        var requestInstance = new RunCommandV2<Author.GlobalConf.CMD_STM_ID, BOOT_STATE>(
             source: new Author.GlobalConf.SourcePart(parameters.Source.Source),
             destination: new Author.GlobalConf.DestinationPart(parameters.Destination.Dest),
             command: Author.GlobalConf.CMD_GROUP_ID.CMD_GROUP_ID_STM,

@@ -8,7 +8,6 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserializatio
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Extensions;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
-using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Models;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Parameters;
 using DORNEVAN.Common;
 

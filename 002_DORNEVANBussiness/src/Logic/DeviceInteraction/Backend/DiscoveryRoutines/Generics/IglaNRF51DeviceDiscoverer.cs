@@ -5,7 +5,6 @@ using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
-using DORNEVAN.Common.ResultGuard;
 using DORNEVAN.Mediator;
 using IglaLib;
 

@@ -22,7 +22,7 @@ internal sealed class NRFDeviceNameDiscoverer(ILoggerType logger, IEnvironmentSe
         var address = lowLevelDevice.Address.ToString();
 
         var advertisingData = lowLevelDevice.AdvertisingData;
-        Author.GlobalConf.DEVICE nrfDeviceType = 0, descriptorDeviceType = 0;
+        DEVICE nrfDeviceType = 0, descriptorDeviceType = 0;
 
         var deviceNameSpan = advertisingData.GetFilteredLocalName();
 

@@ -6,7 +6,6 @@ using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
-using DORNEVAN.Common.Logging.SourceGenerators;
 using DORNEVAN.Mediator;
 
 using IglaLib;

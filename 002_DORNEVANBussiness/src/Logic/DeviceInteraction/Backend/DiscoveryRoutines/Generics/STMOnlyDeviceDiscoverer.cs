@@ -4,7 +4,6 @@ using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
-using DORNEVAN.Common.Logging.SourceGenerators;
 using DORNEVAN.Mediator;
 
 using IglaLib;

@@ -3,7 +3,6 @@ using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
-using DORNEVAN.Common.Logging.SourceGenerators;
 
 using Author.GlobalConf;
 

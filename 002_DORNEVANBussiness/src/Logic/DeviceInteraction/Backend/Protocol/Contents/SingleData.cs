@@ -9,7 +9,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Contents;
 /// <typeparam name="TStruct">Тип данных</typeparam>
 /// <typeparam name="TValue">Тип значения</typeparam>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-internal readonly struct SingleData<TStruct, TValue>
+internal readonly struct SingleDataLittleEndian<TStruct, TValue>
     where TValue : struct
 {
     /// <summary>
@@ -22,7 +22,7 @@ internal readonly struct SingleData<TStruct, TValue>
     /// Avoids the boxing cost of Enum.HasFlag by doing a plain bitwise test that the JIT can
     /// inline.
     /// </summary>
-    public SingleData(TStruct data)
+    public SingleDataLittleEndian(TStruct data)
     {
         if (BitConverter.IsLittleEndian)
         {

@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
-using static Author.GlobalConf;
+using Author.GlobalConf;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Details
 {	

@@ -1,4 +1,4 @@
-using static Author.GlobalConf;
+using Author.GlobalConf;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Responses
 {

@@ -1,5 +1,4 @@
 using System;
-using GlobalConf = Author.GlobalConf;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.v2;
 

@@ -26,7 +26,7 @@ internal static class IWMInteropExtensions
     /// and destination are taken from the header's Client and Server fields in that order.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static IWMFrameHead CreateIWMHead(ref UniversalHeader self, int size, IWMVersions version) =>
+    public static IWMFrameHead CreateIWMHead(this ref UniversalHeader self, int size, IWMVersions version) =>
         new()
         {
             Preambule = MaxPacketsCount,

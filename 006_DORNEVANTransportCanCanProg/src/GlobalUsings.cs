@@ -1,0 +1,3 @@
+global using DEVICE = Author.GlobalConf.DEVICE_TYPE;
+global using PHY_IFACE = Author.GlobalConf.PHY_IFACE_TYPE;
+global using DORNEVAN.Common.Async;
