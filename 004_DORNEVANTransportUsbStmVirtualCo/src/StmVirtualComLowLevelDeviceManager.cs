@@ -151,8 +151,8 @@ internal sealed class StmVirtualComLowLevelDeviceManager : ILowLevelDeviceManage
 
             return Disposable.Create(() =>
             {
-                // Ends the stream, stops this subscriber's scanning and drops its list. Devices
-                // already emitted are not disposed here.
+                // Ends the stream, stops this subscriber's scanning and drops its list; Clear
+                // disposes the devices it emitted.
                 subscription.OnCompleted();
                 portWatchingDisposable.Dispose();
                 deviceList.Clear();

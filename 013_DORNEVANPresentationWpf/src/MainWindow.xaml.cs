@@ -96,6 +96,15 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>, IMainWind
   
   public void SwitchToView<TView>(Func<TView> view, GoBackDelegate? backDelegate = null)
     => this.SwitchToSpecificView(view, null, backDelegate);
+
+  public void SwitchToDeviceDetection(GoBackDelegate? backDelegate = null)
+    => this.SwitchToSpecificView(() => this.serviceProvider.GetRequiredService<Views.DeviceDetectionView>(), null, backDelegate);
+
+  /// <summary>
+  /// The workspace goes to the workbench page as the navigation's extra data.
+  /// </summary>
+  public void SwitchToDeviceWorkbench(Views.DeviceWorkbenchWorkspace workspace, GoBackDelegate? backDelegate = null)
+    => this.SwitchToSpecificView(() => this.serviceProvider.GetRequiredService<Views.DeviceWorkbenchView>(), workspace, backDelegate);
   
   public void SwitchToMessageBox<TView>(Func<TView> view)
   {

@@ -20,5 +20,13 @@ namespace Author.GlobalConf
         NRF_APPLICATION_TO_BOOTLOADER = CMD_NRF_ID_MODE_BOOT_BLE,
         ID_NRF_APP_BOOTLOADER = CMD_NRF_ID_MODE_BOOT_BLE,
         ModeSlaveNoConnectionBootloader = CMD_NRF_ID_MODE_BOOT_BLE,
+        // Names 002's Frontend handlers use
+        DFU = CMD_NRF_ID_MODE_BOOT_BLE,
+        ENTER_BOOTLOADER_BLE = CMD_NRF_ID_MODE_BOOT_BLE,
+        OPEN = CMD_NRF_ID_MODE_OPEN,
+        SINGLE = CMD_NRF_ID_MODE_SINGLE,
+        SIMPLE = CMD_NRF_ID_MODE_SINGLE,
+        FSET = CMD_NRF_ID_MODE_NORMAL,
+        completed_last_try = CMD_NRF_ID_MODE_SINGLE,
     }
 }

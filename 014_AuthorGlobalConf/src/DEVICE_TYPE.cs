@@ -169,6 +169,16 @@ namespace Author.GlobalConf
         SLAVE4 = 0x227,
         TOR = 0x228,
         ZOND_T = 0x229,
+        // Names 002's Frontend (capabilities, flashing) uses, with no counterpart above.
+        DEVICE_nRF_MINI_S = 0x22A,
+        DEVICE_MINI_IGLA_S_INTER = 0x22B,
+        DEVICE_GAMMA_X = 0x22C,
+        DEVICE_IGLA_NANO_IR = 0x22D,
+        DEVICE_IGLA_X2_MINI = 0x22E,
+        DEVICE_Rapira_T = 0x22F,
+        DEVICE_Klen_PT = 0x230,
+        DEVICE_GLONASS_12BTN = 0x231,
+        DEVICE_J799 = 0x232,
         UNKNOWN = -1,
         _FORCE_ENUM_SIZE_INT = 0x7FFF,
         /// <summary>

@@ -13,6 +13,8 @@ public struct DestinationPart
     public DestinationPart(byte dest) => Value = dest;
     public DestinationPart(SERVER_CODE_TYPE dest) => Value = (byte)dest;
 
+    public static implicit operator DestinationPart(SERVER_CODE_TYPE dest) => new(dest);
+
     public readonly byte Dest => Value;
 
     /// <summary>

@@ -251,6 +251,11 @@ namespace Author.GlobalConf
         /// 255 fits in short; it stands apart from 0..2 as the not-available marker.
         /// </summary>
         SERVICE_MODE_NA = 255,
+        // Names 002's ServiceModeHandler uses.
+        EN = SERVICE_MODE_ON,
+        DIS = SERVICE_MODE_OFF,
+        TRANSPORT = SERVICE_MODE_FIX,
+        IGNORE = SERVICE_MODE_NA,
     }
     public enum DOOR_LOCK_MODE : short
     {
@@ -354,7 +359,15 @@ namespace Author.GlobalConf
         dcNRF52 = SERVER_CODE_BLE_SUBSYSTEM,
         SECONDARY_BLOCK = SERVER_CODE_BLE_SUBSYSTEM,
         DEST_IGLAX = SERVER_CODE_BLE_SUBSYSTEM,
-        UIM = SERVER_CODE_ASTRT,
+        UIM = SERVER_CODE_CAN_SUBSYSTEM,
+        PATIENT_SIDE = SERVER_CODE_CAN_SUBSYSTEM,
+        V = SERVER_CODE_CAN_SUBSYSTEM,
+        DEST_BRL = SERVER_CODE_CAN_SUBSYSTEM,
+        IMAGE1 = 0x12,
+        IMAGE2 = 0x13,
+        FLASH = 0x14,
+        BCKP_REG = 0x15,
+        SRV_EX = 0x16,
     }
     /// <summary>
     /// 12288 is 0x3000.
@@ -417,6 +430,7 @@ namespace Author.GlobalConf
         PARAM_ID_SOFT_VER = 11,
         PARAM_ID_PIN2 = 12,
         PARAM_ID_SERVICE_MODE = 13, /* Service mode status */
+        SERVICE_MODE_ID = PARAM_ID_SERVICE_MODE,
         /// <summary>
         /// Explicit numbering stops here. Members from this one on count up by one (HL2 is 15,
         /// AEB_TEST is 16 and so on), so the //NN notes are the only check against drift.
@@ -657,8 +671,8 @@ namespace Author.GlobalConf
         PARAM_ID_PRODUCTION_NAME = PARAM_ID_COM_BARCODE,
         PARAM_BOARD_REVISION = PARAM_ID_HW_REV,
         PARAM_ENABLE_CUSTOM_DESCRIPTION = PARAM_ID_DESCR_CONFIG_ID,
-        RF_FIRMWARE_VERSION = PARAM_ID_SWINF_NRF_VER,
-        RF_FIRMWARE_REVISION = PARAM_ID_SOFT_VER_STR,
+        RF_FIRMWARE_VERSION = PARAM_ID_SOFT_VER,
+        RF_FIRMWARE_REVISION = PARAM_ID_SWINF_REV,
         SLE_SLAVE_RCU_COUNT = PARAM_ID_PIN_BTN_IGNOR,
         PARAM_ID_UIM_AUTOSTART_MODE = PARAM_ID_AZ_CTL_MODE,
         PARAM_ID_UIM_AUTOSTART_TRG_IN = PARAM_ID_AZL_IN,
@@ -666,5 +680,11 @@ namespace Author.GlobalConf
         PARAM_ID_UIM_AUTOSTART_TRG_STD = PARAM_ID_AZL_STD,
         PARAM_ID_UIM_CCD_Autostart = PARAM_ID_ASTRT1_ID,
         UNDEFINED = PARAM_ID_NA,
+        // Names 002's Frontend handlers use
+        PAR_ID_127 = PARAM_ID_DESCR_CONFIG_ID,
+        PAR_ID_147 = PARAM_ID_DESCR_CONFIG_NAME,
+        PARAM_ID_SOS_BUTTON_MODE = PARAM_ID_ALARM_BTN,
+        PARAM_ID_WARNING_BUTTON_MODE = PARAM_ID_USER_WARNING_BTN,
+        PARAM_ID_USER_ALTERNATIVE_SERVICE_BUTTON_MODE = PARAM_ID_ALT_SERV_BTN,
     };
 }

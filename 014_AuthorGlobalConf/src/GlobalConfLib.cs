@@ -98,6 +98,9 @@ public enum AZ_CTL_MODE : short
 	AZ_CTL_MODE_PREHEATER,
 	AZ_CTL_MODE_EXT_KEY,
 	AZ_CTL_MODE_STD_AZ
+	,
+	// Name 002's autostart handlers use
+	AZ_CTL_MODE_CONTROL = AZ_CTL_MODE_STD_AZ,
 };
 
 

@@ -17,6 +17,8 @@ public struct SourcePart
     public SourcePart(byte source) => Value = source;
     public SourcePart(CLIENT_CODE_TYPE source) => Value = (byte)source;
 
+    public static implicit operator SourcePart(CLIENT_CODE_TYPE source) => new(source);
+
     /// <summary>
     /// Код клиента без битов интерфейса.
     /// </summary>

@@ -53,9 +53,11 @@ public sealed class UsbTransportTests
         using var services = Services();
         var manager = UsbManager(services);
 
-        var found = manager.DeviceFound.FirstAsync().Timeout(TimeSpan.FromSeconds(5)).ToTask();
+        // The subscription lives while the device is used: ending it disposes the devices it found.
+        var found = new BlockingCollection<ILowLevelDevice>();
+        using var discovery = manager.DeviceFound.Subscribe(found.Add);
         Assert.True(await manager.SignalStartScanningAsync(CancellationToken.None));
-        using var device = await found;
+        Assert.True(found.TryTake(out var device, TimeSpan.FromSeconds(5)));
         Assert.Equal(new PhysicalAddress(Encoding.ASCII.GetBytes(pty.PortName)), device.Address);
 
         var stream = new CollectingDataStream();

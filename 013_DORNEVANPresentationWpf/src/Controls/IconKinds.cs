@@ -66,4 +66,16 @@ public enum IconKinds
     FileDownloadOutline,
     [Description("file-upload-outline")]
     FileUploadOutline,
+    [Description("reset-tag")]
+    ResetTag,
+    [Description("remove-pair-tag")]
+    RemovePairTag,
+    [Description("phone")]
+    Phone,
+    [Description("learning-mode")]
+    LearningMode,
+    [Description("silent-mode-tag")]
+    SilentModeTag,
+    [Description("factory-mode")]
+    FactoryMode,
 }

@@ -178,6 +178,12 @@ namespace DORNEVAN.Presentation.Wpf.Views
         private void NavigateToCanDeviceDetectorView() => deviceDetectionFrame.Navigate(serviceProvider.GetService<CanDeviceDetectorView>());
 
         /// <summary>
+        /// The application settings page replaces this page; its back button returns to detection.
+        /// </summary>
+        private void NavigateToSettings() => serviceProvider.GetRequiredService<IMainWindow>()
+            .SwitchToView(() => serviceProvider.GetRequiredService<ApplicationSettingsHomeView>(), w => w.SwitchToDeviceDetection());
+
+        /// <summary>
         /// Returns the first menu item whose Tag satisfies the selector; First throws if none
         /// matches, so every tag constant needs a matching menu item. The cast expects every
         /// NavigationViewItem Tag to be a string or null.

@@ -3,5 +3,9 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
 public enum SosButtonMode
 {
     Training,
-    Clear
+    Clear,
+    // Names the handler and 013 use
+    Cleaning = Clear,
+    Reset = Clear,
+    Learning = Training,
 }

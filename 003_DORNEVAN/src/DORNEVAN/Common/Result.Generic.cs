@@ -53,6 +53,11 @@ public readonly struct Result<T>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public bool ErrorIs<TException>() where TException : Exception => Exception is TException;
 
+    /// <summary>
+    /// A failed result carrying the exception, as Result.From.
+    /// </summary>
+    public static Result<T> From(Exception exception) => new(exception);
+
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static implicit operator Result<T>(T value) => new(value);
 

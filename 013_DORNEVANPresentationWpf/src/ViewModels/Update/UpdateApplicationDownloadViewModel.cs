@@ -87,6 +87,6 @@ public class UpdateApplicationDownloadViewModel : AbstractExecutingViewModelWith
             return new UpdateDownloadResult(UpdateDownloadStatus.CrcCheckFailure, updateInfo);
         }
 
-        return new UpdateDownloadResult(UpdateDownloadStatus.Sucess, updateInfo);
+        return new UpdateDownloadResult(UpdateDownloadStatus.Success, updateInfo);
     }
 }

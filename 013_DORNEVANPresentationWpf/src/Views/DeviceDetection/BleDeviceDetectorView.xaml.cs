@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using DORNEVAN.I18N;
 using DORNEVAN.Presentation.Wpf.Controls;
-using DORNEVAN.Presentation.Wpf.Resources;
 using DORNEVAN.Presentation.Wpf.ViewModels;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceDetection.Ble;
 using DORNEVAN.Reactive.Ui.Wpf;

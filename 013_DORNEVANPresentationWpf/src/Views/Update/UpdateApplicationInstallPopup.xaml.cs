@@ -34,7 +34,7 @@ namespace DORNEVAN.Presentation.Wpf.Views.Update
                      .ObserveOn(TaskEx.MainThreadScheduler)
                      .Subscribe(v =>
                       {
-                          if (v.Status != DoingStatus.Success)
+                          if (v.Status != UpdateInstallStatus.Success)
                           {
                               // All install failures share one generic title; unlike the download
                               // step, the status is not broken down further.

@@ -1,16 +1,31 @@
 // Stand-in for ModernWpf's Flyout and FlyoutService (outside code, not served here): the flyout is a
 // Popup that the button it is attached to opens when clicked.
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
 
 namespace ModernWpf.Controls
 {
+    /// <summary>Its content is shown on a themed card below the button.</summary>
+    [ContentProperty(nameof(Content))]
     public class Flyout : Popup
     {
+        private readonly Border card = new() { Padding = new Thickness(12), BorderThickness = new Thickness(1) };
+
         public Flyout()
         {
             StaysOpen = false;
             Placement = PlacementMode.Bottom;
+            card.SetResourceReference(Border.BackgroundProperty, ThemeManager.BackgroundBrushKey);
+            card.SetResourceReference(Border.BorderBrushProperty, ThemeManager.AccentBrushKey);
+            Child = card;
+        }
+
+        public UIElement? Content
+        {
+            get => card.Child;
+            set => card.Child = value;
         }
 
         public void Hide() => IsOpen = false;

@@ -1,3 +1,4 @@
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.v2;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Transport;
@@ -34,8 +35,9 @@ internal sealed class AsyncEventReplyFilter : IReplyFilter
         ref byte ptr = ref MemoryMarshal.GetReference<byte>(line);
 
         UIMPTransport header = Unsafe.As<byte, UIMPTransport>(ref ptr);
-        bool srcCorrect = header.Source.IsValidHeaderResponseForClientByte();
-        bool dstCorrect = header.Destination.IsValidHeaderResponseForServerByte();
+        // A reply comes from a server (byte 0) to a client (byte 1).
+        bool srcCorrect = StmNRFV2Extensions.IsValidHeaderResponseForServerByte((DEST_CODE)header.Source.Source);
+        bool dstCorrect = StmNRFV2Extensions.IsValidHeaderResponseForClientByte((SOURCE_CODE)header.Destination.Dest);
 
         if (!srcCorrect || !dstCorrect)
             return false;

@@ -28,6 +28,6 @@ internal sealed class IglaCentralDispatcherBehavior<TQueryHandler, TQuery, TResp
         return new ValueTask<TResponse>(taskQueue.EnqueueAsync<TResponse>(() =>
         {
             return handlerProxy.HandleAsync(request, cancellationToken).AsTask();
-        }, cancellationToken: cancellationToken));
+        }, cancellationToken));
     }
 }

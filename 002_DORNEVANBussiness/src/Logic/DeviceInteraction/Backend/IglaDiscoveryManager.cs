@@ -762,7 +762,7 @@ internal sealed class IglaDiscoveryManager : IDisposable
             return new DeviceDispatcherDiscover<IglaDevice>(iglaDevice, DeviceDispatcherDiscoverStatus.Discarded);
         }
 
-        IDeviceNameDiscoverer<IglaDevice> deviceNameDiscoverer = this.deviceNameDiscovererProvider.QueryFromDevice(iglaDevice);
+        IDeviceNameDiscoverer deviceNameDiscoverer = this.deviceNameDiscovererProvider.QueryFromDevice(iglaDevice);
 
         // When name discovery fails, the device is neither connected nor added to knownDevices.
         if (!await deviceNameDiscoverer.DiscoverAsync(iglaDevice, cancellationToken).FreeContext())

@@ -25,7 +25,7 @@ internal partial class IglaSession
     public ValueTask<Result<SystemInfoStatus>> GetSTMStateV1Async(CommandArguments argument, CancellationToken cancellationToken)
     {
         if (cancellationToken.IsCancellationRequested)
-            return Result<SystemInfoStatus>.Cancelled(cancellationToken);
+            return Result.Cancelled<SystemInfoStatus>(cancellationToken);
         var header = new UIMP10Header<COMMAND_CODE_NRF>(OverrideSourceCode,
             OverrideDestType ?? DEST_CODE.MAIN_CPU,
             COMMAND_CODE_NRF.GET_STM_STATE);
@@ -112,7 +112,7 @@ internal partial class IglaSession
         CancellationToken cancellationToken)
     {
         if (cancellationToken.IsCancellationRequested)
-            return Result<DateTime>.Cancelled(cancellationToken);
+            return Result.Cancelled<DateTime>(cancellationToken);
         var struc = new CompositeProtocolCommand<UIMP10Header<COMMAND_CODE_NRF>,
             SingleDataLittleEndian<FW_VERSION, byte>>(new UIMP10Header<COMMAND_CODE_NRF>(OverrideSourceCode,
                 OverrideDestType ?? DEST_CODE.MAIN_CPU,
@@ -135,7 +135,7 @@ internal partial class IglaSession
         CancellationToken cancellationToken)
     {
         if (cancellationToken.IsCancellationRequested)
-            return Result<string>.Cancelled(cancellationToken);
+            return Result.Cancelled<string>(cancellationToken);
         var header = new UIMP10Header<COMMAND_CODE_NRF>(OverrideSourceCode,
             OverrideDestType ?? DEST_CODE.MAIN_CPU,
             COMMAND_CODE_NRF.GET_DESCR_NAME);
@@ -179,7 +179,7 @@ internal partial class IglaSession
     private ValueTask<Result<FirmwareNumericVersion>> GetNRFVersionV1Async(CommandArguments argument,
         CancellationToken cancellationToken)
     {
-        if (cancellationToken.IsCancellationRequested) return Result<FirmwareNumericVersion>.Cancelled(cancellationToken);
+        if (cancellationToken.IsCancellationRequested) return Result.Cancelled<FirmwareNumericVersion>(cancellationToken);
         var struc = new CompositeProtocolCommand<UIMP10Header<COMMAND_CODE_NRF>,
             SingleDataLittleEndian<FW_VERSION, byte>>(new UIMP10Header<COMMAND_CODE_NRF>(OverrideSourceCode,
             OverrideDestType ?? DEST_CODE.BLUETOOTH,
@@ -204,7 +204,7 @@ internal partial class IglaSession
         CancellationToken cancellationToken)
     {
         if (cancellationToken.IsCancellationRequested)
-            return Result<CMD_NRF_ID_MODE>.Cancelled(cancellationToken);
+            return Result.Cancelled<CMD_NRF_ID_MODE>(cancellationToken);
         var header = new UIMP10Header<COMMAND_CODE_NRF>(OverrideSourceCode,
             OverrideDestType ?? DEST_CODE.BLUETOOTH,
             COMMAND_CODE_NRF.GET_NRF_STATUS);

@@ -205,7 +205,7 @@ partial class IglaSession
         // IgnoreButtonTrainingStartParser10. Clear, stop and subscribe resolve to a plain Result.
         var parser =
             new DeserializationPipeline<UIMP10EventIdPrepass, IgnoreButtonTrainingStartParser10, int>(
-                new UIMP10EventIdPrepass(new UIMP10HeaderPrepass<COMMAND_CODE_UIMP>(command.Header), command.EventId));
+                new UIMP10EventIdPrepass(new UIMP10HeaderPrepass<COMMAND_CODE_UIMP>(command.Header), command.EventId), default);
 
         var operation = new DeviceOperation<int>(Device);
         var transport = PrepareCommand.FromStruct(Device, command);

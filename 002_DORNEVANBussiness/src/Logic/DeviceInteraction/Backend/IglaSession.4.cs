@@ -9,6 +9,7 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserializatio
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Buffers;
+using DORNEVAN.Common.Logging;
 using DORNEVAN.Transport;
 using Author.GlobalConf;
 using IglaLib;
@@ -104,15 +105,15 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
             var written = 0;
             // A result without a value is treated as a failed write. It is logged and returned as
             // InvalidOperation.
-            var result = await SendPacket(packet, timings, cancellationToken);
-            if (!result.HasValue)
+            var result = await CallSetFileDataPacket20Async(packet, timings, cancellationToken);
+            if (!result)
             {
-                Log.Error("Unable write packet directly to Iglax");
+                logger.ZeroLogError("Unable write packet directly to Iglax");
                 return Result.InvalidOperation<int>($"Unable write packet to Iglax");
             }
             // Counts only payload bytes, so callers can add these results up to track progress
             // through the file.
-            written += packet.DataLength;
+            written += packet.Size;
             return written;
         }
 
@@ -126,7 +127,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
             int written = 0;
             var split = buffer.Length - Faults.MaxBinSize;
 
-            var source = packet.DataLength;
+            var source = packet.Size;
 
             while (source > 0)
             {
@@ -134,7 +135,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
                 // Faults.MaxBinSize in the buffer.
                 var left = Math.Min(source, Faults.MaxBinSize - written);
 
-                Buffer.BlockCopy(packet.Data, written, buffer, 0, left);
+                packet.Data.AsReadOnlySpan().Slice(written, left).CopyTo(buffer);
 
 
                 source -= left;
@@ -144,10 +145,10 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
                 {
                     if (written == Faults.MaxBinSize)
                     {
-                        var result = await SendPacket(packet, timings);
-                        if (!result.HasValue)
+                        var result = await DownloadFileAsync(packet, timings, cancellationToken);
+                        if (!result)
                         {
-                            Log.Error("Unable write packet directly to Iglax");
+                            logger.ZeroLogError("Unable write packet directly to Iglax");
                             return Result.InvalidOperation<int>($"Unable write packet to Iglax");
                         }
 
@@ -156,10 +157,10 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
                     }
                     else
                     {
-                        var result = await SendPacket(packet, timings);
-                        if (!result.HasValue)
+                        var result = await DownloadFileAsync(packet, timings, cancellationToken);
+                        if (!result)
                         {
-                            Log.Error("Unable write packet to Iglax");
+                            logger.ZeroLogError("Unable write packet to Iglax");
                             return Result.InvalidOperation<int>($"Unable write packet to Iglax");
                         }
 

@@ -6,6 +6,7 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.UIMP;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP10;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Parameters;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
@@ -59,7 +60,7 @@ internal partial class IglaSession
 
     /// <summary>
     /// This is the status read for devices that are not Platform X. It sends a GetStatus frame in
-    /// the work group and parses the reply with StmStateParser.
+    /// the work group and parses the reply with GetSTMStateParser10.
     /// </summary>
     private async ValueTask<Result<SystemInfoStatus>> GetStmStateV20Async(CommandArguments argument,
         CancellationToken cancellationToken)
@@ -82,7 +83,7 @@ internal partial class IglaSession
         // The prepass is built from the same header instance that is serialized below, so the
         // response is read against this exact request. Building a second header for either side
         // would let the two drift apart.
-        DeserializationPipeline<UIMP20HeaderPrepass<CMD_BOOT_ID>, StmStateParser,
+        DeserializationPipeline<UIMP20HeaderPrepass<CMD_BOOT_ID>, GetSTMStateParser10,
             SystemInfoStatus>
             responseParser = new(new UIMP20HeaderPrepass<CMD_BOOT_ID>(getStatusHeader.Header), default);
 
@@ -305,6 +306,7 @@ internal partial class IglaSession
     }
 
     private async ValueTask<Result<SettingWriteResponse<T>>> SetParamV2Async<T>(SettingWriteRequest<T> request, CancellationToken cancellationToken)
+        where T : struct
     {
         if (cancellationToken.IsCancellationRequested)
         {

@@ -33,14 +33,14 @@ internal partial class IglaSession
         // packet.Data is sent as is, with no framing or stuffing here, so it must already be in
         // wire form.
         var err = await Device.SendPreparedCommandAsync(packet.Data, timings.SendTimeout, cancellationToken);
-        if (!err.Success)
+        if (!err.IsSuccess)
         {
             return new InvalidOperationException("Packet lost while sending data to device", err.Exception);
         }
 
         var response =
             await Device.Responses.WaitNextAsync(timings.WaitResponseTimeout, cancellationToken);
-        if (!response.Success)
+        if (!response.HasValue)
         {
             return new InvalidOperationException("Packet lost while waiting for response from device");
         }
@@ -78,8 +78,8 @@ internal partial class IglaSession
         var dest = OverrideDestType ?? DEST_CODE.IGLA;
 
         var queryConfiguration =
-            new RunCommandV2<CMD_STM_ID, CMD_STATUS>(source: source, dest: new DestinationPart(dest), group: CMD_GROUP_ID.CMD_GROUP2_STM,
-                cmd: CMD_STM_ID.CMD_STM_ID_5_TRAINING_WARNING_BUTTON, opt: CMD_STATUS.CMD_STATUS_1_START);
+            new RunCommandV2<CMD_STM_ID, CMD_STATUS>(source, new DestinationPart(dest), CMD_GROUP_ID.CMD_GROUP2_STM,
+                CMD_STM_ID.CMD_STM_ID_5_TRAINING_WARNING_BUTTON, CMD_STATUS.CMD_STATUS_1_START);
 
         // The prepass is built from the request's own header, so the reply must match the command
         // that was sent.
@@ -93,7 +93,7 @@ internal partial class IglaSession
 
         var configurationResult =
             await device.ExecuteAsync(innerData, pipeline, argument, cancellationToken);
-        if (!configurationResult.Success)
+        if (!configurationResult.IsSuccess)
         {
             // A failed Result is expected to carry its Exception.
             return Result.Error(configurationResult.Exception!);

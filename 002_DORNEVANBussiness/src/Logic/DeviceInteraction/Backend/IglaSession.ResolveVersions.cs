@@ -17,7 +17,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 
 partial class IglaSession
 {
-    private async ValueTask<Result<FirmwareNumericVersion>> GetNRFVersionFromServiceAsync(
+    internal async ValueTask<Result<FirmwareNumericVersion>> GetNRFVersionFromServiceAsync(
         CancellationToken cancellationToken)
     {
         // Cancellation is checked before ReconnectAsync, so a cancelled call never starts a
@@ -45,7 +45,7 @@ partial class IglaSession
         return FirmwareNumericVersion.FromData(dataRead.Value.AsReadOnlySpan());
     }
 
-    private async ValueTask<Result<DateTime>> GetNRFRevisionFromServiceAsync(CancellationToken cancellationToken)
+    internal async ValueTask<Result<DateTime>> GetNRFRevisionFromServiceAsync(CancellationToken cancellationToken)
     {
         if (cancellationToken.IsCancellationRequested)
             return new OperationCanceledException(cancellationToken);
@@ -166,7 +166,7 @@ partial class IglaSession
         // The wired reply is decoded as an STM hex date. The BLE path decodes the
         // software-revision service with NRFFirmwareFeatures, so the same value has two encodings
         // depending on transport.
-        return STMFirmwareDateVersion.FromHexData(getRevision.Value.Data).Date;
+        return STMFirmwareDateVersion.FromHexData(getRevision.Value.Data, 0).Date;
     }
 
     private async ValueTask<Result<string>> GetSerialNumberFromNRF52ServiceAsync(

@@ -229,7 +229,7 @@ internal partial class IglaSession
     var response = await this.GetParamAsync(request, cancellationToken);
     // A failed read is not passed on as a failure. The caller gets InvalidVersion and has to
     // compare against it to detect the error.
-    if (response.Failure)
+    if (response.IsFailed)
       return FirmwareNumericVersion.InvalidVersion;
 
     // The version starts after the first byte of the response data. For example, data [h, a, b, c]
@@ -327,6 +327,7 @@ internal partial class IglaSession
   }
 
   public ValueTask<Result<SettingWriteResponse<T>>> SetParamAsync<T>(SettingWriteRequest<T> argument, CancellationToken cancellationToken)
+    where T : struct
   {
     if (cancellationToken.IsCancellationRequested)
       return Result.Cancelled<SettingWriteResponse<T>>($"Set param request for [{argument.Destination}]:[{argument.Parameter}] has been cancelled", cancellationToken);

@@ -214,8 +214,8 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
                         UIMP20HeaderPrepass<PARAM_ID>,
                         ByteMappedParser<TRG>,
                         TRG>(
-                header: new UIMP20HeaderPrepass<PARAM_ID>(in commandBody.Header),
-                parser: default)
+                new UIMP20HeaderPrepass<PARAM_ID>(in commandBody.Header),
+                default)
                 .Deserialize((Span<byte>)responseResult.Value);
 
             if (!response)

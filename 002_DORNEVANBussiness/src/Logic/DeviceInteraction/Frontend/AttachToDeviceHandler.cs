@@ -1,6 +1,5 @@
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Common.Logging;
-using DORNEVAN.Extension.System.Threading.Tasks;
 using DORNEVAN.Mediator;
 using Microsoft.Extensions.Logging;
 

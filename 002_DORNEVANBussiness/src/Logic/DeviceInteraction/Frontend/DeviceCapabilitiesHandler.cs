@@ -49,10 +49,10 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         }
 
         var device = sessionResult.Value.Device;
-        var deviceType = device.NRFDeviceType.Value;
-        var bootloader = device.BootloaderMode.Value;
-        var nrfVersion = device.NRFVersion.Value;
-        var stmVersion = device.STMVersion.Value;
+        var deviceType = device.NRFDeviceType;
+        var bootloader = device.BootloaderModeProperty.Value;
+        var nrfVersion = device.NRFVersionProperty.Value;
+        var stmVersion = device.STMVersionProperty.Value;
 
         // Both masks start empty and only gain bits, so a device that matches no rule reports
         // NoCaps in both.
@@ -183,30 +183,30 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (device.DeviceType.isNRFOnlyDevice())
             return stm.GreatherOrEqualsTo(1, 0);
 
-        if (device.IsAutostartFamilyDescriptor)
+        if (device.IsAutostartFamilyDescriptor())
         {
             var stmVersionQualified = stm.GreatherOrEqualsTo(1, 3);
             var nrfVersionAccepted = nrf.GreatherOrEqualsTo(6, 1);
             return stmVersionQualified && nrfVersionAccepted;
         }
 
-        if (device.IsKeylessBlockFamilyDescriptor)
+        if (device.IsKeylessBlockFamilyDescriptor())
         {
             var stmVersionQualified = stm.GreatherOrEqualsTo(3, 5);
             var nrfVersionAccepted = nrf.GreatherOrEqualsTo(7, 1);
             return stmVersionQualified && nrfVersionAccepted;
         }
 
-        if (device.IsZondFamilyDecriptor)
+        if (device.IsZondFamilyDecriptor())
             return true;
 
-        if (device.IsIglaXFamilyDescriptor)
+        if (device.IsIglaXFamilyDescriptor())
             return true;
 
-        if (device.IsIglaMFamilyDescriptor)
+        if (device.IsIglaMFamilyDescriptor())
             return true;
 
-        if (device.IsIglaSlaveFamilyDescriptor)
+        if (device.IsIglaSlaveFamilyDescriptor())
             return true;
 
         if (device.IsDeviceType(DEVICE.DEVICE_MINI_IGLA_S_INTER))
@@ -232,30 +232,30 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (device.DeviceType.isNRFOnlyDevice())
             return stm.GreatherOrEqualsTo(1, 0);
 
-        if (device.IsAutostartFamilyDescriptor)
+        if (device.IsAutostartFamilyDescriptor())
         {
             var stmVersionQualified = stm.GreatherOrEqualsTo(1, 3);
             var nrfVersionAccepted = nrf.GreatherOrEqualsTo(6, 1);
             return stmVersionQualified && nrfVersionAccepted;
         }
 
-        if (device.IsKeylessBlockFamilyDescriptor)
+        if (device.IsKeylessBlockFamilyDescriptor())
         {
             var stmVersionQualified = stm.GreatherOrEqualsTo(3, 5);
             var nrfVersionAccepted = nrf.GreatherOrEqualsTo(7, 1);
             return stmVersionQualified && nrfVersionAccepted;
         }
 
-        if (device.IsZondFamilyDecriptor)
+        if (device.IsZondFamilyDecriptor())
             return true;
 
-        if (device.IsIglaXFamilyDescriptor)
+        if (device.IsIglaXFamilyDescriptor())
             return true;
 
-        if (device.IsIglaMFamilyDescriptor)
+        if (device.IsIglaMFamilyDescriptor())
             return true;
 
-        if (device.IsIglaSlaveFamilyDescriptor)
+        if (device.IsIglaSlaveFamilyDescriptor())
             return true;
 
         if (device.IsDeviceType(DEVICE.DEVICE_MINI_IGLA_S_INTER))
@@ -273,7 +273,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         // condition that has already been applied.
         if (device.DeviceType == DEVICE.DEVICE_nRF_MINI_S)
             return false;
-        if (device.IsIglaSilverFamilyDescriptor && device.IsNRF52Device)
+        if (device.IsIglaSilverFamilyDescriptor() && device.IsNRF52Device())
             return false;
 
         return true;
@@ -284,7 +284,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (bootloaderMode)
             return false;
 
-        return device.IsAutostartFamilyDescriptor || device.IsIglaXFamilyDescriptor;
+        return device.IsAutostartFamilyDescriptor() || device.IsIglaXFamilyDescriptor();
     }
 
     private static bool IsKeyCalculationLearningModeFeatureSupported(DeviceTypeIdentity device, bool bootloaderMode)
@@ -297,7 +297,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (device.DeviceType.isNRFOnlyDevice())
             return false;
 
-        if (device.IsAutostartFamilyDescriptor)
+        if (device.IsAutostartFamilyDescriptor())
             return false;
 
         return true;
@@ -330,7 +330,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
             return version.GreatherOrEqualsTo(1, 0);
 
         // Platform X devices need STM 1.0 here, while other non-nRF-only devices need 3.11.
-        if (deviceType.IsPlatformXFamilyDescriptor && version.GreatherOrEqualsTo(1, 0))
+        if (deviceType.IsPlatformXDevice() && version.GreatherOrEqualsTo(1, 0))
             return true;
 
         return version.GreatherOrEqualsTo(3, 11);
@@ -338,19 +338,19 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
 
     private static bool IsLearningModeFeatureSupported(DeviceTypeIdentity identity)
     {
-        if (identity.IsKeylessBlockFamilyDescriptor)
+        if (identity.IsKeylessBlockFamilyDescriptor())
             return false;
 
-        if (identity.IsAutostartFamilyDescriptor)
+        if (identity.IsAutostartFamilyDescriptor())
             return false;
 
-        if (identity.IsZondFamilyDecriptor)
+        if (identity.IsZondFamilyDecriptor())
             return false;
 
-        if (identity.IsPlatformXFamilyDescriptor)
+        if (identity.IsPlatformXDevice())
             return false;
 
-        if (identity.IsPelvitixLegacyFamilyDecriptor)
+        if (identity.IsPelvitixLegacyFamilyDecriptor())
             return false;
 
         if (identity.IsDeviceType(DEVICE.DEVICE_MINI_IGLA_S_INTER))
@@ -359,7 +359,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (identity.DeviceType.isNRFOnlyDevice())
             return false;
 
-        if (identity.IsIglaSilverFamilyDescriptor && identity.IsNRF52Device)
+        if (identity.IsIglaSilverFamilyDescriptor() && identity.IsNRF52Device())
             return false;
 
         return true;
@@ -367,19 +367,19 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
 
     private static bool IsPanicButtonFeatureSupported(DeviceTypeIdentity identity)
     {
-        if (identity.IsKeylessBlockFamilyDescriptor)
+        if (identity.IsKeylessBlockFamilyDescriptor())
             return false;
 
-        if (identity.IsAutostartFamilyDescriptor)
+        if (identity.IsAutostartFamilyDescriptor())
             return false;
 
-        if (identity.IsZondFamilyDecriptor)
+        if (identity.IsZondFamilyDecriptor())
             return false;
 
-        if (identity.IsPlatformXFamilyDescriptor)
+        if (identity.IsPlatformXDevice())
             return false;
 
-        if (identity.IsPelvitixLegacyFamilyDecriptor)
+        if (identity.IsPelvitixLegacyFamilyDecriptor())
             return false;
 
         if (identity.IsDeviceType(DEVICE.DEVICE_MINI_IGLA_S_INTER))
@@ -388,7 +388,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (identity.DeviceType.isNRFOnlyDevice())
             return false;
 
-        if (identity.IsIglaSilverFamilyDescriptor && identity.IsNRF52Device)
+        if (identity.IsIglaSilverFamilyDescriptor() && identity.IsNRF52Device())
             return false;
 
         return true;
@@ -404,9 +404,9 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (identity.DeviceType.isNRFOnlyDevice())
             return false;
 
-        var valid = !identity.IsZondFamilyDecriptor;
-        var valid2 = !identity.IsAutostartFamilyDescriptor;
-        var valid3 = !identity.IsIglaMFamilyDescriptor;
+        var valid = !identity.IsZondFamilyDecriptor();
+        var valid2 = !identity.IsAutostartFamilyDescriptor();
+        var valid3 = !identity.IsIglaMFamilyDescriptor();
         var valid4 = !identity.IsDeviceType(DEVICE.DEVICE_MINI_IGLA_S_INTER);
         var valid5 = !identity.IsDeviceType(DEVICE.DEVICE_IGLA_X2_MINI);
 
@@ -424,9 +424,9 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         // Phone pairing requires modern pairing, so PhonesPairing is never reported without
         // ModernPairinig.
         var modernPairing = IsModernPairingFeatureSupported(identity, nrfVersion);
-        var valid1 = !identity.IsAutostartFamilyDescriptor;
-        var valid2 = !identity.IsZondFamilyDecriptor;
-        var valid3 = !identity.IsIglaMFamilyDescriptor;
+        var valid1 = !identity.IsAutostartFamilyDescriptor();
+        var valid2 = !identity.IsZondFamilyDecriptor();
+        var valid3 = !identity.IsIglaMFamilyDescriptor();
 
         return modernPairing && valid1 && valid2 && valid3;
     }
@@ -453,7 +453,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (identity.DeviceType.isNRFOnlyDevice())
             return false;
 
-        if (identity.IsIglaXFamilyDescriptor)
+        if (identity.IsIglaXFamilyDescriptor())
             return true;
 
         return nrfVersion >= (7, 9);
@@ -463,7 +463,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
     {
         // The IglaM family is accepted before the STM 3.9 requirement and the other exclusions are
         // checked.
-        if (identity.IsIglaMFamilyDescriptor)
+        if (identity.IsIglaMFamilyDescriptor())
             return true;
 
         if (identity.IsDeviceType(DEVICE.DEVICE_nRF_MINI_S))
@@ -476,15 +476,15 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
             return false;
 
         var isRequiredVersion = stmVersion.GreatherOrEqualsTo(3, 9);
-        var valid1 = !identity.IsAutostartFamilyDescriptor;
-        var valid2 = !identity.IsIglaXFamilyDescriptor;
-        var valid3 = !identity.IsZondFamilyDecriptor;
-        var valid4 = !identity.IsKeylessBlockFamilyDescriptor;
+        var valid1 = !identity.IsAutostartFamilyDescriptor();
+        var valid2 = !identity.IsIglaXFamilyDescriptor();
+        var valid3 = !identity.IsZondFamilyDecriptor();
+        var valid4 = !identity.IsKeylessBlockFamilyDescriptor();
         var valid5 = !identity.IsDeviceType(DEVICE.DEVICE_MINI_IGLA_S_INTER);
         var valid6 = !identity.DeviceType.isNRFOnlyDevice();
         // Excludes only the combination of Silver family and NRF52; either one on its own still
         // passes.
-        var valid7 = !identity.IsIglaSilverFamilyDescriptor || !identity.IsNRF52Device;
+        var valid7 = !identity.IsIglaSilverFamilyDescriptor() || !identity.IsNRF52Device();
 
         return isRequiredVersion && valid1 && valid2 && valid3 && valid4 && valid5 && valid6 && valid7;
     }
@@ -514,7 +514,7 @@ internal sealed class DeviceCapabilitiesHandler : IQueryHandler<DeviceCapabiliti
         if (stmVersion < new ValueTuple<int, int>(3, 11))
             return false;
         
-        if (identity.IsIglaSlaveFamilyDescriptor)
+        if (identity.IsIglaSlaveFamilyDescriptor())
             return true;
             
         return false;

@@ -1,6 +1,7 @@
 using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
+using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Mediator;
 using System;
 using System.Threading;
@@ -23,13 +24,17 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
         /// </summary>
         public async ValueTask<IgnoreButtonResponse> HandleAsync(IgnoreButtonRequest request, CancellationToken ct)
         {
-            var session = connectionManager.SessionFromCurrentDevice();
+            var sessionResult = connectionManager.SessionFromCurrentDevice();
+            if (!sessionResult)
+                return new IgnoreButtonResponse(IgnoreModeStatus.Error, default(IgnoreModeSupplement), 0);
+            var session = sessionResult.Value;
+            var arguments = new CommandArguments { DeviceTimings = DeviceTimings.Default };
 
             switch (request.Mode)
             {
                 case IgnoreButtonMode.Clear:
                 {
-                    var result = await session.IgnoreButtonClearAsync(ct);
+                    var result = ToStatus(await session.IgnoreButtonClearAsync(arguments, ct));
                     // Clear, Deactivation and Status return only the session result, with a
                     // default supplement and a zero third field; only Activation hands back a
                     // response built by the session itself.
@@ -37,17 +42,19 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
                 }
                 case IgnoreButtonMode.Activation:
                 {
-                    var result = await session.IgnoreButtonStartAsync(DeviceTimings.Default, ct);
-                    return result;
+                    var result = await session.IgnoreButtonStartAsync(arguments, ct);
+                    return result
+                        ? new IgnoreButtonResponse(IgnoreModeStatus.Success, IgnoreModeSupplement.HasTimeout, result.Value)
+                        : new IgnoreButtonResponse(ToStatus(result.Exception), default(IgnoreModeSupplement), 0);
                 }
                 case IgnoreButtonMode.Deactivation:
                 {
-                    var result = await session.IgnoreButtonStopAsync(DeviceTimings.Default, ct);
+                    var result = ToStatus(await session.IgnoreButtonStopAsync(arguments, ct));
                     return new IgnoreButtonResponse(result, default(IgnoreModeSupplement), 0);
                 }
                 case IgnoreButtonMode.Status:
                 {
-                    var result = await session.IgnoreButtonStatusAsync(DeviceTimings.Default, ct);
+                    var result = ToStatus(await session.IgnoreButtonStatusAsync(arguments, ct));
                     return new IgnoreButtonResponse(result, default(IgnoreModeSupplement), 0);
                 }
                 // A mode outside the four handled values fails loudly instead of returning an
@@ -56,5 +63,14 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
                     throw new InvalidOperationException("Unknown request type");
             }
         }
+
+        private static IgnoreModeStatus ToStatus(Result result) => result ? IgnoreModeStatus.Success : ToStatus(result.Exception);
+
+        private static IgnoreModeStatus ToStatus(Exception? exception) => exception switch
+        {
+            OperationCanceledException => IgnoreModeStatus.Cancelled,
+            NotSupportedException => IgnoreModeStatus.NotSupported,
+            _ => IgnoreModeStatus.Error,
+        };
     }
 }

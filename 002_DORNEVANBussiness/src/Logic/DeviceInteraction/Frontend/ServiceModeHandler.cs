@@ -3,6 +3,7 @@ using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Common;
 using DORNEVAN.Mediator;
+using SERVICE_MODE = Author.GlobalConf.SERVICE_MODE_TYPE;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
 
@@ -28,10 +29,10 @@ internal sealed class ServiceModeHandler(IglaConnectionManager connectionManager
             return sessionResult.Exception!;
         }
 
-        var settingRequest = new SettingWriteRequest<Author.GlobalConf.SERVICE_MODE>
+        var settingRequest = new SettingWriteRequest<SERVICE_MODE>
         {
-            Destination = Author.GlobalConf.DEST_CODE.PATIENT_SIDE,
-            Parameter = Author.GlobalConf.PARAM_ID.SERVICE_MODE_ID,
+            Destination = DEST_CODE.PATIENT_SIDE,
+            Parameter = PARAM_ID.SERVICE_MODE_ID,
             Data = ConvertToAuthorRequest(request.Mode)
         };
 
@@ -52,25 +53,25 @@ internal sealed class ServiceModeHandler(IglaConnectionManager connectionManager
     /// Unknown has no device value and throws, so such a request throws out of HandleAsync instead
     /// of returning a failed result.
     /// </summary>
-    internal static Author.GlobalConf.SERVICE_MODE ConvertToAuthorRequest(ServiceModeType mode)
+    internal static SERVICE_MODE ConvertToAuthorRequest(ServiceModeType mode)
         => mode switch
         {
-            ServiceModeType.DisableServiceMode => Author.GlobalConf.SERVICE_MODE.DIS,
-            ServiceModeType.EnableServiceMode => Author.GlobalConf.SERVICE_MODE.EN,
-            ServiceModeType.TransportMode => Author.GlobalConf.SERVICE_MODE.TRANSPORT,
+            ServiceModeType.DisableServiceMode => SERVICE_MODE.DIS,
+            ServiceModeType.EnableServiceMode => SERVICE_MODE.EN,
+            ServiceModeType.TransportMode => SERVICE_MODE.TRANSPORT,
             _ => throw new InvalidOperationException()
         };
 
     /// <summary>
     /// A reply value outside these four throws rather than returning a failure.
     /// </summary>
-    internal static ServiceModeType ConvertToDomain(Author.GlobalConf.SERVICE_MODE mode)
+    internal static ServiceModeType ConvertToDomain(SERVICE_MODE mode)
         => mode switch
         {
-            Author.GlobalConf.SERVICE_MODE.DIS => ServiceModeType.DisableServiceMode,
-            Author.GlobalConf.SERVICE_MODE.EN => ServiceModeType.EnableServiceMode,
-            Author.GlobalConf.SERVICE_MODE.TRANSPORT => ServiceModeType.TransportMode,
-            Author.GlobalConf.SERVICE_MODE.IGNORE => ServiceModeType.Unknown,
+            SERVICE_MODE.DIS => ServiceModeType.DisableServiceMode,
+            SERVICE_MODE.EN => ServiceModeType.EnableServiceMode,
+            SERVICE_MODE.TRANSPORT => ServiceModeType.TransportMode,
+            SERVICE_MODE.IGNORE => ServiceModeType.Unknown,
             _ => throw new InvalidOperationException()
         };
 }

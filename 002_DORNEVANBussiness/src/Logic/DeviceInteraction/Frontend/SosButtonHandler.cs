@@ -34,9 +34,9 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
                 return Result.Error(session.Exception);
             }
             var s = session.Value;
-            // Only Cleaning mode runs the session's SOS training command with default arguments.
-            // Every other mode writes the SOS mode parameter through SosTraining.
-            if (request.Mode != SosButtonMode.Cleaning)
+            // Cleaning mode writes the SOS mode parameter through SosTraining (0xFF, the
+            // not-programmed marker); every other mode runs the session's SOS training command.
+            if (request.Mode == SosButtonMode.Cleaning)
             {
                 return SosTraining(s, cancellationToken);
             }

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Async;
 using Reactive;
 using Sidecar;
+using Sidecar.Tags;
 using System.Reactive.Disposables;
 using Threading;
 using Reactive.Ui;

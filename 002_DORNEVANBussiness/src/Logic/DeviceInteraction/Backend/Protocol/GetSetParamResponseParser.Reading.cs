@@ -29,4 +29,16 @@ internal readonly ref partial struct GetSetParamResponseParser
 
     public byte[] GetBytesLittleEndian()
         => Length == 0 ? [] : MemoryMarshal.CreateReadOnlySpan(ref Unsafe.Add(ref dataPtr, 1), Length).ToArray();
+
+    /// <summary>
+    /// The value read as T (little-endian); a shorter value is padded with zero bytes.
+    /// </summary>
+    public T GetDeserializedData<T>()
+    {
+        Span<byte> buffer = stackalloc byte[Unsafe.SizeOf<T>()];
+        buffer.Clear();
+        var value = GetBytesLittleEndian();
+        value.AsSpan(0, Math.Min(value.Length, buffer.Length)).CopyTo(buffer);
+        return Unsafe.ReadUnaligned<T>(ref MemoryMarshal.GetReference(buffer));
+    }
 }

@@ -11,7 +11,6 @@ using IglaLib;
 using HexLib.Binary;
 using DORNEVAN.Mediator;
 using Author.GlobalConf;
-using DORNEVAN.Transport.Interfaces;
 
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;

@@ -12,7 +12,6 @@ using DORNEVAN.Mediator;
 
 using Author.GlobalConf;
 
-using DotNext;
 
 using Gress;
 
@@ -67,7 +66,7 @@ internal abstract class BasePlatformXFlashingService : ILegacyFlashingService<Fl
 		// check later uses them.
 		DeviceTypeIdentity deviceType   = session.Device.NRFDeviceType;
 		FirmwareNumericVersion  nrfVersion  = session.Device.NRFVersionProperty.Value;
-		CMD_NRF_ID_MODE?     lastTryMode = session.Device.BootloaderModeProperty.Value;
+		var     lastTryMode = session.Device.BootloaderModeProperty.Value;
 
 		await mediator.PublishNotificationAsync(new FlashDeviceStageStatusNotification<FlashClassicStage>(FlashClassicStage.StageJumpToBootloader, StageStatus.InProgress));
 
@@ -101,7 +100,7 @@ internal abstract class BasePlatformXFlashingService : ILegacyFlashingService<Fl
 		// least 7.9. It goes after erase and before the first block is written.
 		if (deviceType.IsDeviceWithoutNRF() == false && nrfVersion.GreatherOrEqualsTo(7, 9))  
 		{
-			await session.ModeChangedAsync(ModeChangedSingleArg);
+			await session.ModeChangedAsync(ModeChangedSingleArg, cancellationToken);
 		}
 
 		StageResult writeFlashResult = await WriteFirmwareAsync(session, request.Metadata, request.Binaries, cancellationToken); 

@@ -58,7 +58,7 @@ internal sealed class GenericPlatformXFlashingService : BasePlatformXFlashingSer
         StageResult currentStageResult = StageResult.Success;
 
         // Если устройство в режиме приложения, перезагружаем его в bootloader
-        if (statusResult.Value == SystemInfoStatus.InApplication)
+        if (statusResult.Value == SystemInfoStatus.Application)
         {
             currentStageResult = await RequestResetAsync(
                 session,
@@ -194,7 +194,7 @@ internal sealed class GenericPlatformXFlashingService : BasePlatformXFlashingSer
             Input = new RebootData(status)
         };
 
-        var command = new RebootUIMPCommand(session.Device, silentMode: false);
+        var command = new RebootUIMPCommand(session.Device, isFSDevice: false);
 
         var result = await command.ExecuteAsync(
             args,

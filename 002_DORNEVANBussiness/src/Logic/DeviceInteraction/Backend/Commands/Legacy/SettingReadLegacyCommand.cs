@@ -84,7 +84,7 @@ internal readonly struct SettingReadLegacyCommand :
             // On the final attempt the stage-specific error is returned first, wrapping the cause
             // even when that cause is a cancellation. With maxRetryCount 2, this applies when
             // currentRetry is 1.
-            if (currentRetry >= maxRetryCount - 1 && connectingResult.IsFailure)
+            if (currentRetry >= maxRetryCount - 1 && connectingResult.IsFailed)
             {
                 return new InvalidOperationException(
                     String.Format(ReconnectionError, parameterId),
@@ -98,14 +98,14 @@ internal readonly struct SettingReadLegacyCommand :
             }
 
             // Any other failure goes back to reconnecting on the next attempt.
-            if (connectingResult.IsFailure)
+            if (connectingResult.IsFailed)
             {
                 continue;
             }
             
             // State: Sending data
             Result sendingResult = await StateSendingData(preparedCommand, deviceTimings, ct);
-            if (currentRetry >= maxRetryCount - 1 && sendingResult.IsFailure)
+            if (currentRetry >= maxRetryCount - 1 && sendingResult.IsFailed)
             {
                 return new InvalidOperationException(String.Format(SendError, parameterId), sendingResult.Exception);
             }
@@ -115,7 +115,7 @@ internal readonly struct SettingReadLegacyCommand :
                 return new OperationCanceledException(String.Format(CancelledError, parameterId), ct);
             }
 
-            if (sendingResult.IsFailure)
+            if (sendingResult.IsFailed)
             {
                 continue;
             }
@@ -123,7 +123,7 @@ internal readonly struct SettingReadLegacyCommand :
             // State: Waiting for result
             Result<DeviceData> responseWaitingResult =
                 await StateWaitingResult(deviceTimings, ct);
-            if (currentRetry >= maxRetryCount - 1 && responseWaitingResult.IsFailure)
+            if (currentRetry >= maxRetryCount - 1 && responseWaitingResult.IsFailed)
             {
                 return new InvalidOperationException(
                     String.Format(ReceiveNextError, parameterId),
@@ -135,20 +135,20 @@ internal readonly struct SettingReadLegacyCommand :
                 return new OperationCanceledException(String.Format(CancelledError, parameterId), ct);
             }
 
-            if (responseWaitingResult.IsFailure)
+            if (responseWaitingResult.IsFailed)
             {
                 continue;
             }
             
             // State: Parsing Response
             Result<SettingReadResponse> responseParsingResult =
-                StateParsingResponse(parameters.Source, request, in responseWaitingResult.Value);
+                StateParsingResponse(parameters.Source, request, responseWaitingResult.Value);
             if (responseParsingResult.IsSuccess)
             {
                 return responseParsingResult;
             }
             
-            if (currentRetry >= maxRetryCount - 1 && responseParsingResult.IsFailure)
+            if (currentRetry >= maxRetryCount - 1 && responseParsingResult.IsFailed)
             {
                 return new InvalidOperationException(
                     String.Format(ParsingError, parameterId),

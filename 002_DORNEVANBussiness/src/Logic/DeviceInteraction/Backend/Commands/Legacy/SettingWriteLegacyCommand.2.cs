@@ -93,13 +93,12 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
           if (parser.IsParamSecuredOrNotExist)
             return new InvalidOperationException(string.Format(ReceiveNextError, parameterId));
 
-          // T.Parse receives the whole span after the Igla header, the same span the parser reads,
-          // not only the value bytes.
+          // The value bytes are read back as T.
           return new SettingWriteResponse<T>
           {
             Access = parser.AccessType,
             Type = parser.DataType,
-            Data = T.Parse(unpackedData)
+            Data = parser.GetDeserializedData<T>()
           };
         }
       }

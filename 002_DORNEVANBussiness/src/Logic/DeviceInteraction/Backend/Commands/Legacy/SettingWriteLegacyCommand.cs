@@ -29,7 +29,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Commands.Legacy
       if (ct.IsCancellationRequested)
         return new OperationCanceledException(ct);
 
-      GlobalConf.PARAM_ID parameterId = request.Parameter;
+      PARAM_ID parameterId = request.Parameter;
       byte[] dataToSend = request.Data;
       var deviceTimings = request.GetDeviceTimingsOrDefault(DeviceTimings.Default);
       TimeSpan operationTimeoutValue = request.GetTimeoutOrDefault(TimeSpan.FromMilliseconds(1500));

@@ -50,9 +50,9 @@ internal readonly struct RebootUIMPCommand : IProtocolCommandWithParameters<Comm
         var requestInstance = new RunCommandV2<Author.GlobalConf.CMD_STM_ID, BOOT_STATE>(
             source: new Author.GlobalConf.SourcePart(parameters.Source.Source),
             destination: new Author.GlobalConf.DestinationPart(parameters.Destination.Dest),
-            command: Author.GlobalConf.CMD_GROUP_ID.CMD_GROUP_ID_STM,
-            arg0: Author.GlobalConf.CMD_STM_ID.CMD_STM_ID_RESET,
-            arg1: bootState
+            idGroup: Author.GlobalConf.CMD_GROUP_ID.CMD_GROUP_ID_STM,
+            id: Author.GlobalConf.CMD_STM_ID.CMD_STM_ID_RESET,
+            content: bootState
         );
         
         // The pre-pass is given the request's own header, so the reply is checked against the

@@ -43,8 +43,9 @@ internal readonly struct SettingReadUIMPCommand<T> : IProtocolCommandWithParamet
         {
             if (ct.IsCancellationRequested) return new OperationCanceledException(ct);
 
-            // Only source and destination are taken from the parameters.
-            var (sourceCode, destinationCode, _, _) = parameters;
+            // The source comes from the parameters, the destination from the request.
+            var sourceCode = parameters.Source;
+            var destinationCode = request.Destination;
             var paramId = request.Parameter;
 
             var timings = request.GetDeviceTimingsOrDefault(DeviceTimings.Default);
@@ -87,7 +88,7 @@ internal readonly struct SettingReadUIMPCommand<T> : IProtocolCommandWithParamet
                 if (currentRetry >= maxRetry && !sendResult)
                     return new InvalidOperationException(string.Format(SendError, paramId));
 
-                if (sendResult is false) continue;
+                if (!sendResult) continue;
                 
                 // If no reply arrives within WaitResponseTimeout, the loop moves on and sends
                 // again, as long as attempts and the deadline allow.
@@ -112,7 +113,7 @@ internal readonly struct SettingReadUIMPCommand<T> : IProtocolCommandWithParamet
                     {
                         Access = responseAwait.AccessType,
                         Type = responseAwait.DataType,
-                        Data = responseAwait.GetBytesLittleEndian()
+                        Data = responseAwait.GetDeserializedData<T>()
                     };
                 }
             }

@@ -1,5 +1,6 @@
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Extensions;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Parameters;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
@@ -122,7 +123,7 @@ internal readonly struct SettingWriteUIMPCommand<T>(IglaDevice device) : IProtoc
                     {
                         Access = parser.AccessType,
                         Type = parser.DataType,
-                        Value = parser.GetDeserializedData<T>()
+                        Data = parser.GetDeserializedData<T>()
                     };
                 }
             }

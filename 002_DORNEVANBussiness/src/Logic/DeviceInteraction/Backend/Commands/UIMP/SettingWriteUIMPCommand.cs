@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Commands;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Extensions;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Parameters;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;

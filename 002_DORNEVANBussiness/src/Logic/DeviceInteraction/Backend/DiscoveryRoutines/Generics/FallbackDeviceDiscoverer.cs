@@ -250,7 +250,7 @@ internal sealed class FallbackDeviceDiscoverer : IDeviceDiscoverer
 			{
 				// In bootloader the STM firmware fields are cleared so stale application values
 				// are not shown.
-				device.UpdateSTMRevision();
+				device.UpdateSTMRevision(default);
 				device.UpdateSTMVersion(FirmwareNumericVersion.InvalidVersion);
 				device.UpdateDescriptorName(String.Empty);
 			}

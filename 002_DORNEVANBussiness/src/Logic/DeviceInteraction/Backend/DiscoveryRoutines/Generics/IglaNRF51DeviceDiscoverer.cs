@@ -7,6 +7,7 @@ using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
 using DORNEVAN.Mediator;
 using IglaLib;
+using Microsoft.Extensions.Logging;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines.Generics;
 
@@ -25,7 +26,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines.G
 /// </param>
 internal sealed class IglaNRF51DeviceDiscoverer(MediatorService mediator,
                                                 IEnvironmentService environmentService,
-                                                ILoggerType logger) : IDeviceDiscoverer
+                                                ILogger logger) : IDeviceDiscoverer
 {
     /// <summary>
     ///     The device discovery routine specialized for pre-IGLA Silver family

@@ -10,6 +10,7 @@ using DORNEVAN.Mediator;
 using DORNEVAN.Transport;
 using Author.GlobalConf;
 using IglaLib;
+using Microsoft.Extensions.Logging;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines.Generics;
 
@@ -28,7 +29,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines.G
 /// </param>
 internal sealed class IglaNRF52DeviceDiscoverer(MediatorService mediator,
                                                 IEnvironmentService environmentService,
-                                                ILoggerType logger) : IDeviceDiscoverer
+                                                ILogger logger) : IDeviceDiscoverer
 {
     /// <summary>
     ///     The device discovery routine specialized for IGLA Silver family

@@ -4,6 +4,7 @@ using DORNEVAN.Common;
 using DORNEVAN.Common.Logging;
 using DORNEVAN.Transport;
 using IglaLib;
+using Microsoft.Extensions.Logging;
 
 namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines.Generics;
 
@@ -11,7 +12,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines.G
 /// Resolves the NRF and descriptor device types and the display name from advertising data alone,
 /// without connecting to the device.
 /// </summary>
-internal sealed class NRFDeviceNameDiscoverer(ILoggerType logger, IEnvironmentService environmentService) : IDeviceNameDiscoverer
+internal sealed class NRFDeviceNameDiscoverer(ILogger logger, IEnvironmentService environmentService) : IDeviceNameDiscoverer
 {
     public ValueTask<Result> DiscoverAsync(IglaDevice device, CancellationToken cancellationToken)
     {
@@ -49,8 +50,8 @@ internal sealed class NRFDeviceNameDiscoverer(ILoggerType logger, IEnvironmentSe
 
             // The same name is parsed twice, once per type table. Both parses must succeed or the
             // device is rejected as NotSupported.
-            nrfDeviceType = DeviceTypeRoutine.computeDeviceType(deviceNameSpan, false, out var nrfDeviceTypeSuccess);
-            descriptorDeviceType = DeviceTypeRoutine.computeDeviceType(deviceNameSpan, true, out var descriptorDeviceTypeSuccess);
+            nrfDeviceType = DeviceTypeRoutine.computeDeviceType(deviceNameSpan.ToString(), false, out var nrfDeviceTypeSuccess);
+            descriptorDeviceType = DeviceTypeRoutine.computeDeviceType(deviceNameSpan.ToString(), true, out var descriptorDeviceTypeSuccess);
             if (!(nrfDeviceTypeSuccess && descriptorDeviceTypeSuccess))
             {
                 logger?.ZeroLogInformation("Discarded device: unable to calculate device type");

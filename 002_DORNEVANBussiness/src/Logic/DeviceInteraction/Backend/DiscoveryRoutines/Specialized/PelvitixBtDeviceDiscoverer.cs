@@ -75,7 +75,7 @@ internal sealed class PelvitixBtDeviceDiscoverer : IDeviceDiscoverer
 		{
 			device.UpdateBootloaderMode(true);
 			device.UpdateMinSupportedVersion(FirmwareNumericVersion.InvalidVersion);
-			device.UpdateSTMRevision();
+			device.UpdateSTMRevision(default);
 			device.UpdateSTMVersion(FirmwareNumericVersion.InvalidVersion);
 			device.UpdateDescriptorName(String.Empty);
 

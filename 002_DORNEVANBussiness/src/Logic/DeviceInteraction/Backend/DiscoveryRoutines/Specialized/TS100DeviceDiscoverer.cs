@@ -77,7 +77,7 @@ internal sealed class TS100DeviceDiscoverer : IDeviceDiscoverer
 			{
 				// Fields are cleared and the status set before the notification, so subscribers
 				// see the final bootloader state in one event.
-				device.UpdateSTMRevision();
+				device.UpdateSTMRevision(default);
 				device.UpdateSTMVersion(FirmwareNumericVersion.InvalidVersion);
 
 				device.UpdateDeviceStatus(DeviceProperties.DeviceStatusDesc.Success);

@@ -3,7 +3,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserializ
 // SRP - only data deserialization related staff
 // Open/Closed - prepass and user data execution steps
 [StructLayout(LayoutKind.Auto)]
-internal readonly struct DeserializationPipeline<TPrepassProcessor, TUserDataProcessor, TResult>(TPrepassProcessor prepassProcessor, TUserDataProcessor userDataProcessor) : IDeserailizationPipeline<TResult>
+internal readonly struct DeserializationPipeline<TPrepassProcessor, TUserDataProcessor, TResult>(TPrepassProcessor prepassProcessor, TUserDataProcessor userDataProcessor) : IDeserailizationPipeline<TResult>, IDeserailizationPipeline
     where TPrepassProcessor : IPrePassProcessor
     where TUserDataProcessor : IUserDataProcessor<TResult>
 {
@@ -21,4 +21,9 @@ internal readonly struct DeserializationPipeline<TPrepassProcessor, TUserDataPro
         }
         return userDataProcessor.Execute(prepassResult.Value);
     }
+
+    /// <summary>
+    /// For callers that only need to know the reply was valid.
+    /// </summary>
+    Result IDeserailizationPipeline.Deserialize(Span<byte> data) => Deserialize(data);
 }

@@ -22,15 +22,10 @@ internal struct UIMP10Header<TCommand>
     public UIMPTransport Transport;
     public TCommand Command;
 
-    public UIMP10Header(SourcePart source, DestinationPart destination, TCommand command)
+    public UIMP10Header(SourcePart sender, DestinationPart receiver, TCommand command)
     {
-        Transport = new UIMPTransport(source, destination);
+        Transport = new UIMPTransport(sender, receiver);
         Command = command;
-    }
-
-    public UIMP10Header(SOURCE_CODE source, DEST_CODE destination, TCommand command)
-        : this(new SourcePart(source), new DestinationPart(destination), command)
-    {
     }
 }
 
@@ -78,6 +73,16 @@ internal struct SetEventV1<TValue>
 }
 
 /// <summary>
+/// UIMP 1.0 set-parameter request header: the parameter id, then the value bytes follow it.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+internal struct SetParamV1(SourcePart source, DestinationPart destination, PARAM_ID paramId)
+{
+    public UIMP10Header<COMMAND_CODE_UIMP> Header = new(source, destination, COMMAND_CODE_UIMP.CMD_CODE_SET_PARAM);
+    public PARAM_ID ParamId = paramId;
+}
+
+/// <summary>
 /// UIMP 2.0 get-parameter request (group PARAM); the reply carries access/type and the value.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -99,16 +104,16 @@ internal struct SetParamV2(SourcePart source, DestinationPart destination, PARAM
 /// UIMP 2.0 set-parameter request with its value little-endian.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-internal struct SetParamV2<TValue>(SOURCE_CODE source, DEST_CODE destination, PARAM_ID paramId, TValue value)
+internal struct SetParamV2<TValue>(SourcePart source, DestinationPart destination, PARAM_ID paramId, TValue value)
 {
-    public UIMP20Header<PARAM_ID> Header = new(new SourcePart(source), new DestinationPart(destination), COMMAND_CODE.CMD_CODE_SET_PARAM_REQ, CMD_GROUP_ID.CMD_GROUP_ID_PARAM, paramId);
-    public TValue Data = value;
+    public UIMP20Header<PARAM_ID> Header = new(source, destination, COMMAND_CODE.CMD_CODE_SET_PARAM_REQ, CMD_GROUP_ID.CMD_GROUP_ID_PARAM, paramId);
+    public TValue Value = value;
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-internal struct GetStatusV2<TId>(SourcePart source, DestinationPart destination, CMD_GROUP_ID idGroup, TId id)
+internal struct GetStatusV2<TId>(SourcePart sourceId, DestinationPart destId, CMD_GROUP_ID devId, TId paramId)
 {
-    public UIMP20Header<TId> Header = new(source, destination, COMMAND_CODE.CMD_CODE_GET_STATUS_REQ, idGroup, id);
+    public UIMP20Header<TId> Header = new(sourceId, destId, COMMAND_CODE.CMD_CODE_GET_STATUS_REQ, devId, paramId);
 }
 
 [StructLayout(LayoutKind.Sequential, Pack = 1)]

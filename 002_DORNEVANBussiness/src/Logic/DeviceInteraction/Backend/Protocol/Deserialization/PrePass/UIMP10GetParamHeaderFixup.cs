@@ -4,6 +4,8 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserializ
 internal readonly ref struct UIMP10GetParamHeaderFixup<TInnerProcessor>(DEST_CODE destinationCode, TInnerProcessor innerProcessor) : IPrePassProcessor
     where TInnerProcessor : IPrePassProcessor, allows ref struct
 {
+    private readonly TInnerProcessor innerProcessor = innerProcessor;
+
     /// <summary>
     /// This changes the caller's buffer. A reply with a different destination is rewritten to the
     /// expected code before the inner processor runs, so the inner checks see that destination.
@@ -18,7 +20,7 @@ internal readonly ref struct UIMP10GetParamHeaderFixup<TInnerProcessor>(DEST_COD
         // The length check above guarantees the whole transport header lies inside the span.
         ref var transportReference = ref Unsafe.As<byte, UIMPTransport>(ref MemoryMarshal.GetReference(bytes));
         var destination = transportReference.Destination;
-        if (destination.Dest != destinationCode)
+        if ((DEST_CODE)destination.Dest != destinationCode)
         {
             transportReference.Destination = new DestinationPart(destinationCode);
         }

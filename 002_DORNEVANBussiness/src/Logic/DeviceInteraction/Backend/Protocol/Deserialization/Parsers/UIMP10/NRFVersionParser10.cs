@@ -50,12 +50,12 @@ internal readonly struct NRFVersionParser10
             short low = BinaryPrimitives.ReadInt16BigEndian(
                 versionBytes.Slice(sizeof(short), length: sizeof(short)));
 
-            return new FirmwareNumericVersion(high, low, revision: 0);
+            return new FirmwareNumericVersion(high, low, patch: 0);
         }
 
         return new FirmwareNumericVersion(
             major: (short)versionBytes[0],
             minor: (short)versionBytes[1],
-            revision: 0);
+            patch: 0);
     }
 }

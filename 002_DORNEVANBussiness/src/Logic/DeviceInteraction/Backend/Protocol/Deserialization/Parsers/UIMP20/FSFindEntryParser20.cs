@@ -57,7 +57,7 @@ internal readonly struct FSFindEntryParser20(
         // A length of -1 marks a directory and is still stored as the Length. Every byte after
         // offset 5 goes into the name, so a reply of exactly five bytes gives an empty name.
         return new FSEntry {
-            Type = entityLength == -1 ? FSEntryType.DIRECTORY : FSEntryType.FILE,
+            Type = entityLength == -1 ? FSEntryType.Folder : FSEntryType.File,
             Length = entityLength,
             Name = Encoding.UTF8.GetString(MemoryMarshal.CreateReadOnlySpan<byte>(ref entityNameStart, bytes.Length - 5))
         };

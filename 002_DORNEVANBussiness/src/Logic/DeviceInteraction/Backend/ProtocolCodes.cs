@@ -1,7 +1,7 @@
-namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
+namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 
-// Answer bytes of UIMP 2.0 commands that Author.GlobalConf has no enum for (one byte each, the first
-// byte after the reply header). The device stand-in answers with these values (README, "Device protocol").
+// Codes of UIMP 2.0 commands that Author.GlobalConf has no enum for. Answer codes are one byte, the
+// first after the reply header. The device stand-in uses these values (README, "Device protocol").
 
 /// <summary>
 /// STM button commands (ignore-button learning, alternative service button): the run state of a
@@ -9,11 +9,11 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 /// </summary>
 internal enum CMD_STM_ID_BTNS : byte
 {
-    // learning run states
+    // learning run states (the CMD_STATUS codes: NA, RUN, STOP, WAIT, ERR)
     CMD_ST_IN_BTN_START = 0,
     CMD_ST_IN_BTN_PROCESS = 1,
-    CMD_ST_IN_BTN_PAUSE = 2,
-    CMD_ST_IN_BTN_DONE = 3,
+    CMD_ST_IN_BTN_DONE = 2,
+    CMD_ST_IN_BTN_PAUSE = 3,
     CMD_ST_IN_BTN_ERR = 4,
     // command answers
     NOT_SUPPORTED = CMD_ST_IN_BTN_START,
@@ -57,4 +57,30 @@ internal enum CMD_FS_ID_ANS : byte
 internal enum CMD_STM_ID_REBOOT_ANS : byte
 {
     REBOOT_STM_ANS_READY = 0,
+}
+
+/// <summary>
+/// Flashing commands of UIMP 2.1 (group BOOT; the ids follow those of CMD_BOOT_ID).
+/// </summary>
+internal enum CMD_FLASH_ID : short
+{
+    ERASE = 3,
+    CMD_FLASH_WRITE_MEMORY = 4,
+    CALC_CRC_2_1 = 5,
+}
+
+/// <summary>
+/// Value of the custom-description parameter of the NRF.
+/// </summary>
+internal enum DESC_TYPE : byte
+{
+    DESC_ENABLED = 1,
+}
+
+/// <summary>
+/// Answer byte of the SOS (alarm) button training (success, fail, pending, timeout); the session
+/// reads no particular value of it.
+/// </summary>
+internal enum CMD_ID_SOS_ALERT_SUCCESS_FAIL_PENDING_AND_TIMEOUT : byte
+{
 }
