@@ -1,1 +1,4 @@
 global using JetBrains.Annotations;
+global using GlobalConf = Author.GlobalConf;
+global using DORNEVAN.Common.Threading;
+global using AppBase = DORNEVAN.I18N.AppBase;

@@ -12,7 +12,7 @@ public interface IEnvironmentService
 {
     VersionInfo Version { get; }
     ApplicationBranding Branding { get; }
-    string AppName { get; }
+    string ApplicationName { get; }
 }
 
 public interface ISettingsInteropService

@@ -6,7 +6,7 @@ namespace DORNEVAN.Presentation.Wpf.Common;
 
 public class EnvironmentService : IEnvironmentService
 {
-    public Version Version => EnvironmentInfo.Version;
+    public VersionInfo Version => EnvironmentInfo.FullVersion;
 
     public ApplicationBranding Branding => ApplicationBranding.SoldaTo;
 

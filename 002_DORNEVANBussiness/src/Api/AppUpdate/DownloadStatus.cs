@@ -5,7 +5,9 @@ namespace DORNEVAN.Bussiness.Api.AppUpdate;
 public enum DownloadStatus
 {
     Success = 0,
-    HttpError = 1
+    HttpError = 1,
+    // Names the app (013) uses
+    Failure = HttpError,
 }
 
 public static class DownloadStatusExtensions
@@ -79,7 +81,9 @@ public enum InstallUpdateStatus
 {
     Success = 0,
     UnableToCopy = 1,
-    InvalidArchive = 2
+    InvalidArchive = 2,
+    // Names the app (013) uses
+    Sucess = Success,
 }
 
 public static class InstallUpdateStatusExtensions

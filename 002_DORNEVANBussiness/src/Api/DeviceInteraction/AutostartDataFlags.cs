@@ -9,4 +9,6 @@ public enum AutostartDataFlags
     In = 1 << 1,
     Out = 1 << 2,
     Id = 1 << 3,
+    // Names the app (013) uses
+    All = In | Out | Id,
 }

@@ -7,5 +7,8 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction
     {
         Success,
         Failure,
+        // Names the app (013) uses
+        Ok = Success,
+        Error = Failure,
     }
 }

@@ -3,5 +3,7 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
 public enum DetachStatus
 {
     Started,
-    Done
+    Done,
+    // Names the app (013) uses
+    Progress = Started,
 }

@@ -22,6 +22,14 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction
         DFUMode = 0b_10_0000_0000, // 512
         SirenPairing = 0b_100_0000_0000, // 1024
         TorBtPairing = 0b_1000_0000_0000, // 2048
+        // Names the app (013) uses
+        KeyFobPairing = KeyFobsPairing,
+        ModernPairing = ModernPairinig,
+        StaySilentSevices = ServiceMode,
+        StaySilentButtons = LearningMode,
+        Sos = PanicButton,
+        IgnoreButton = UserWarningButton,
+        DeviceFirmwareUpdate = DFUMode,
     }
 
     public static class DeviceAdvancedOptionsCapsExtensions

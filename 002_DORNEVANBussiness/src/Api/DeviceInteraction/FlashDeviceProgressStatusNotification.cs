@@ -10,6 +10,12 @@ public class FlashDeviceProgressStatusNotification : INotification
 {
     public Percentage Percentage { get; }
 
+    /// <summary>
+    /// The progress as the app (013) reads it, packets done of all packets: the percentage of 100.
+    /// </summary>
+    public double CurrentPacket => Percentage.Value;
+    public double OverallPackets => 100;
+
     public FlashDeviceProgressStatusNotification(Percentage percentage)
     {
         Percentage = percentage;

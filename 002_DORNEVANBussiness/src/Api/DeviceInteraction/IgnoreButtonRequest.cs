@@ -10,7 +10,12 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction
         Status,
         Activation,
         Deactivation,
-        Clear
+        Clear,
+        // Names the app (013) uses
+        Get = Status,
+        Init = Activation,
+        Cancell = Deactivation,
+        Set = Clear,
     };
     public class IgnoreButtonRequest : IQuery<IgnoreButtonResponse>
     {

@@ -11,6 +11,11 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction
         NotSupported = 1,
         Cancelled = 2,
         Success = 3,
+        // Names the app (013) uses: learning started (Blocked) or not, stopped on the device (Idle), a failed status read (Timeout)
+        Blocked = Success,
+        NotBlocked = Error,
+        Idle = Cancelled,
+        Timeout = Error,
     };
 
     /// <summary>

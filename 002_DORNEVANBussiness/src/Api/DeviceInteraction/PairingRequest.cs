@@ -10,6 +10,9 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction
     {
         Hardware,
         Software,
+        // Names the app (013) uses: key fobs pair in Hardware mode, phones in Software mode
+        Set = Hardware,
+        Cancell = Software,
     }
 
     public class KeyFobsPairingModeRequest : IQuery<KeyFobsPairingModeResponse>

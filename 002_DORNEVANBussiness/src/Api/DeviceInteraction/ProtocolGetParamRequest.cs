@@ -29,6 +29,11 @@ public sealed class ProtocolGetSetParamResponse
     public ACCESS AccessRight { get; }
     public byte[] ParamData { get; }
 
+    /// <summary>
+    /// An empty reply means no such parameter; access NONE means it is secured.
+    /// </summary>
+    public bool ParamSecuredOrNotExist => ParamData is not { Length: > 0 } || AccessRight == ACCESS.NONE;
+
     internal ProtocolGetSetParamResponse(SettingWriteResponse writeResponse)
     {
         ParamType = writeResponse.Type;

@@ -4,5 +4,8 @@ public enum RadioHidState
 {
     Unknown,
     Classic,
-    Second
+    Second,
+    // Names the app (013) uses
+    On = Classic,
+    Incompatible = Unknown,
 }

@@ -13,5 +13,9 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction
         IncludeHardware = 0x04,
         ResetUser = StmRestore | NRFRestore,
         ResetAll = StmRestore | NRFRestore | IncludeHardware,
+        // Names the app (013) uses
+        UserSettings = StmRestore,
+        Password = NRFRestore,
+        All = ResetAll,
     }
 }

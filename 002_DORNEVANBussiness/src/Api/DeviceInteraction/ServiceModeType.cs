@@ -5,5 +5,7 @@ public enum ServiceModeType
     Unknown = 0,
     EnableServiceMode,
     DisableServiceMode,
-    TransportMode
+    TransportMode,
+    // Names the app (013) uses
+    EnterServiceModeType1 = EnableServiceMode,
 }

@@ -8,5 +8,7 @@ namespace DORNEVAN.Bussiness.Api.DeviceInteraction
         Error,
         NotSupported,
         Success,
+        // Names the app (013) uses
+        Done = Success,
     };
 }

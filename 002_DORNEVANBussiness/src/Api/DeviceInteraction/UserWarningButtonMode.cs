@@ -8,4 +8,7 @@ public enum UserWarningButtonMode
     Training = 1 << 0,
     Erase = 1 << 1,
     Status = 1 << 2,
+    // Names the app (013) uses
+    Learn = Training,
+    Clean = Erase,
 }

@@ -7,6 +7,8 @@ public enum UserWarningButtonResult : byte
     Success = 0,
     NotSupported = 1,
     ActivationFailure = 2,
+    // Names the app (013) uses
+    Ok = Success,
 }
 
 public static class UserWarningButtonResultExtensions

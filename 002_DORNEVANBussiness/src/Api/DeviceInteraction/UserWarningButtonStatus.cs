@@ -8,6 +8,8 @@ public enum UserWarningButtonStatus : byte
     Set = 125,
     Unset = 126,
     NotAvailable = 127,
+    // Names the app (013) uses
+    Active = Set,
 }
 
 public static class UserWarningButtonStatusExtensions

@@ -11,6 +11,11 @@ namespace DORNEVAN.Bussiness.Domain.AppUpdate
         public RepositoryOrigin Origin { get; set; }
 
         /// <summary>
+        /// The update repository's address (the named client "author-alarm-nexus"); it ends with /.
+        /// </summary>
+        public Uri? BaseAddress { get; set; }
+
+        /// <summary>
         /// Инициализирует новый экземпляр класса <see cref="UpdateSettings"/>.
         /// </summary>
         public UpdateSettings()

@@ -6,5 +6,12 @@ public enum CalculationStage
     StageWaiting,
     StageProcessing,
     StageWriteData,
-    Done
+    Done,
+    // Names the app (013) uses
+    DataRead = StageReadData,
+    WaitingBeforeCalc = StageWaiting,
+    Calculating = StageProcessing,
+    WriteData = StageWriteData,
+    BackUpload = StageWriteData,
+    Complete = Done,
 };

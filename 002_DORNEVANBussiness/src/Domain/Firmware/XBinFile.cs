@@ -35,6 +35,11 @@ public sealed class XBinBinaries
         Original = original;
     }
 
+    /// <summary>
+    /// The whole file, as the app (013) hands it back to FlashDeviceStmXAsync.
+    /// </summary>
+    public static implicit operator byte[](XBinBinaries self) => self.Original.ToArray();
+
     public ReadOnlyMemory<byte> SkipHeaderAndMetadataAndTakeBinariesBytes() =>
         Original.Slice(HeaderSection.DataSize + (int)header.MetadataSize, (int)header.BinariesSize);
 }

@@ -3,11 +3,9 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Windows.Shell;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Flashing;
-using DORNEVAN.Bussiness.Extensions;
 using DORNEVAN.Common;
 using DORNEVAN.Common.Async;
 using DORNEVAN.I18N;
-using DORNEVAN.Presentation.Wpf.Extensions;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Flashing;
 using DORNEVAN.Reactive;
 using DORNEVAN.Reactive.Ui.Wpf;
@@ -15,7 +13,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using ModernWpf.Controls;
 using static DORNEVAN.I18N.I18nExtensions;
-using static DORNEVAN.Presentation.Wpf.Extensions.NotificationExtensions;
 
 namespace DORNEVAN.Presentation.Wpf.Views.DeviceWorkbench
 {

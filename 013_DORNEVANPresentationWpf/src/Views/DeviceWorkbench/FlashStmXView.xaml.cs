@@ -11,12 +11,9 @@ using DORNEVAN.Common;
 using DORNEVAN.Common.Async;
 using DORNEVAN.Reactive;
 using DORNEVAN.Reactive.Ui.Wpf;
-using DORNEVAN.Presentation.Wpf.ViewModels.DeviceSetup;
 using System.Windows.Shell;
 using System.Reactive.Concurrency;
 using System.Reactive;
-using HexLib.Core.Dataset;
-using GlobalConfLib.Core;
 using DORNEVAN.Common.Platform.Win32;
 using Microsoft.Win32.SafeHandles;
 

@@ -6,7 +6,6 @@ using DORNEVAN.Common.Async;
 using DORNEVAN.I18N;
 using DORNEVAN.Presentation.Wpf.Controls;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.KeyCalculation;
-using DORNEVAN.Presentation.Wpf.ViewModels.Generic;
 using DORNEVAN.Presentation.Wpf.ViewModels.Modal;
 using DORNEVAN.Presentation.Wpf.Views.Help;
 using DORNEVAN.Presentation.Wpf.Views.Modal;

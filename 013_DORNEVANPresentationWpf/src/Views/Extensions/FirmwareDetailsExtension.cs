@@ -11,10 +11,8 @@ using DORNEVAN.Bussiness;
 using DORNEVAN.Bussiness.Api.Firmware;
 using DORNEVAN.Bussiness.Domain.Firmware;
 using DORNEVAN.Common.Async;
-using DORNEVAN.Common.Extensions;
 using DORNEVAN.Mediator;
 using DORNEVAN.Presentation.Wpf.Controls.FileDialog;
-using DORNEVAN.Presentation.Wpf.Media;
 
 using IglaLib;
 

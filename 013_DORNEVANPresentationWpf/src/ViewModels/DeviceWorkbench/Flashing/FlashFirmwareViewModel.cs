@@ -15,7 +15,6 @@ using DORNEVAN.Common.Text;
 using DORNEVAN.I18N;
 using DORNEVAN.Mediator;
 using DORNEVAN.Presentation.Wpf.Controls;
-using DORNEVAN.Presentation.Wpf.Localization.Components;
 using DORNEVAN.Reactive.Notifiers;
 using DORNEVAN.Reactive.Ui;
 using DORNEVAN.Reactive.Ui.ComponentModel;

@@ -6,7 +6,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DORNEVAN.Presentation.Wpf.Extensions.ViewModel.Wpf.ViewModel;
 using DORNEVAN.Bussiness;
 using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;

@@ -4,12 +4,12 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 
 using System.Collections.Generic;
-using Async;
+using DORNEVAN.Common.Async;
 using Reactive;
 using Sidecar;
 using Sidecar.Tags;
 using System.Reactive.Disposables;
-using Threading;
+using DORNEVAN.Common.Threading;
 using Reactive.Ui;
 
 /// <summary>

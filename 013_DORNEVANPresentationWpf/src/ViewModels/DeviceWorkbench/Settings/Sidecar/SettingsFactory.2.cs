@@ -3,12 +3,10 @@ using System.Linq.Expressions;
 using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
-using DORNEVAN.Bussiness.Domain.DeviceInteraction.Helpers;
 using DORNEVAN.I18N;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags;
 using Author.GlobalConf;
 using IglaLib;
-using GsmConfigurationValueSource = DORNEVAN.Bussiness.Domain.DeviceInteraction.Helpers.GsmConfigurationValueSource;
 
 namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
 {

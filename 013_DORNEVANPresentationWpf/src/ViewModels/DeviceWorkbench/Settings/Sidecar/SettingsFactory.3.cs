@@ -1,7 +1,7 @@
 using Author.GlobalConf;
 using DORNEVAN.I18N;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags;
-using static DORNEVAN.I18N.AppBase;
+using DORNEVAN.I18N.AppBase;
 
 namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar;
 

@@ -1,4 +1,3 @@
-using DORNEVAN.Bussiness.Params;
 using DORNEVAN.I18N;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags;
 

@@ -4,7 +4,6 @@ using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags;
 using DORNEVAN.I18N;
 using DORNEVAN.I18N.AppBase;
-using DORNEVAN.Presentation.Wpf.Presenter.Cultures;
 
 namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar;
 

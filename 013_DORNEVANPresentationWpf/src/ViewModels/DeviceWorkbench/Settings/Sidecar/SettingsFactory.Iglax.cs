@@ -1,11 +1,6 @@
 using Author;
-using DORNEVAN.Bussiness.Extensions;
-using DORNEVAN.Bussiness.Extensions.I18n;
 using DORNEVAN.I18N;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags;
-using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.SettingsInterface.Sidecar;
-using DORNEVAN.Reactive.Ui.Settings;
-using DORNEVAN.Reactive.Ui.Settings.Sidecar;
 
 namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar;
 

@@ -3,20 +3,16 @@ using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
 using DORNEVAN.I18N;
-using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Diagnostics.Broadcast;
 using DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags;
-using DORNEVAN.Presentation.Wpf.Views.DeviceWorkbench.Diagnostics.Broadcast;
 using IglaLib;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 
-using static DORNEVAN.I18N.AppBase;
+using DORNEVAN.I18N.AppBase;
 using static DORNEVAN.I18N.CultureService;
 using static DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags.SettingCollectionTags;
-using static DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags.SettingTypeTags;
 using static DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags.SettingTags;
-using static DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.Tags.SettingSectionTags;
 
 namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar;
 

@@ -1,5 +1,4 @@
 #nullable enable
-using DORNEVAN.Common.Bussiness;
 using DORNEVAN.Common.Text;
 using DORNEVAN.I18N;
 using System;

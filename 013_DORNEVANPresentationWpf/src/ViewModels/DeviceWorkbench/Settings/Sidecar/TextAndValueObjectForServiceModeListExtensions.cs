@@ -1,7 +1,6 @@
 #nullable enable
 using System;
 using System.Collections.Generic;
-using DORNEVAN.Bussiness.IglaN;
 using DORNEVAN.Common.Text;
 using DORNEVAN.I18N;
 using DORNEVAN.I18N.Controls;

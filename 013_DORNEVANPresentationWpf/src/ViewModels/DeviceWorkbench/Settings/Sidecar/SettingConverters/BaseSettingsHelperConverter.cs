@@ -1,7 +1,6 @@
 #nullable enable
 using System;
 using DORNEVAN.Common;
-using DORNEVAN.Common.Bussiness;
 
 namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar.SettingConverters
 {
