@@ -6,6 +6,7 @@ using DORNEVAN.Bussiness.Api.Firmware.Handlers;
 using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Common.Settings;
 using DORNEVAN.Bussiness.Domain.AppUpdate;
+using DORNEVAN.Bussiness.Domain.AtlasGsm;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Flashing;
@@ -32,6 +33,9 @@ public static class BussinessLayerHostBuilderExtensions
     /// <summary>The named HTTP client of the update repository.</summary>
     internal const string UpdateRepositoryClient = "author-alarm-nexus";
 
+    /// <summary>The named HTTP client of the remote key-calculation service.</summary>
+    internal const string KeyServiceClient = "gsm-atlas";
+
     public static IHostBuilder ConfigureBussinessLayer(this IHostBuilder self, Version version, ApplicationBranding branding)
     {
         ArgumentNullException.ThrowIfNull(self);
@@ -41,11 +45,15 @@ public static class BussinessLayerHostBuilderExtensions
             // Sections "updatesettings", "applicationsessionsettings", "debuggingsessionsettings".
             services.Configure<UpdateSettings>(options => context.Configuration.BindConfigurationSection(options))
                     .Configure<ApplicationSessionSettings>(options => context.Configuration.BindConfigurationSection(options))
-                    .Configure<DebuggingSessionSettings>(options => context.Configuration.BindConfigurationSection(options));
+                    .Configure<DebuggingSessionSettings>(options => context.Configuration.BindConfigurationSection(options))
+                    .Configure<GsmAtlasSettings>(options => context.Configuration.BindConfigurationSection(options));
 
             // The repository address is a setting (UpdateSettings.BaseAddress, ending with /).
             services.AddHttpClient(UpdateRepositoryClient, (provider, client) =>
                 client.BaseAddress = provider.GetRequiredService<IOptions<UpdateSettings>>().Value.BaseAddress);
+            // The key service address is a setting too (GsmAtlasSettings.BaseAddress, ending with /).
+            services.AddHttpClient(KeyServiceClient, (provider, client) =>
+                client.BaseAddress = provider.GetRequiredService<IOptions<GsmAtlasSettings>>().Value.BaseAddress);
 
             // The brandings share their names and numbers with the repository brandings; one
             // without a repository (Manufactory) fails the version check.
@@ -72,6 +80,7 @@ public static class BussinessLayerHostBuilderExtensions
                     .AddNotificationBroker<FlashDeviceStageStatusNotification<FlashStmXStage>>()
                     .AddNotificationBroker<FlashDeviceStageStatusNotification<FlashNRFStage>>()
                     .AddNotificationBroker<FlashDeviceStageStatusNotification<CalculationStage>>()
+                    .AddNotificationBroker<CalculationCancellationChanged>()
                     .AddNotificationBroker<TagInformationServiceNotification>()
                     .AddNotificationBroker<DownloadProgressCommand>();
 
@@ -109,6 +118,7 @@ public static class BussinessLayerHostBuilderExtensions
                     .AddDeviceHandler<AutostartDataRequest, Result<AutostartDataResponse>, AutostartDataHandler>()
                     .AddDeviceHandler<AutostartResetDataRequest, Result<AutostartDataFlags>, AutostartResetDataHandler>()
                     .AddDeviceHandler<RemoteAutostartTrainingRequest, Result, RemoteAutostartTrainingHandler>()
+                    .AddDeviceHandler<KeyCalculateRequest, Result, KeyCalculateHandler>()
                     .AddDeviceHandler<CarConfigurationRequest, Result<CarConfigurationResponse>, CarConfigurationHandler>()
                     .AddDeviceHandler<GetBatteryEmergencyLevelRequest, Result<BatteryEmergencyLevel>, GetBatteryEmergencyLevelHandler>()
                     .AddDeviceHandler<SetBatteryEmergencyLevelRequest, Result, SetBatteryEmergencyLevelHandler>()

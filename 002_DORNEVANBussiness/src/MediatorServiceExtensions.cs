@@ -261,6 +261,10 @@ public static class MediatorServiceExtensions
             : RemoteAutostartTrainingResponse.Error;
     }
 
+    /// <summary>The stages and progress arrive as notifications; the result tells how the run ended.</summary>
+    public static ValueTask<Result> KeyCalculateAsync(this MediatorService self, CancellationToken ct = default)
+        => self.DeviceQueryAsync<KeyCalculateRequest, Result, KeyCalculateHandler>(new KeyCalculateRequest(), ct);
+
     #endregion
 
     /// <summary>Device requests run one at a time on the central dispatcher's queue.</summary>

@@ -36,6 +36,12 @@ public enum AHJ_MODE_TYPE : short
 	/// После выхода из охранного режима, поворот включается.
 	/// </summary>
 	AHJ_MODE_SUPER
+	,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	AJM_AUTO = AHJ_MODE_NA,
+	AJM_ON = AHJ_MODE_ON,
+	AJM_OFF = AHJ_MODE_OFF,
+	AJM_SUPER = AHJ_MODE_SUPER,
 };
 
 /// <summary>
@@ -65,6 +71,11 @@ public enum AUTH_MODE_TYPE : short
 	/// reads as MULTI, not NA.
 	/// </summary>
 	AUTH_MODE_NA = 255,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	AM_MULTI = AUTH_MODE_MULTI,
+	AM_STEP = AUTH_MODE_STEP,
+	AM_DOUBLE = AUTH_MODE_DBL,
+	AM_SLAVE = AUTH_MODE_SLAVE,
 }
 
 /// <summary>
@@ -83,6 +94,11 @@ public enum AVB_MODE_TYPE : short
 	AVB_MODE_ON_ALWAYS,
 	AVB_MODE_ON_IN_AHJ_ONLY,
 	AVB_MODE_OFF
+	,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	AVB_ON_ALWAYS = AVB_MODE_ON_ALWAYS,
+	AVB_ON_ONLY_IN_AHJ = AVB_MODE_ON_IN_AHJ_ONLY,
+	AVB_OFF = AVB_MODE_OFF,
 };
 
 /// <summary>
@@ -101,6 +117,11 @@ public enum AZ_CTL_MODE : short
 	,
 	// Name 002's autostart handlers use
 	AZ_CTL_MODE_CONTROL = AZ_CTL_MODE_STD_AZ,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	ACM_AHO = AZ_CTL_MODE_MOTOR,
+	ACM_AJP = AZ_CTL_MODE_PREHEATER,
+	ACM_ARM = AZ_CTL_MODE_EXT_KEY,
+	ACM_ASMP = AZ_CTL_MODE_STD_AZ,
 };
 
 
@@ -114,6 +135,10 @@ public enum AZ_ENGINE_TYPE : short
 	/// </summary>
 	AZ_ENGINE_TYPE_DIESEL = 0,
 	AZ_ENGINE_TYPE_PETROL
+	,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	AET_DIESEL = AZ_ENGINE_TYPE_DIESEL,
+	AET_PETROL = AZ_ENGINE_TYPE_PETROL,
 };
 
 /// <summary>
@@ -129,6 +154,10 @@ public enum AZ_METHOD_TYPE : short
 	AZ_METHOD_BMW_F,
 	AZ_METHOD_BMW_G,
 	AZ_METHOD_NA = 0xFF
+	,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	AMT_AUTO = AZ_METHOD_AIGNSTRT,
+	AMT_USER = AZ_METHOD_SSB,
 };
 
 /// <summary>
@@ -143,6 +172,10 @@ public enum AZ_STOP_MODE : short
 	AZ_STOP_BY_TAG,
 	AZ_STOP_DEFAULT,
 	AZ_STOP_BY_SOFT_START
+	,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	ASM_SMART = AZ_STOP_BY_TAG,
+	ASM_DEFAULT_OUT = AZ_STOP_DEFAULT,
 };
 
 
@@ -215,6 +248,10 @@ public enum BUZZ_TRG_TYPE : short
 	BUZZ_TRG_LO,
 	BUZZ_TRG_HI,
 	BUZZ_TRG_HILO,
+	// Names 013's settings screen (SettingsFactory, setting sidecars) uses
+	BTT_LO = BUZZ_TRG_LO,
+	BTT_HI = BUZZ_TRG_HI,
+	BTT_HILO = BUZZ_TRG_HILO,
 };
 
 /// <summary>

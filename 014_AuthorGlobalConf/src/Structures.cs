@@ -45,6 +45,10 @@ public enum HB_CTL_MODE_TYPE : short
     HB_CTL_MODE_CAN = 1,        /* !< CAN (Controller Area Network) mode. */
     HB_CTL_MODE_DISCR = 2,      /* !< Discrete mode. */
     HB_CTL_MODE_ALTERNATE = 3,  /* !< Alternate mode. */
+    // Names 013's settings screen (SettingsFactory, setting sidecars) uses
+    HCM_CAN = HB_CTL_MODE_CAN,
+    HCM_DISCRETE = HB_CTL_MODE_DISCR,
+    HCM_ALTERNATE = HB_CTL_MODE_ALTERNATE,
 }
         /* HL_SOURCE_TYPE */
 public enum HL_SOURCE_TYPE : short
@@ -53,6 +57,11 @@ public enum HL_SOURCE_TYPE : short
     HL_SOURCE_CAR_STS = 1,  /* !< Car status source for high-level source. */
     HL_SOURCE_MZK = 2,      /* !< MZK source for high-level source. */
     HL_SOURCE_DISCR = 3,    /* !< Discrete source for high-level source. */
+    // Names 013's settings screen (SettingsFactory, setting sidecars) uses
+    HS_SMART = HL_SOURCE_SMART,
+    HS_CAR_LIGHT = HL_SOURCE_CAR_STS,
+    HS_MON_BUS = HL_SOURCE_MZK,
+    HS_DISCR = HL_SOURCE_DISCR,
 }
         /* ID_START_VALUE_TYPE */
 public enum ID_START_VALUE_TYPE : short
@@ -289,6 +298,8 @@ public enum KEY_HACK_TYPE : short
     KEY_HACK_HAVAL_UART = 4, /* !< HAVAL UART. */
     KEY_HACK_HAVAL_CAN = 5,  /* !< HAVAL CAN. */
     KEY_HACK_VAG_MQB1 = 6,   /* !< VAG MQB1 version. */
+    // Name the app (013) uses: a descriptor with no key algorithm, so nothing to calculate
+    KeyLoad = KEY_HACK_NA,
 }
         /* KLB_AUTH_MODE_TYPE */
 public enum KLB_AUTH_MODE_TYPE : short
@@ -303,6 +314,11 @@ public enum KLB_AUTH_MODE_TYPE : short
     KLB_AUTH_MODE_SLAVE = 3,  /* !< Slave mode authentication for KLB. */
     KLB_AUTH_MODE_EXT = 4,    /* !< External mode authentication for KLB. */
     KLB_AUTH_MODE_NA = 255,   /* !< KLB mode not available. */
+    // Names 013's settings screen (SettingsFactory, setting sidecars) uses
+    KAM_AS_NONE = KLB_OFF,
+    KAM_AS_AUTH = KLB_AUTH_MODE_MULTI,
+    KAM_AS_RF = KLB_AUTH_MODE_RF,
+    KAM_AS_SLAVE = KLB_AUTH_MODE_SLAVE,
 }
         /* LOG_LEVEL */
 public enum LOG_LEVEL : short
@@ -777,6 +793,10 @@ public enum PARAM_ACCESS_TYPE : short
     // Names the device protocol of 002 uses
     NONE = PARAM_ACCESS_NO,
     _U = PARAM_ACCESS_NO,
+    // Names 013's settings screen (SettingsFactory, setting sidecars) uses
+    ACCESS_DISABLE = PARAM_ACCESS_NO,
+    NO_ACCESS = PARAM_ACCESS_NO,
+    READ_WRITE = PARAM_ACCESS_RW,
 }
         /* PARAM_DATA_TYPE */
 public enum PARAM_DATA_TYPE : short
@@ -802,5 +822,8 @@ public enum PARAM_DATA_TYPE : short
     PARAM_BLB_t = PARAM_DATA_BLOB,
     // Names the device protocol of 002 uses
     UNDEF = PARAM_DATA_TRIGGER_NA,
+    // Names 013's settings screen (SettingsFactory, setting sidecars) uses
+    NO_DATA = PARAM_DATA_TRIGGER_NA,
+    STRING = PARAM_DATA_BLOB,
 }
 }

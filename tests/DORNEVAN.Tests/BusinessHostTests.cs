@@ -168,6 +168,6 @@ public sealed class BusinessHostTests : IDisposable
     {
         public VersionInfo Version => VersionInfo.FromString("4.5.0");
         public ApplicationBranding Branding => ApplicationBranding.Generic;
-        public string AppName => "test";
+        public string ApplicationName => "test";
     }
 }

@@ -6,4 +6,7 @@ public enum ApplicationBranding
     Export = 1,
     AutoWatch = 2,
     Manufactory = 3,
+    // Names the app (013) uses: the generic program, whose repository is "soldato"
+    Author = Generic,
+    SoldaTo = Generic,
 }

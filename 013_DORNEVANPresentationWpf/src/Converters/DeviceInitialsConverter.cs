@@ -27,15 +27,15 @@ namespace DORNEVAN.Presentation.Wpf.Converters
             // family label.
             if (value is DeviceTypeIdentity identity)
             {
-                if (identity.IsAutostartFamilyDescriptor)
+                if (identity.IsAutostartFamilyDescriptor())
                 {
                     return "AST";
                 }
-                else if (identity.IsIglaProFamilyDecriptor)
+                else if (identity.IsIglaProFamilyDecriptor())
                 {
                     return "PRO";
                 }
-                else if (identity.IsIglaSlaveFamilyDescriptor)
+                else if (identity.IsIglaSlaveFamilyDescriptor())
                 {
                     // Within the slave family, only BINARY_INERTIAL_TRIGGER_SLAVE is labelled
                     // "Alarm". Every other slave type gets "Slave".
@@ -44,11 +44,11 @@ namespace DORNEVAN.Presentation.Wpf.Converters
                     else
                         return "Slave";
                 }
-                else if (identity.IsIglaXFamilyDescriptor)
+                else if (identity.IsIglaXFamilyDescriptor())
                 {
                     return "X";
                 }
-                else if(identity.IsKeylessBlockFamilyDescriptor)
+                else if(identity.IsKeylessBlockFamilyDescriptor())
                 {
                     return "KLB";
                 }

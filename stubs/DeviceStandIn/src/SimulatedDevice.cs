@@ -26,7 +26,7 @@ public sealed record DeviceParameter(PARAM_DATA_TYPE Type, PARAM_ACCESS_TYPE Acc
         => new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, access, Encoding.ASCII.GetBytes(text));
 }
 
-public sealed class SimulatedDevice
+public sealed partial class SimulatedDevice
 {
     private const PARAM_ACCESS_TYPE RO = PARAM_ACCESS_TYPE.PARAM_ACCESS_RO;
 
@@ -48,6 +48,10 @@ public sealed class SimulatedDevice
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_GYRO_SHOCK1_LEVEL)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_2_BYTE, 300),
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_PROD_DATE)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_4_BYTE, 0x00220315, RO),
         [(SERVER_CODE_TYPE.NRF, PARAM_ID_TYPE.PARAM_ID_DESCR_CONFIG_ID)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, 1),
+        // Autostart (SimulatedDevice.Autostart.cs): descriptor id, input data read from the car, output data written back.
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_ASTRT1_ID)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_4_BYTE, 1001, RO),
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZL_IN)] = new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, PARAM_ACCESS_TYPE.PARAM_ACCESS_RW, [0x4B, 0x45, 0x59, 0x2D, 0x49, 0x4E, 0x01, 0x02]),
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZL_OUT)] = new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, PARAM_ACCESS_TYPE.PARAM_ACCESS_RW, [0]),
     };
 
     public DEVICE_TYPE Type { get; init; } = DEVICE_TYPE.IGLA_M;
@@ -59,7 +63,7 @@ public sealed class SimulatedDevice
     /// <summary>The oldest program version the device works with (its answer to SetProtocolVersion).</summary>
     public Version MinAppVersion { get; init; } = new(1, 0);
     public string SerialNumber { get; init; } = "0123456789";
-    public string Descriptor { get; init; } = "TOYOTA CAMRY 2018";
+    public string Descriptor { get; set; } = "TOYOTA CAMRY 2018";
     public string ManufactoryInfo { get; init; } = "IGLA-M 2207 0123456789";
     public byte HardwareRevision { get; init; } = 3;
 
@@ -120,6 +124,7 @@ public sealed class SimulatedDevice
             (COMMAND_CODE_TYPE.CMD_CODE_GET_STATUS_REQ, CMD_GROUP_ID.CMD_GROUP_ID_STM) when id == (short)CMD_STM_ID.GET_SYSTEM_INFO => [SystemInfo()],
             (COMMAND_CODE_TYPE.CMD_CODE_GET_STATUS_REQ, CMD_GROUP_ID.CMD_GROUP_ID_NRF) when id == (short)CMD_NRF_ID.CMD_NRF_GET_STATE => Raw(NrfMode),
             (COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ, CMD_GROUP_ID.CMD_GROUP_ID_STM) when id == (short)CMD_STM_ID.CMD_STM_ID_REBOOT => Restart([(byte)CMD_STATUS.CMD_STATUS_STOP]),
+            (COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ, CMD_GROUP_ID.CMD_GROUP_ID_STM) when id == (short)CMD_STM_ID.CMD_STM_ID_ASTRT_LEARN => StartAutostartTraining(),
             (COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ, CMD_GROUP_ID.CMD_GROUP_ID_NRF) when id == (short)CMD_NRF_ID.MODE_CH => ChangeMode(data),
             _ => null,
         };
@@ -129,8 +134,13 @@ public sealed class SimulatedDevice
     private byte[]? AnswerUimp10(ReadOnlySpan<byte> request)
     {
         var data = request[3..];
+        var node = (SERVER_CODE_TYPE)new DestinationPart(request[1]).Dest;
+        var id = data.Length < 2 ? PARAM_ID_TYPE.PARAM_ID_NA : (PARAM_ID_TYPE)BinaryPrimitives.ReadInt16LittleEndian(data);
         byte[]? body = (COMMAND_CODE_TYPE)request[2] switch
         {
+            // GetParam [id u16] (a zero may follow): reply [id] + parameter body; SetParam [id u16][value].
+            COMMAND_CODE_TYPE.CMD_CODE_GET_PARAM when data.Length >= 2 => [.. data[..2], .. ParameterBody(node, id)],
+            COMMAND_CODE_TYPE.CMD_CODE_SET_PARAM when data.Length >= 2 => Write(node, id, data[2..]),
             COMMAND_CODE_TYPE.CMD_CODE_SETPROTOCOLVERSION => [.. BigEndian((ushort)MinAppVersion.Major), .. BigEndian((ushort)MinAppVersion.Minor)],
             COMMAND_CODE_TYPE.CMD_CODE_GETVERSION => FirmwareVersion(data),
             COMMAND_CODE_TYPE.CMD_CODE_GETDESCRIPTION => [.. Encoding.ASCII.GetBytes(Descriptor), 0],

@@ -11,4 +11,6 @@ public enum RepositoryBranding
     Generic = 0,
     Export = 1,
     AutoWatch = 2,
+    // Name the app (013) uses
+    Author = Generic,
 }

@@ -55,13 +55,13 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceDetection
                 .DisposeWithin(RegisterSubscription);
 
             IsRefreshDevicesRunningNotifier = PropertyFactory
-                .CreateLightweightOneWayPropertyNotifyOnMain(RefreshDevicesCommand.ObserveProperty(c => c.IsExecutingCommand).SelectInverted())
+                .CreateLightweightOneWayPropertyNotifyOnMain(source: RefreshDevicesCommand.ObserveProperty(c => c.IsExecutingCommand).SelectInverted())
                 .DisposeWithin(RegisterSubscription);
 
             CommunicationInterface = transportType;
 
             SelectedDevice = PropertyFactory
-                .CreateLightweightTwoWayPropertyNotifyOnMain<DiscoveredDeviceViewModel?>(null)
+                .CreateLightweightTwoWayPropertyNotifyOnMain<DiscoveredDeviceViewModel?>(initialValue: null)
                 .DisposeWithin(RegisterSubscription);
 
             DiscoveredDevices = new ObservableTwoWayCollection<DiscoveredDeviceViewModel>(TaskEx.MainThreadContext);

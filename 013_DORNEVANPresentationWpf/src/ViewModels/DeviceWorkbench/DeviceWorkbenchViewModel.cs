@@ -152,8 +152,8 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench
                 return false;
             }
 
-            return device.IsAutostartFamilyDescriptor ||
-                   device.IsIglaXFamilyDescriptor;
+            return device.IsAutostartFamilyDescriptor() ||
+                   device.IsIglaXFamilyDescriptor();
         }
 
         /// <summary>
@@ -174,30 +174,30 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench
             }
 
             // Additional separate checks if needed.
-            if (device.IsAutostartFamilyDescriptor)
+            if (device.IsAutostartFamilyDescriptor())
             {
                 // Both chips must meet their minimum version. For example, STM 1.3 with NRF 6.0
                 // gives false.
                 return stm.GreatherOrEqualsTo(1, 3) && nrf.GreatherOrEqualsTo(6, 1);
             }
 
-            if (device.IsKeylessBlockFamilyDescriptor)
+            if (device.IsKeylessBlockFamilyDescriptor())
             {
                 return stm.GreatherOrEqualsTo(3, 5) && nrf.GreatherOrEqualsTo(7, 1);
             }
 
             // These families, and BT50M, are supported at any firmware version.
-            if (device.IsIglaXFamilyDescriptor)
+            if (device.IsIglaXFamilyDescriptor())
             {
                 return true;
             }
 
-            if (device.IsIglaMFamilyDescriptor)
+            if (device.IsIglaMFamilyDescriptor())
             {
                 return true;
             }
 
-            if (device.IsIglaSlaveFamilyDescriptor)
+            if (device.IsIglaSlaveFamilyDescriptor())
             {
                 return true;
             }

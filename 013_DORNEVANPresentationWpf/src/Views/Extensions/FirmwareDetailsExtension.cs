@@ -140,7 +140,7 @@ public partial class FirmwareDetailsExtension : ControlAddOnBase
         // Controls can be changed only on the UI thread, so the result is marshalled back to it.
         TaskEx.MainThreadScheduler.Schedule(() =>
         {
-            CheckFirmwareModel model = firmwareRequirementsResult.Model;
+            CheckFirmwareModel model = (CheckFirmwareModel)firmwareRequirementsResult.Model;
             // Device type is shown by its advertised name, not its raw value.
             SupportedDeviceTypeText.Text = DeviceTypeRoutine.AdvertisingName(model.FirmwareType);
             FirmwareVersionText.Text = model.FirmwareVersion;

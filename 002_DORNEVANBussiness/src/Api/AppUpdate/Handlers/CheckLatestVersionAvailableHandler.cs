@@ -36,7 +36,7 @@ internal sealed class CheckLatestVersionAvailableHandler : IQueryHandler<CheckLa
         linkedToken.CancelAfter(TimeSpan.FromSeconds(5));
 
         var httpResult =
-            await httpClient.GetAsync(requestString, linkedToken.Token).ToResult(true).FreeContext();
+            await Task.Run(() => httpClient.GetAsync(requestString, linkedToken.Token)).ToResult(true).FreeContext();
 
         if (!httpResult)
         {

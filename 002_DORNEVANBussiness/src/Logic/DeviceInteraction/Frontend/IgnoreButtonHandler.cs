@@ -36,8 +36,8 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
                 {
                     var result = ToStatus(await session.IgnoreButtonClearAsync(arguments, ct));
                     // Clear, Deactivation and Status return only the session result, with a
-                    // default supplement and a zero third field; only Activation hands back a
-                    // response built by the session itself.
+                    // default supplement and a zero third field; only Activation hands back the
+                    // learning timeout the session reads from the device.
                     return new IgnoreButtonResponse(result, default(IgnoreModeSupplement), 0);
                 }
                 case IgnoreButtonMode.Activation:

@@ -163,7 +163,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.AdvancedOptions
         {
             // The appearance work is tied to the view's disposables, so it is torn down with the
             // view.
-            TaskEx.RunScheduled(this, ViewAppearedAsync)
+            TaskEx.RunScheduled(TaskEx.DefaultFactory, this, ViewAppearedAsync)
                 .DisposeWith(disposables);
         }
 

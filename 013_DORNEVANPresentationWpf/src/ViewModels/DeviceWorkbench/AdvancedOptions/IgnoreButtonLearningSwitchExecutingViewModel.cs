@@ -32,7 +32,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.AdvancedOptions
 
         protected override void OnViewAppeared(ICollection<IDisposable> disposables)
         {
-            TaskEx.RunScheduled(ExecuteWhenActionExecuted).DisposeWith(disposables);
+            TaskEx.RunScheduled(TaskEx.DefaultFactory, ExecuteWhenActionExecuted).DisposeWith(disposables);
         }
 
         private Task<IgnoreButtonResponse> ExecuteActionAsync(CancellationToken cancellationToken) => mediator.IgnoreButtonRequest(IgnoreButtonMode.Init, cancellationToken).AsTask();

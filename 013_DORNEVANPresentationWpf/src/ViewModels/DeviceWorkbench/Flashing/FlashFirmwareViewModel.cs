@@ -196,7 +196,7 @@ public class FlashFirmwareViewModel : ObservableViewModel {
 		FirmwareNumericVersion nrfVersion = currentDevice.NRFVersion.Value;
 		FirmwareNumericVersion minSupportedcVersion = currentDevice.MinSupportedVersion.Value;
 		DeviceTypeIdentity deviceType = currentDevice.DescriptorDeviceType.Value;
-		CheckFirmwareModel firmwareModel = response.Model;
+		CheckFirmwareModel firmwareModel = (CheckFirmwareModel)response.Model;
 
 		// The firmware type must exactly match the device type from the descriptor before any
 		// version checks run.

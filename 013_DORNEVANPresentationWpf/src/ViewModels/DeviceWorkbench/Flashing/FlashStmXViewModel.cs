@@ -54,33 +54,33 @@ public class FlashStmXViewModel : ObservableViewModel
         // Properties
         CurrentProgress = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(0.0)
             .DisposeWithin(RegisterSubscription);
-        FlashingInProgress = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(flashingInProgress)
+        FlashingInProgress = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: flashingInProgress)
             .DisposeWithin(RegisterSubscription);
         
         // InstallingFirmware is shown until the controller reports its first stage.
         CurrentStage = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStageChangeFor(), FlashStmXStage.InstallingFirmware)
             .DisposeWithin(RegisterSubscription);
         // Each stage property only receives updates pushed for its own stage.
-        StageInstallingFirmware = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStatusChangeFor(FlashStmXStage.InstallingFirmware))
+        StageInstallingFirmware = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: ObserveStatusChangeFor(FlashStmXStage.InstallingFirmware))
             .DisposeWithin(RegisterSubscription);
-        StageWritingBootRecord = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStatusChangeFor(FlashStmXStage.WritingBootRecord))
+        StageWritingBootRecord = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: ObserveStatusChangeFor(FlashStmXStage.WritingBootRecord))
             .DisposeWithin(RegisterSubscription);
-        StageReboot = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStatusChangeFor(FlashStmXStage.Reboot))
+        StageReboot = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: ObserveStatusChangeFor(FlashStmXStage.Reboot))
             .DisposeWithin(RegisterSubscription);
         
-        IsInCancellation = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(cancellationInProgress)
+        IsInCancellation = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: cancellationInProgress)
             .DisposeWithin(RegisterSubscription);
-        IsFailed = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(stageController.Faulted)
+        IsFailed = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: stageController.Faulted)
             .DisposeWithin(RegisterSubscription);
-        IsCancelled = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(stageController.Cancelled)
+        IsCancelled = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: stageController.Cancelled)
             .DisposeWithin(RegisterSubscription);
         // Retry is offered once the run has either faulted or been cancelled.
-        CanRestart = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(
+        CanRestart = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: 
                 IsFailed.CombineLatest(IsCancelled, Functors.BinaryOrOperator))
             .DisposeWithin(RegisterSubscription);
         // Actions are enabled only when the working data set allows them and no flashing is
         // running.
-        CanRunAnything = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(
+        CanRunAnything = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: 
                 workingDataSet.CanRunAnyAction.CombineLatest(FlashingInProgress, Functors.BinaryAndInverseOperator))
             .DisposeWithin(RegisterSubscription);
         

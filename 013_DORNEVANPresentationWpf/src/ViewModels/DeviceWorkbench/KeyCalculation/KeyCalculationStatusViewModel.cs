@@ -79,16 +79,16 @@ public class KeyCalculationStatusViewModel : ObservableViewModel {
             new BusyNotifier(TaskEx.MainThreadScheduler).DisposeWithin(RegisterSubscription);
 
         IsLearningProcessDoneStatus = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(isLearningProcessDone)
+            .CreateLightweightOneWayPropertyNotifyOnMain(source: isLearningProcessDone)
             .DisposeWithin(RegisterSubscription);
         IsLearningProcessDoneReading = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(isLearningProcessDoneReading)
+            .CreateLightweightOneWayPropertyNotifyOnMain(source: isLearningProcessDoneReading)
             .DisposeWithin(RegisterSubscription);
         IsCalculationProcessDoneStatus = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(isCalculationProcessDone)
+            .CreateLightweightOneWayPropertyNotifyOnMain(source: isCalculationProcessDone)
             .DisposeWithin(RegisterSubscription);
         IsCalculationProcessDoneReading = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(isCalculationProcessDoneReading)
+            .CreateLightweightOneWayPropertyNotifyOnMain(source: isCalculationProcessDoneReading)
             .DisposeWithin(RegisterSubscription);
 
         // Each refresh command is enabled only while its own read is not busy, which stops
@@ -101,11 +101,11 @@ public class KeyCalculationStatusViewModel : ObservableViewModel {
             .DisposeWithin(RegisterSubscription);
 
         CanRunCalculation = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(canRunCalculation)
+            .CreateLightweightOneWayPropertyNotifyOnMain(source: canRunCalculation)
             .DisposeWithin(RegisterSubscription);
         // Enabled only when a calculation may run and the output-key read is not in progress.
         CanInteractWithCalculationStatus = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(
+            .CreateLightweightOneWayPropertyNotifyOnMain(source: 
                 CanRunCalculation.CombineLatest(isCalculationProcessDoneReading, Functors.BinaryAndInverseOperator))
             .DisposeWithin(RegisterSubscription);
     }

@@ -21,22 +21,42 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
 
 		public ISettingDeviceInteroperability DeviceInteroperability { get; }
 
+		/// <summary>
+		/// The factory pieces name the interop and details either model/details or
+		/// getSetParamDeviceInteroperability/settingDetails; one of each pair is given.
+		/// </summary>
 		public DefaultSettingSidecar(
-			IObservable<string>nameObservable,
+			IObservable<string>title,
 			SettingUniqueName uniqueName,
-			ISettingDeviceInteroperability deviceInteroperability,
-			ISettingDetails settingDetails,
+			ISettingDeviceInteroperability? model = null,
+			ISettingDetails? details = null,
 			ForceMode forceMode = ForceMode.Unset,
-			SettingTags tag = SettingTags.None)
+			SettingTags tag = SettingTags.None,
+			ISettingDeviceInteroperability? getSetParamDeviceInteroperability = null,
+			ISettingDetails? settingDetails = null)
 		{
 			// Values are stored without null checks, so a null here only fails when a consumer
 			// uses it.
-			Name = nameObservable;
+			Name = title;
 			UniqueName = uniqueName;
 			Tag = tag;
 			CurrentForceMode = forceMode;
-			SettingDetails = settingDetails;
-			DeviceInteroperability = deviceInteroperability;
+			SettingDetails = (details ?? settingDetails)!;
+			DeviceInteroperability = (model ?? getSetParamDeviceInteroperability)!;
+		}
+
+		/// <summary>
+		/// The plain get/set of one parameter, also written as new(server, paramId).
+		/// </summary>
+		public DefaultSettingSidecar(
+			IObservable<string>title,
+			SettingUniqueName uniqueName,
+			DefaultGetSetParamDeviceInteroperability model,
+			ISettingDetails details,
+			ForceMode forceMode = ForceMode.Unset,
+			SettingTags tag = SettingTags.None)
+			: this(title, uniqueName, (ISettingDeviceInteroperability)model, details, forceMode, tag)
+		{
 		}
 	}
 }

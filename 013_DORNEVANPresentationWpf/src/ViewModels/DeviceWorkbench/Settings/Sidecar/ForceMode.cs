@@ -10,5 +10,10 @@ public enum ForceMode
     /// </summary>
     Unset,
     WriteMode,
-    ReadMode
+    ReadMode,
+    // Other names the settings code uses: the device's own access (Unset), and the read-only
+    // override the HID mode gets up to NRF 7.4 (ReadMode).
+    DoNothing = Unset,
+    None = Unset,
+    Enabled = ReadMode,
 }

@@ -17,12 +17,12 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
 		private readonly int skip;
 		private readonly int take;
 
-		public GetSetParamByteSelectorDeviceInteroperability(int skip, int take, ISettingDeviceInteroperability interoper)
+		public GetSetParamByteSelectorDeviceInteroperability(int startIndex, int byteLength, ISettingDeviceInteroperability getSetParamDeviceInteroperability)
 		{
-			this.skip = skip;
-			this.take = take;
+			this.skip = startIndex;
+			this.take = byteLength;
 
-			this.interoper = interoper ?? throw new ArgumentNullException(nameof(interoper));
+			this.interoper = getSetParamDeviceInteroperability ?? throw new ArgumentNullException(nameof(getSetParamDeviceInteroperability));
 		}
 
 		public async Task<InteropResult>FromDeviceAsync(MediatorService mediator, IDeviceProperties deviceProperties, CancellationToken ct)

@@ -19,13 +19,13 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
 
 		public SettingCollectionGroup(
 			IObservable<string>name,
-			SettingCollectionTags tag,
-			bool allowDeferredLoading,
+			SettingCollectionTags groupTag,
+			bool isAdvanced,
 			IReadOnlyList<ISettingSidecar>collection)
 		{
 			Name = name;
-			Tag = tag;
-			AllowedDeferredLoading = allowDeferredLoading;
+			Tag = groupTag;
+			AllowedDeferredLoading = isAdvanced;
 
 			// Only the list is required; name may be null.
 			Collection = collection ?? throw new ArgumentNullException(nameof(collection));
@@ -36,13 +36,13 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
 		/// </summary>
 		public SettingCollectionGroup(
 			IObservable<string>name,
-			SettingCollectionTags tag,
-			bool allowDeferredLoading,
+			SettingCollectionTags groupTag,
+			bool isAdvanced,
 			params IReadOnlyList<ISettingSidecar>[]sidecarCollections)
 		{
 			Name = name;
-			Tag = tag;
-			AllowedDeferredLoading = allowDeferredLoading;
+			Tag = groupTag;
+			AllowedDeferredLoading = isAdvanced;
 			Collection = InitializeFromLists(sidecarCollections);
 		}
 

@@ -138,7 +138,7 @@ public partial class SettingsFactory : ISettingsFactory
             title: CultureService.CurrentCultureInfo.ObserveI18n(() => IglaSettings.ServiceModeRestAutoTimeoutTitle),
             uniqueName: SettingUniqueName.IglaServiceModeRestAutoTimeout,
             getSetParamDeviceInteroperability: new DefaultGetSetParamDeviceInteroperability(SERVER_CODE_TYPE.IGLA, PARAM_ID_TYPE.PARAM_ID_TIME_SERVICE_MODE_REST),
-            settingDetails: new TimeSpanDetails(isEditable: true),
+            settingDetails: new TimeSpanDetails(hasMinutes: true),
             forceMode: ForceMode.Unset,
             tag: SettingTags.None
             ));
