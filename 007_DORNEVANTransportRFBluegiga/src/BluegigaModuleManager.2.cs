@@ -198,9 +198,8 @@ internal sealed class BluegigaModuleManager : IAsyncDisposable
 
                 if (!result)
                 {
-                    // Returns only when a packet arrives or the port closes. Cancellation alone
-                    // does not end this wait.
-                    SpinWait.SpinUntil(() => !serialPort.IsOpened || !queue.IsEmpty);
+                    // Returns when a packet arrives, the port closes or the manager is disposed.
+                    SpinWait.SpinUntil(() => !serialPort.IsOpened || !queue.IsEmpty || cancellationToken.IsCancellationRequested);
                 }
 
                 // Packets that already completed, for example from a timeout or cancellation, are

@@ -49,6 +49,8 @@ public static class PropertyFactory
         return new ObservableTwoWayProperty<T>(source, raiseEventScheduler, initialValue, mode, equalityComparer);
     }
 
+    // A lone IObservable argument is the source, not an initial value of the overload without one.
+    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
     public static ObservableTwoWayProperty<T> CreateTwoWayPropertyNotifyOnMain<T>(IObservable<T> source,
         T? initialValue = default,
         PropertyMode mode = PropertyMode.DistinctUntilChanged | PropertyMode.RaiseLatestValueOnSubscribe,
@@ -88,6 +90,8 @@ public static class PropertyFactory
             equalityComparer);
     }
 
+    // A lone IObservable argument is the source, not an initial value of the overload without one.
+    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
     public static LightweightObservableTwoWayProperty<T> CreateLightweightTwoWayPropertyNotifyOnMain<T>(
         IObservable<T> source,
         T? initialValue = default,
@@ -115,6 +119,8 @@ public static class PropertyFactory
         return new LightweightObservableOneWayProperty<T>(raiseEventScheduler, initialValue, mode, equalityComparer);
     }
 
+    // A lone IObservable argument is the source, not an initial value of the overload without one.
+    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
     public static LightweightObservableOneWayProperty<T> CreateLightweightOneWayPropertyNotifyOnMain<T>(
         this IObservable<T> source,
         T? initialValue = default,

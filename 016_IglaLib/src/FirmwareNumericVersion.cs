@@ -131,7 +131,7 @@ namespace IglaLib
             Span<byte> dataSpan = data.AsSpan().Slice(startIndex, len);
 
             //check 1: array has dot (.) symbol; 0x2E is dot byte
-            bool isHasDot = dataSpan.IndexOf((byte)0x2E) > -1;
+            bool isHasDot = System.MemoryExtensions.IndexOf(dataSpan, (byte)0x2E) > -1;
 
             //check 2: array length must be at least 5
             bool isLengthValid = dataSpan.Length >= 5;

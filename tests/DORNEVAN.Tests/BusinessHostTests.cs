@@ -110,10 +110,13 @@ public sealed class BusinessHostTests : IDisposable
 
     /// <summary>
     /// Intel HEX with an STM description block (revision 1: date 15.03.24, flasher 2.5, NRF 8.2, device type) in
-    /// the metainformation records (07) and a CRC record (06), as the README describes.
+    /// the metainformation records (07) and a CRC record (06: CRCCalculator.CRC16 of the firmware, 1 2 3 4 at
+    /// 0x08004000 unless given), as the README describes.
     /// </summary>
-    private static byte[] Hex(DEVICE_TYPE deviceType)
+    internal static byte[] Hex(DEVICE_TYPE deviceType, byte[]? firmware = null)
     {
+        firmware ??= [1, 2, 3, 4];
+        var crc = HexLib.CRC.CRCCalculator.CRC16(firmware);
         var info = new byte[32];
         BitConverter.GetBytes(0xAABBCCDDu).CopyTo(info, 0);
         info[4] = 1;
@@ -125,8 +128,8 @@ public sealed class BusinessHostTests : IDisposable
             byte[] record = [(byte)data.Length, (byte)(address >> 8), (byte)address, type, .. data];
             return ":" + Convert.ToHexString(record) + ((byte)-record.Sum(b => b)).ToString("X2");
         }
-        return Encoding.ASCII.GetBytes(string.Join("\n", Record(0x04, 0, [0x08, 0x00]), Record(0x00, 0x4000, [1, 2, 3, 4]),
-            Record(0x07, 0, info), Record(0x06, 0, [0x12, 0x34]), Record(0x01, 0, [])));
+        return Encoding.ASCII.GetBytes(string.Join("\n", Record(0x04, 0, [0x08, 0x00]), Record(0x00, 0x4000, firmware),
+            Record(0x07, 0, info), Record(0x06, 0, [(byte)(crc >> 8), (byte)crc]), Record(0x01, 0, [])));
     }
 
     /// <summary>

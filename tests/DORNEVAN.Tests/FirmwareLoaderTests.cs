@@ -119,7 +119,7 @@ public sealed class FirmwareLoaderTests : IDisposable
     /// <summary>
     /// Header (format 0, sizes, CRC-32/POSIX of what follows it), metadata revision 0 (80 bytes), firmware.
     /// </summary>
-    private static byte[] XBin(DEVICE_TYPE deviceType, string version, byte[] firmware)
+    internal static byte[] XBin(DEVICE_TYPE deviceType, string version, byte[] firmware)
     {
         var metadata = new byte[80];
         BitConverter.GetBytes((uint)deviceType).CopyTo(metadata, 4);

@@ -65,11 +65,11 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels
             
             // The view is blocked while either running work or UI blurring is active.
             this.GlobalBlockingStatus = PropertyFactory
-                .CreateLightweightOneWayPropertyNotifyOnMain(source: 
+                .CreateLightweightOneWayPropertyNotifyOnMain(
                     this.globalBlockingStatusFromReferences.CombineLatest(this.globalBlockingStatusFromUIBlurring, Functors.BinaryOrOperator)
                     ).DisposeWith(this.compositeDisposables);
 
-            this.CanRunAnyAction = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: GlobalBlockingStatus.SelectInverted()).DisposeWith(this.compositeDisposables);
+            this.CanRunAnyAction = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(GlobalBlockingStatus.SelectInverted()).DisposeWith(this.compositeDisposables);
 
             // Emits (previous, current) pairs so that listeners can react to the transition
             // itself, not only the level. The first pair is built against (Default, Default).
@@ -104,7 +104,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels
                 });
             }), string.Empty).DisposeWith(this.compositeDisposables);
 
-            this.IsCurrentInterfaceDefault = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: 
+            this.IsCurrentInterfaceDefault = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(
                 this.CurrentInterfaceType.CombineLatest(this.DefaultInterfaceType, Functors.EqualityOptimized)
                 ).DisposeWith(this.compositeDisposables);
 

@@ -97,9 +97,9 @@ public sealed partial class SimulatedDevice
         lock (gate)
         {
             if (!Answering || request.Length < 3) return [];
-            var reply = (COMMAND_CODE_TYPE)request[2] is >= COMMAND_CODE_TYPE.CMD_CODE_SET_PARAM_REQ and <= COMMAND_CODE_TYPE.CMD_CODE_EVENT
+            var reply = AnswerFlash(request) ?? ((COMMAND_CODE_TYPE)request[2] is >= COMMAND_CODE_TYPE.CMD_CODE_SET_PARAM_REQ and <= COMMAND_CODE_TYPE.CMD_CODE_EVENT
                 ? AnswerUimp20(request)
-                : AnswerUimp10(request);
+                : AnswerUimp10(request));
             return reply is null ? [] : [reply];
         }
     }
@@ -123,7 +123,7 @@ public sealed partial class SimulatedDevice
             (COMMAND_CODE_TYPE.CMD_CODE_GET_STATUS_REQ, CMD_GROUP_ID.CMD_GROUP_ID_BOOT) when id == (short)CMD_BOOT_ID.CMD_BOOT_ID_GET_STATUS => StmState(),
             (COMMAND_CODE_TYPE.CMD_CODE_GET_STATUS_REQ, CMD_GROUP_ID.CMD_GROUP_ID_STM) when id == (short)CMD_STM_ID.GET_SYSTEM_INFO => [SystemInfo()],
             (COMMAND_CODE_TYPE.CMD_CODE_GET_STATUS_REQ, CMD_GROUP_ID.CMD_GROUP_ID_NRF) when id == (short)CMD_NRF_ID.CMD_NRF_GET_STATE => Raw(NrfMode),
-            (COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ, CMD_GROUP_ID.CMD_GROUP_ID_STM) when id == (short)CMD_STM_ID.CMD_STM_ID_REBOOT => Restart([(byte)CMD_STATUS.CMD_STATUS_STOP]),
+            (COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ, CMD_GROUP_ID.CMD_GROUP_ID_STM) when id == (short)CMD_STM_ID.CMD_STM_ID_REBOOT => Restart([(byte)CMD_STATUS.CMD_STATUS_STOP], data),
             (COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ, CMD_GROUP_ID.CMD_GROUP_ID_STM) when id == (short)CMD_STM_ID.CMD_STM_ID_ASTRT_LEARN => StartAutostartTraining(),
             (COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ, CMD_GROUP_ID.CMD_GROUP_ID_NRF) when id == (short)CMD_NRF_ID.MODE_CH => ChangeMode(data),
             _ => null,
@@ -138,9 +138,10 @@ public sealed partial class SimulatedDevice
         var id = data.Length < 2 ? PARAM_ID_TYPE.PARAM_ID_NA : (PARAM_ID_TYPE)BinaryPrimitives.ReadInt16LittleEndian(data);
         byte[]? body = (COMMAND_CODE_TYPE)request[2] switch
         {
-            // GetParam [id u16] (a zero may follow): reply [id] + parameter body; SetParam [id u16][value].
-            COMMAND_CODE_TYPE.CMD_CODE_GET_PARAM when data.Length >= 2 => [.. data[..2], .. ParameterBody(node, id)],
-            COMMAND_CODE_TYPE.CMD_CODE_SET_PARAM when data.Length >= 2 => Write(node, id, data[2..]),
+            // GetParam [id u16] (a zero may follow): reply [id] + parameter body; SetParam [id u16][value]:
+            // reply the body. UIMP 1.0 tells a missing parameter by access NO, as a secured one.
+            COMMAND_CODE_TYPE.CMD_CODE_GET_PARAM when data.Length >= 2 => [.. data[..2], .. OrAccessNo(ParameterBody(node, id))],
+            COMMAND_CODE_TYPE.CMD_CODE_SET_PARAM when data.Length >= 2 => OrAccessNo(Write(node, id, data[2..])),
             COMMAND_CODE_TYPE.CMD_CODE_SETPROTOCOLVERSION => [.. BigEndian((ushort)MinAppVersion.Major), .. BigEndian((ushort)MinAppVersion.Minor)],
             COMMAND_CODE_TYPE.CMD_CODE_GETVERSION => FirmwareVersion(data),
             COMMAND_CODE_TYPE.CMD_CODE_GETDESCRIPTION => [.. Encoding.ASCII.GetBytes(Descriptor), 0],
@@ -164,6 +165,8 @@ public sealed partial class SimulatedDevice
         var head = (byte)((int)parameter.Access << 4 | (int)parameter.Type);
         return parameter.Access == PARAM_ACCESS_TYPE.PARAM_ACCESS_NO ? [head] : [head, .. parameter.Value];
     }
+
+    private static byte[] OrAccessNo(byte[] body) => body is [] ? [0] : body;
 
     /// <summary>A writable parameter takes the value; the reply reads it back.</summary>
     private byte[] Write(SERVER_CODE_TYPE node, PARAM_ID_TYPE id, ReadOnlySpan<byte> value)
@@ -207,9 +210,10 @@ public sealed partial class SimulatedDevice
     /// <summary>System info: bootloader state in bits 0–1, application state in bits 2–3.</summary>
     private byte SystemInfo() => (byte)(StmState()[0] | StmState()[1] << 2);
 
-    private byte[] Restart(byte[] answer)
+    private byte[] Restart(byte[] answer, ReadOnlySpan<byte> bootState = default)
     {
         Restarts++;
+        Boot(bootState);
         return answer;
     }
 

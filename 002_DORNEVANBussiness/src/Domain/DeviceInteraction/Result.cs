@@ -4,7 +4,10 @@ public enum StageResult
 {
     Success,
     Failure,
-    Interrupted
+    Interrupted,
+    // Names the app (013) uses
+    Error = Failure,
+    Canceled = Interrupted,
 }
 
 public enum StageStatus
@@ -13,5 +16,10 @@ public enum StageStatus
     InProgress,
     Cancelled,
     Error,
-    Done
+    Done,
+    // Names the app (013) uses
+    Initial = Waiting,
+    NotStarted = Waiting,
+    Scheduled = InProgress,
+    Faulted = Error,
 }

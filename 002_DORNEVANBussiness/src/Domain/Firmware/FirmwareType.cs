@@ -11,7 +11,10 @@ public enum FirmwareType
     XBin,
     Unknown,
     Classic,
-    NordicDFU
+    NordicDFU,
+    // Names the app (013) uses
+    STM32X = XBin,
+    STM32 = Classic,
 }
 
 public static partial class FirmwareTypeExtensions

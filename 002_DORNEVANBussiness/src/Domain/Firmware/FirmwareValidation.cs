@@ -27,5 +27,17 @@ public enum FirmwareValidation
     /// <summary>
     /// Name the requirements check uses for an .xbin whose metadata revision is not above 0.
     /// </summary>
-    FileIntegrityCheckFailed = ErrorInvalidRevision
+    FileIntegrityCheckFailed = ErrorInvalidRevision,
+
+    // Names the app (013) uses
+    IsNotFindFile = FileNotExists,
+    FileNotSupported = InvalidFileType,
+    InvalidFileCrc = ErrorCrc,
+    InvalidFileSize = ErrorInvalidFileSize,
+    InvalidMetadataRevision = ErrorInvalidRevision,
+    CantCreateBinaryFile = ErrorMakeBinary,
+    CantGetCpuType = ErrorParsing,
+    CantLoadMetadata = ErrorParsingMetadata,
+    CantReadFile = ErrorReadingFile,
+    FirmwareRevisionIsDifferentFromDescriptor = ErrorUnsupportedHardwareRevision
 }

@@ -55,7 +55,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceDetection
                 .DisposeWithin(RegisterSubscription);
 
             IsRefreshDevicesRunningNotifier = PropertyFactory
-                .CreateLightweightOneWayPropertyNotifyOnMain(source: RefreshDevicesCommand.ObserveProperty(c => c.IsExecutingCommand).SelectInverted())
+                .CreateLightweightOneWayPropertyNotifyOnMain(RefreshDevicesCommand.ObserveProperty(c => c.IsExecutingCommand).SelectInverted())
                 .DisposeWithin(RegisterSubscription);
 
             CommunicationInterface = transportType;

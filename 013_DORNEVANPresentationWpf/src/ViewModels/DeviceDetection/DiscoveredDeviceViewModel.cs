@@ -26,72 +26,72 @@ public class DiscoveredDeviceViewModel : ObservableViewModel
     {
         // Every subscription is registered so that disposing the view model detaches it from the
         // device properties.
-        Address = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.DeviceAddress.WatchChanges)
+        Address = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.DeviceAddress.WatchChanges)
             .DisposeWithin(RegisterSubscription);
 
         // The address bytes are decoded as UTF-8 text, not formatted as hex pairs.
-        AddressString = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: Address.Select(DeviceAddressAsStringSelector))
+        AddressString = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(Address.Select(DeviceAddressAsStringSelector))
             .DisposeWithin(RegisterSubscription);
         
-        BootloaderMode = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.BootloaderMode.WatchChanges)
+        BootloaderMode = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.BootloaderMode.WatchChanges)
             .DisposeWithin(RegisterSubscription);
 
-        Device = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.NRFDeviceType.WatchChanges)
+        Device = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.NRFDeviceType.WatchChanges)
             .DisposeWithin(RegisterSubscription);
 
-        ManufactoryInfo = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.ManufactoryInfo.WatchChanges)
+        ManufactoryInfo = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.ManufactoryInfo.WatchChanges)
             .DisposeWithin(RegisterSubscription);
 
-        Name = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.DeviceAdvertisingName.WatchChanges)
+        Name = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.DeviceAdvertisingName.WatchChanges)
             .DisposeWithin(RegisterSubscription);
        
         // False when the descriptor is empty or contains "n/a".
-        IsDescriptorAvailable = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: 
+        IsDescriptorAvailable = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(
             deviceProperties.DescriptorName.WatchChanges.Select(e => !e.Contains("n/a") && !string.IsNullOrEmpty(e)));
             
-        Descriptor = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.DescriptorName.WatchChanges)
+        Descriptor = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.DescriptorName.WatchChanges)
             .DisposeWithin(RegisterSubscription);
         
-        IsSerialNumberAvailable = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: 
+        IsSerialNumberAvailable = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(
             deviceProperties.NRFDeviceType.WatchChanges.Select(CanShowSerialNumber));
         
-        SerialNumber = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.DeviceSerialNumber.WatchChanges)
+        SerialNumber = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.DeviceSerialNumber.WatchChanges)
             .DisposeWithin(RegisterSubscription);
 
-        FirmwareVersion = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.STMVersion.WatchChanges)
+        FirmwareVersion = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.STMVersion.WatchChanges)
             .DisposeWithin(RegisterSubscription);
         
-        FirmwareDateTime = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.STMRevision.WatchChanges)
+        FirmwareDateTime = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.STMRevision.WatchChanges)
             .DisposeWithin(RegisterSubscription);
         
-        RadioVersion = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.NRFVersion.WatchChanges)
+        RadioVersion = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.NRFVersion.WatchChanges)
             .DisposeWithin(RegisterSubscription);
         
-        RadioRevision = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.NRFRevision.WatchChanges)
+        RadioRevision = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.NRFRevision.WatchChanges)
             .DisposeWithin(RegisterSubscription);
         
-        QualityOfSignal = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.QualityOfSignal.WatchChanges)
+        QualityOfSignal = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.QualityOfSignal.WatchChanges)
             .DisposeWithin(RegisterSubscription);
         
-        QoSOffline = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.DeviceOffline.WatchChanges)
+        QoSOffline = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.DeviceOffline.WatchChanges)
             .DisposeWithin(RegisterSubscription);
 
         // CombineLatest emits nothing until both the signal and the offline flag have produced a
         // value. After that, either one changing refreshes the text.
-        QoSString = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: 
+        QoSString = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(
                 QualityOfSignal.CombineLatest(QoSOffline, QueryQoSForDevice))
             .DisposeWithin(RegisterSubscription);
 
-        CurrentDeviceStatus = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: deviceProperties.DeviceStatus.WatchChanges)
+        CurrentDeviceStatus = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(deviceProperties.DeviceStatus.WatchChanges)
             .DisposeWithin(RegisterSubscription);
 
         // True only for DeviceIsReady. Every other status blocks the normal connect path.
-        IsDeviceReady = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: CurrentDeviceStatus.Select(DeviceReadySelector))
+        IsDeviceReady = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(CurrentDeviceStatus.Select(DeviceReadySelector))
             .DisposeWithin(RegisterSubscription);
         
         // Shows the firmware date, or the literal "bootloader" while the device is in bootloader
         // mode.
-        CurrentStmVersion = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: 
+        CurrentStmVersion = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(
                 BootloaderMode.CombineLatest(FirmwareDateTime, DeviceStmVersionSelector))
             .DisposeWithin(RegisterSubscription);
 
@@ -103,7 +103,7 @@ public class DiscoveredDeviceViewModel : ObservableViewModel
         
         // Recomputed whenever any of the five inputs changes, and only after each has emitted at
         // least once.
-        CanConnect = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(source: IsDeviceReady
+        CanConnect = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(IsDeviceReady
                 .CombineLatest(BootloaderMode, FirmwareDateTime, RadioVersion, Name, CanConnectoDeviceSelector))
             .DisposeWithin(RegisterSubscription);
 

@@ -33,6 +33,7 @@ public enum DeviceStatusDesc
     NotStarted, // The state machine hasn't yet started discovery of the device
     DiscoveryFailure, // An error occurred while starting device discovery
     ConnectionFailure, // An error occurred while establishing connection
+    DeviceIsReady = Success, // Name the app (013) uses
 }
 
 public interface IDeviceProperties

@@ -8,4 +8,12 @@ public enum FlashClassicStage
     StageWriteCrc,
     StageReboot,  // планируется в самом конце
     StageSync,
+    // Names the app (013) uses; FlashingProcess is the stage with a percentage, Done the last one
+    JumpToBootloader = StageJumpToBootloader,
+    EraseFlash = StageEraseFlash,
+    WriteData = StageWriteData,
+    WriteCrc = StageWriteCrc,
+    Reboot = StageReboot,
+    FlashingProcess = StageWriteData,
+    Done = StageReboot,
 }

@@ -4,5 +4,11 @@ public enum FlashStmXStage
 {
     StageInstallingFirmware,
     StageWritingBootRecord,
-    StageReboot // планируется в самом конце
+    StageReboot, // планируется в самом конце
+    // Names the app (013) uses; Write is the stage with a percentage, BootModeReset the last one
+    InstallingFirmware = StageInstallingFirmware,
+    WritingBootRecord = StageWritingBootRecord,
+    Reboot = StageReboot,
+    Write = StageInstallingFirmware,
+    BootModeReset = StageReboot,
 }

@@ -168,7 +168,8 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
                     }
                 }
             }
-            return written;
+            // Every chunk went out, so the whole packet's file data was written.
+            return packet.Size;
         }
 
         public ValueTask<Result> FileCloseAsync(CommandArguments arguments, CancellationToken cancellationToken)

@@ -54,33 +54,33 @@ public class FlashStmXViewModel : ObservableViewModel
         // Properties
         CurrentProgress = PropertyFactory.CreateLightweightTwoWayPropertyNotifyOnMain(0.0)
             .DisposeWithin(RegisterSubscription);
-        FlashingInProgress = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: flashingInProgress)
+        FlashingInProgress = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(flashingInProgress)
             .DisposeWithin(RegisterSubscription);
         
         // InstallingFirmware is shown until the controller reports its first stage.
         CurrentStage = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStageChangeFor(), FlashStmXStage.InstallingFirmware)
             .DisposeWithin(RegisterSubscription);
         // Each stage property only receives updates pushed for its own stage.
-        StageInstallingFirmware = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: ObserveStatusChangeFor(FlashStmXStage.InstallingFirmware))
+        StageInstallingFirmware = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStatusChangeFor(FlashStmXStage.InstallingFirmware))
             .DisposeWithin(RegisterSubscription);
-        StageWritingBootRecord = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: ObserveStatusChangeFor(FlashStmXStage.WritingBootRecord))
+        StageWritingBootRecord = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStatusChangeFor(FlashStmXStage.WritingBootRecord))
             .DisposeWithin(RegisterSubscription);
-        StageReboot = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: ObserveStatusChangeFor(FlashStmXStage.Reboot))
+        StageReboot = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(ObserveStatusChangeFor(FlashStmXStage.Reboot))
             .DisposeWithin(RegisterSubscription);
         
-        IsInCancellation = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: cancellationInProgress)
+        IsInCancellation = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(cancellationInProgress)
             .DisposeWithin(RegisterSubscription);
-        IsFailed = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: stageController.Faulted)
+        IsFailed = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(stageController.Faulted)
             .DisposeWithin(RegisterSubscription);
-        IsCancelled = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: stageController.Cancelled)
+        IsCancelled = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(stageController.Cancelled)
             .DisposeWithin(RegisterSubscription);
         // Retry is offered once the run has either faulted or been cancelled.
-        CanRestart = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: 
+        CanRestart = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(
                 IsFailed.CombineLatest(IsCancelled, Functors.BinaryOrOperator))
             .DisposeWithin(RegisterSubscription);
         // Actions are enabled only when the working data set allows them and no flashing is
         // running.
-        CanRunAnything = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(source: 
+        CanRunAnything = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(
                 workingDataSet.CanRunAnyAction.CombineLatest(FlashingInProgress, Functors.BinaryAndInverseOperator))
             .DisposeWithin(RegisterSubscription);
         

@@ -79,16 +79,16 @@ public class KeyCalculationStatusViewModel : ObservableViewModel {
             new BusyNotifier(TaskEx.MainThreadScheduler).DisposeWithin(RegisterSubscription);
 
         IsLearningProcessDoneStatus = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(source: isLearningProcessDone)
+            .CreateLightweightOneWayPropertyNotifyOnMain(isLearningProcessDone)
             .DisposeWithin(RegisterSubscription);
         IsLearningProcessDoneReading = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(source: isLearningProcessDoneReading)
+            .CreateLightweightOneWayPropertyNotifyOnMain(isLearningProcessDoneReading)
             .DisposeWithin(RegisterSubscription);
         IsCalculationProcessDoneStatus = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(source: isCalculationProcessDone)
+            .CreateLightweightOneWayPropertyNotifyOnMain(isCalculationProcessDone)
             .DisposeWithin(RegisterSubscription);
         IsCalculationProcessDoneReading = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(source: isCalculationProcessDoneReading)
+            .CreateLightweightOneWayPropertyNotifyOnMain(isCalculationProcessDoneReading)
             .DisposeWithin(RegisterSubscription);
 
         // Each refresh command is enabled only while its own read is not busy, which stops
@@ -101,11 +101,11 @@ public class KeyCalculationStatusViewModel : ObservableViewModel {
             .DisposeWithin(RegisterSubscription);
 
         CanRunCalculation = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(source: canRunCalculation)
+            .CreateLightweightOneWayPropertyNotifyOnMain(canRunCalculation)
             .DisposeWithin(RegisterSubscription);
         // Enabled only when a calculation may run and the output-key read is not in progress.
         CanInteractWithCalculationStatus = PropertyFactory
-            .CreateLightweightOneWayPropertyNotifyOnMain(source: 
+            .CreateLightweightOneWayPropertyNotifyOnMain(
                 CanRunCalculation.CombineLatest(isCalculationProcessDoneReading, Functors.BinaryAndInverseOperator))
             .DisposeWithin(RegisterSubscription);
     }

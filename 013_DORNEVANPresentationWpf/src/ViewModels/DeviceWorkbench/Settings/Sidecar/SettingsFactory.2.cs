@@ -53,7 +53,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
                  });
 
             // Only the slave family gets the system-activation setting.
-            if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor)
+            if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor())
             {
                 sidecars.Add(IglaSlaveSysActivSidecar);
 
@@ -71,7 +71,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
 
             // HID mode needs an NRF chip and is skipped for the Silver family. Its editability
             // follows hidForceMode above.
-            if (!deviceProperties.IsDeviceWithoutNRF() && !deviceTypeIdentity.IsIglaSilverFamilyDescriptor)
+            if (!deviceProperties.IsDeviceWithoutNRF() && !deviceTypeIdentity.IsIglaSilverFamilyDescriptor())
             {
                 sidecars.Add(
                     new DefaultSettingSidecar(
@@ -89,9 +89,9 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
 
             // The M family gets no authorization-mode setting. The slave family uses its own
             // variant, and every other family uses the generic one.
-            if (!deviceTypeIdentity.IsIglaMFamilyDescriptor)
+            if (!deviceTypeIdentity.IsIglaMFamilyDescriptor())
             {
-                if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor)
+                if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor())
                 {
                     sidecars.Add(IglaSlaveAuthModeSidecar);
                 }
@@ -113,8 +113,8 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
                         IglaSpdOverWarningHistRstSidecar,
                     });
 
-                if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor ||
-                    deviceTypeIdentity.IsIglaProFamilyDecriptor)
+                if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor() ||
+                    deviceTypeIdentity.IsIglaProFamilyDecriptor())
                 {
                     sidecars.Add(IglaHandsFreeSidecar);
                 }
@@ -127,7 +127,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings.Sidecar
             }
 
             // Tag detection settings need both the slave family and STM 3.10 or later.
-            if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor && stmVersion.GreatherOrEqualsTo(3, 10))
+            if (deviceTypeIdentity.IsIglaSlaveFamilyDescriptor() && stmVersion.GreatherOrEqualsTo(3, 10))
             {
                 sidecars.AddRange(
                     new[]

@@ -433,7 +433,7 @@ public partial class SettingsFactory : ISettingsFactory
 
         // HID mode is appended last, and only for the keyless block family descriptor. Other
         // KLB-like devices get just the five shared entries.
-        if (deviceTypeIdentity.IsKeylessBlockFamilyDescriptor)
+        if (deviceTypeIdentity.IsKeylessBlockFamilyDescriptor())
         {
             readWriteSidecars.Add(
                 new DefaultSettingSidecar(
@@ -637,7 +637,7 @@ public partial class SettingsFactory : ISettingsFactory
 
         // Slave-family devices get their extra settings appended after the generic read-write
         // settings, so the generic ones always come first.
-        if (concreteDeviceType.IsIglaSlaveFamilyDescriptor)
+        if (concreteDeviceType.IsIglaSlaveFamilyDescriptor())
         {
             var readWriteSlaveSidecars = BuildIglaSlaveReadWriteSidecars(deviceProperties);
             result.AddRange(readWriteSlaveSidecars);
