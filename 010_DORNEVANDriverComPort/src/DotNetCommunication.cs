@@ -49,9 +49,11 @@ namespace DORNEVAN.Driver.ComPort
                              };
                              
                              serialPort.Open();
-                             // Discards bytes left from before this session, so subscribers only
-                             // see new data.
-                             serialPort.DiscardInBuffer();
+                             // Drops bytes left from before this session, so subscribers only see
+                             // new data. They are read rather than discarded: off Windows the port
+                             // raises DataReceived only once more bytes have come than it counted
+                             // at Open, so after DiscardInBuffer the next reply would go unnoticed.
+                             serialPort.ReadExisting();
                              serialPort.DiscardOutBuffer();
                              serialPort.DataReceived += OnSerialPortDataReceived;
                              

@@ -215,8 +215,8 @@ public sealed class DeviceBleTests : IDisposable
         Assert.True((await SendAsync<TisListeningRequest, Result, TisListeningHandler>(TisListeningRequest.Start)).IsSuccess);
         device.Tag = new TagReading(3, -70, 90, 1);
         device.Tag = new TagReading(3, -64, 90, 1);
-        var deadline = DateTime.UtcNow + Patience;
-        while (DateTime.UtcNow < deadline && !tags.Contains((3, -64, 90, 1))) await Task.Delay(50);
+        for (var deadline = DateTime.UtcNow + Patience; DateTime.UtcNow < deadline; await Task.Delay(50))
+            lock (tags) if (tags.Contains((3, -64, 90, 1))) break;
         lock (tags) Assert.Equal([(3, -70, 90, 1), (3, -64, 90, 1)], tags.Distinct());
         Assert.True((await SendAsync<TisListeningRequest, Result, TisListeningHandler>(TisListeningRequest.Stop)).IsSuccess);
     }

@@ -184,7 +184,7 @@ public sealed class CanFront : IDisposable
                     break;
                 }
 
-                for (var sent = 0; sent < Math.Max(1, (int)data[2]) && replyFrame < Frames(reply.Length); sent++, replyFrame++)
+                for (var sent = 0; sent < data[2] && replyFrame < Frames(reply.Length); sent++, replyFrame++)
                 {
                     var part = reply.AsSpan(HeaderLength + replyFrame * BytesPerFrame);
                     Send(MessageId, [Preamble, (byte)(DataKind << 4 | replyFrame & 0x0F), .. part[..Math.Min(part.Length, BytesPerFrame)]]);

@@ -41,7 +41,6 @@ public sealed partial class SimulatedDevice
     private byte[]? AnswerFlash(ReadOnlySpan<byte> request)
     {
         var command = (COMMAND_CODE_TYPE)request[2];
-        File.AppendAllText("/tmp/hflash-trace.txt", $"{Type} {Convert.ToHexString(request)[..Math.Min(60, request.Length * 2)]}\n"); // TEMP
         if (command is COMMAND_CODE_TYPE.CMD_CODE_RUN_COMMAND_REQ or COMMAND_CODE_TYPE.CMD_CODE_SET_STATUS_REQ)
         {
             if (request.Length < 6 || !SpeaksUimp20) return null;

@@ -1,0 +1,127 @@
+using System.Net.NetworkInformation;
+using System.Text;
+using Author.GlobalConf;
+using DORNEVAN.Bussiness;
+using DORNEVAN.Bussiness.Api.DeviceInteraction;
+using DORNEVAN.Bussiness.Common;
+using DORNEVAN.Bussiness.Domain.DeviceInteraction;
+using DORNEVAN.Common;
+using DORNEVAN.Driver.ComPort;
+using DORNEVAN.Mediator;
+using DORNEVAN.Transport;
+using DORNEVAN.Transport.Usb.StmVirtualCom;
+using DORNEVAN.Transport.Can.CanProg;
+using DORNEVAN.Transport.RF.Bluegiga;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using StandIns.Device;
+using StandIns.Keys;
+using Xunit;
+
+namespace DORNEVAN.Tests;
+
+/// <summary>
+/// J20 (the Calculate tab): autostart data, remote autostart training and the key calculation through the
+/// remote service, as the mediator calls of 013 run them on a ConfigureBussinessLayer host attached over USB to
+/// the device stand-in, its key service settings pointing at the key service stand-in.
+/// </summary>
+[Collection(SerialPortSettingCollection.Name)]
+public sealed class KeyCalculationTests : IDisposable
+{
+    private const uint SupportedDescriptor = 1001;
+    private readonly SimulatedDevice device = new() { Type = DEVICE_TYPE.IGLA_M };
+    private readonly KeyService service = new([SupportedDescriptor]);
+    private readonly UsbFront front;
+    private readonly IHost host;
+    private readonly List<(CalculationStage, StageStatus)> stages = [];
+
+    public KeyCalculationTests()
+    {
+        front = new UsbFront(device);
+        Environment.SetEnvironmentVariable(PortsEnumerator.SerialPortsVariable, front.SettingEntry);
+        host = new HostBuilder()
+            .ConfigureAppConfiguration(b => b.AddInMemoryCollection(new Dictionary<string, string?> { ["gsmatlassettings:BaseAddress"] = service.BaseAddress.ToString() }))
+            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, DeviceUsbTests.TestEnvironment>()
+                .AddSingleton<IExternalSerialPortChangedNotifier, DeviceUsbTests.NoPortChanges>())
+            .ConfigureBussinessLayer(new Version(4, 5, 0), ApplicationBranding.Generic)
+            .Build();
+        var provider = host.Services.GetRequiredService<IDeviceManagerProvider>();
+        provider.RegisterProvider(new BluegigaDeviceRegistrationPoint());
+        provider.RegisterProvider(new StmVirtualComDeviceRegistrationPoint());
+        provider.RegisterProvider(new CanProgDeviceRegistrationPoint());
+        Mediator.ObserveNotifications<FlashDeviceStageStatusNotification<CalculationStage>>(n => stages.Add((n.Stage, n.Status)));
+    }
+
+    public void Dispose()
+    {
+        host.Dispose();
+        front.Dispose();
+        service.Dispose();
+    }
+
+    private MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
+
+    private byte[] Parameter(PARAM_ID_TYPE id) => device.GetParameter(SERVER_CODE_TYPE.STM, id)!.Value;
+
+    /// <summary>The detection screen: scan on USB until the device is reported, stop, attach to it.</summary>
+    private async Task AttachAsync()
+    {
+        var found = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        using (Mediator.ObserveNotifications<DeviceStateChangeCommand>(_ => found.TrySetResult()))
+        {
+            Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.PHY_USB, true)).Success);
+            await found.Task.WaitAsync(TimeSpan.FromSeconds(20));
+        }
+
+        await Mediator.StopScanningForDevicesAsync();
+        Assert.True((await Mediator.AttachToDeviceAsync(PHY_IFACE_TYPE.PHY_USB, new PhysicalAddress(Encoding.ASCII.GetBytes(front.PortName)))).Success);
+    }
+
+    [Fact]
+    public async Task StatusTab_ReadsTheDescriptorAndTheAutostartInAndOutData()
+    {
+        await AttachAsync();
+
+        var data = await Mediator.AutostartDataAsync(AutostartDataFlags.All);
+
+        Assert.Equal((AutostartDataFlags.All, SupportedDescriptor), (data.Flags, data.Id));
+        Assert.Equal(Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_IN), data.In);
+        Assert.Equal(Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_OUT), data.Out);
+    }
+
+    [Fact]
+    public async Task RemoteAutostartTraining_PutsTheDeviceInTrainingMode()
+    {
+        await AttachAsync();
+
+        Assert.Equal(RemoteAutostartTrainingResponse.Success, await Mediator.AutostartTrainingAsync());
+        Assert.True(device.AutostartTraining);
+    }
+
+    [Fact]
+    public async Task KeyCalculation_GoesThroughEveryStage_AndTheDeviceGetsTheServicesOutputData()
+    {
+        await AttachAsync();
+
+        Assert.True((await Mediator.KeyCalculateAsync()).IsSuccess);
+
+        CalculationStage[] order = [CalculationStage.DataRead, CalculationStage.WaitingBeforeCalc, CalculationStage.Calculating, CalculationStage.WriteData];
+        Assert.Equal([.. order.SelectMany(s => new[] { (s, StageStatus.InProgress), (s, StageStatus.Done) }), (CalculationStage.Complete, StageStatus.Done)], stages);
+        Assert.Equal(KeyService.Calculate(SupportedDescriptor, Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_IN)), Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_OUT));
+    }
+
+    [Fact]
+    public async Task KeyCalculation_OfADescriptorTheServiceDoesNotSupport_FailsWithTheServicesError()
+    {
+        device.SetParameter(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_ASTRT1_ID, DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_4_BYTE, 777));
+        await AttachAsync();
+        var output = Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_OUT);
+
+        var result = await Mediator.KeyCalculateAsync();
+
+        Assert.Contains("result 201 (AlgoNotSupported)", result.Exception!.Message);
+        Assert.Equal((CalculationStage.WaitingBeforeCalc, StageStatus.Error), stages[^1]);
+        Assert.Equal(output, Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_OUT));
+    }
+}
