@@ -140,16 +140,25 @@ namespace DORNEVAN.Driver.ComPort
             if(sender is not SerialPort serialPort)
                 return;
 
-            var bytesToRead = serialPort.BytesToRead;
-            if (bytesToRead > 0)
+            byte[] recBytes;
+            // The port may be closed between the event and the read (closing while the device
+            // still sends): the bytes are then dropped instead of ending the process.
+            try
             {
+                var bytesToRead = serialPort.BytesToRead;
+                if (bytesToRead <= 0)
+                    return;
                 var bytesFromDevice = new byte[bytesToRead];
                 var readed = serialPort.Read(bytesFromDevice, 0, bytesFromDevice.Length);
                 // Read can return fewer bytes than requested, so the array is trimmed to the count
                 // actually read.
-                var recBytes = bytesFromDevice.AsSpan(0, readed).ToArray();
-                TriggerReceivedBytes(recBytes);
+                recBytes = bytesFromDevice.AsSpan(0, readed).ToArray();
             }
+            catch (Exception e) when (e is ObjectDisposedException or InvalidOperationException)
+            {
+                return;
+            }
+            TriggerReceivedBytes(recBytes);
         }
 
         /// <summary>

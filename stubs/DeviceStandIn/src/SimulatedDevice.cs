@@ -52,6 +52,13 @@ public sealed partial class SimulatedDevice
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_ASTRT1_ID)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_4_BYTE, 1001, RO),
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZL_IN)] = new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, PARAM_ACCESS_TYPE.PARAM_ACCESS_RW, [0x4B, 0x45, 0x59, 0x2D, 0x49, 0x4E, 0x01, 0x02]),
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZL_OUT)] = new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, PARAM_ACCESS_TYPE.PARAM_ACCESS_RW, [0]),
+        // Advanced options (SimulatedDevice.Advanced.cs): learned SOS, warning and alternative service buttons (0xFF none),
+        // the count of ignored buttons, the radio's HID mode (phone pairing).
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_ALARM_BTN)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, 0xFF),
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_USER_WARNING_BTN)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, 0xFF),
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_ALT_SERV_BTN)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, 0xFF),
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_PIN_BTN_IGNOR)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, 0),
+        [(SERVER_CODE_TYPE.NRF, PARAM_ID_TYPE.PARAM_ID_HID_MODE)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, (long)HID_MODE_TYPE.HID_MODE_BLE),
     };
 
     public DEVICE_TYPE Type { get; init; } = DEVICE_TYPE.IGLA_M;
@@ -97,6 +104,7 @@ public sealed partial class SimulatedDevice
         lock (gate)
         {
             if (!Answering || request.Length < 3) return [];
+            if (AnswerAdvanced(request) is { } advanced) return advanced;
             var reply = AnswerFlash(request) ?? ((COMMAND_CODE_TYPE)request[2] is >= COMMAND_CODE_TYPE.CMD_CODE_SET_PARAM_REQ and <= COMMAND_CODE_TYPE.CMD_CODE_EVENT
                 ? AnswerUimp20(request)
                 : AnswerUimp10(request));
