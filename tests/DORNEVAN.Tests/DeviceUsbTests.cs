@@ -54,7 +54,7 @@ public sealed class DeviceUsbTests : IDisposable
         fronts.ForEach(f => f.Dispose());
     }
 
-    private MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
+    internal MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
 
     /// <summary>Plugs a device in: its port joins the serial port setting.</summary>
     private UsbFront Plug(SimulatedDevice device)
@@ -70,7 +70,7 @@ public sealed class DeviceUsbTests : IDisposable
     /// The detection screen: scan on USB until the device is listed and its discovery is done (the user picks it
     /// then), stop, attach to it.
     /// </summary>
-    private async Task<IDeviceProperties> AttachAsync(SimulatedDevice device)
+    internal async Task<IDeviceProperties> AttachAsync(SimulatedDevice device)
     {
         var front = Plug(device);
         var found = new TaskCompletionSource<IDeviceProperties>(TaskCreationOptions.RunContinuationsAsynchronously);

@@ -99,7 +99,7 @@ public sealed class KeyService : IDisposable
             return new CloneKeyResponse(id, 0, "error", 0, 0, AlgoNotSupported, null);
 
         calculations[id] = new Calculation(Calculate(request.DescriptorId, request.Data ?? []));
-        return new CloneKeyResponse(id, 0, "queued", calculations.Count, 0, 0, null);
+        return new CloneKeyResponse(id, 0, "queued", calculations.Values.Count(c => c.Polls == 0), 0, 0, null);
     }
 
     /// <summary>Each status request moves a calculation one step on: queued → in_progress → done.</summary>
