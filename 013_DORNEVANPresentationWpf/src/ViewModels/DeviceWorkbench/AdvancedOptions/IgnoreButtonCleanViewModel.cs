@@ -23,10 +23,10 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.AdvancedOptions
 
         protected override async Task<ModalResult> ExecuteActionAsync(CancellationToken cancellationToken)
         {
-            // Only a Cancelled status from the device is counted as success; any other status
-            // closes the modal as cancelled.
+            // A successful clear is counted as success; any other status closes the modal as
+            // cancelled.
             var dtoResponse = await mediator.IgnoreButtonRequest(IgnoreButtonMode.Set, cancellationToken).FreeContext();
-            return dtoResponse.Status == IgnoreModeStatus.Cancelled ? ModalResult.Success : ModalResult.Cancelled;
+            return dtoResponse.Status == IgnoreModeStatus.Success ? ModalResult.Success : ModalResult.Cancelled;
         }
     }
 }
