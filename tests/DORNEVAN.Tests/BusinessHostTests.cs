@@ -27,7 +27,7 @@ public sealed class BusinessHostTests : IDisposable
     {
         // What 013 registers itself (IEnvironmentService), then the business layer.
         host = new HostBuilder()
-            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, TestEnvironment>())
+            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, DeviceTestHost.TestEnvironment>())
             .ConfigureBussinessLayer(new Version(4, 5, 0, 797), ApplicationBranding.Generic)
             .ConfigureServices((_, s) => services = s)
             .Build();
@@ -165,12 +165,5 @@ public sealed class BusinessHostTests : IDisposable
         var metadataSize = (uint)(body.Length - firmware.Length);
         return [.. new byte[4], .. BitConverter.GetBytes(metadataSize), .. BitConverter.GetBytes((uint)firmware.Length),
             .. BitConverter.GetBytes(~crc), .. new byte[8], .. body];
-    }
-
-    private sealed class TestEnvironment : IEnvironmentService
-    {
-        public VersionInfo Version => VersionInfo.FromString("4.5.0");
-        public ApplicationBranding Branding => ApplicationBranding.Generic;
-        public string ApplicationName => "test";
     }
 }

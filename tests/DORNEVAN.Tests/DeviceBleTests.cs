@@ -9,15 +9,9 @@ using DORNEVAN.Bussiness.Domain.Firmware;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
 using DORNEVAN.Common;
-using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Mediator;
 using DORNEVAN.Transport;
-using DORNEVAN.Transport.Can.CanProg;
-using DORNEVAN.Transport.RF.Bluegiga;
-using DORNEVAN.Transport.Usb.StmVirtualCom;
 using IglaLib;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using StandIns.Device;
 using Xunit;
 
@@ -32,23 +26,9 @@ namespace DORNEVAN.Tests;
 [Collection(SerialPortSettingCollection.Name)]
 public sealed class DeviceBleTests : IDisposable
 {
-    private static readonly TimeSpan Patience = TimeSpan.FromSeconds(20);
-    private readonly IHost host;
+    private readonly DeviceTestHost host = new();
     private readonly string dir = Directory.CreateTempSubdirectory("bledfu").FullName;
     private BleFront? front;
-
-    public DeviceBleTests()
-    {
-        host = new HostBuilder()
-            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, DeviceUsbTests.TestEnvironment>()
-                .AddSingleton<IExternalSerialPortChangedNotifier, DeviceUsbTests.NoPortChanges>())
-            .ConfigureBussinessLayer(new Version(4, 5, 0), ApplicationBranding.Generic)
-            .Build();
-        var provider = host.Services.GetRequiredService<IDeviceManagerProvider>();
-        provider.RegisterProvider(new BluegigaDeviceRegistrationPoint());
-        provider.RegisterProvider(new StmVirtualComDeviceRegistrationPoint());
-        provider.RegisterProvider(new CanProgDeviceRegistrationPoint());
-    }
 
     public void Dispose()
     {
@@ -57,13 +37,13 @@ public sealed class DeviceBleTests : IDisposable
         Directory.Delete(dir, true);
     }
 
-    private MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
+    private MediatorService Mediator => host.Mediator;
 
     /// <summary>Plugs the dongle in with the device in range.</summary>
     private BleFront Plug(SimulatedDevice device)
     {
         front = new BleFront(device);
-        Environment.SetEnvironmentVariable(PortsEnumerator.SerialPortsVariable, front.SettingEntry);
+        DeviceTestHost.Plug(front.SettingEntry);
         return front;
     }
 
@@ -108,18 +88,10 @@ public sealed class DeviceBleTests : IDisposable
 
     private async Task<IDeviceProperties> ScanAsync(BleFront dongle)
     {
-        var found = new TaskCompletionSource<IDeviceProperties>(TaskCreationOptions.RunContinuationsAsynchronously);
-        using (Mediator.ObserveNotifications<DeviceStateChangeCommand>(n => found.TrySetResult(n.Properties)))
-        {
-            Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.BLE, true)).Success);
-            var listed = await found.Task.WaitAsync(Patience);
-            // Its discovery is over once the program has left the device and scans again.
-            var deadline = DateTime.UtcNow + Patience;
-            while (!(listed.DeviceStatusProperty.Value == DeviceStatusDesc.Success && !dongle.Connected && dongle.Scanning) && DateTime.UtcNow < deadline)
-                await Task.Delay(50);
-            Assert.Equal(new PhysicalAddress(dongle.Address), listed.DeviceAddress);
-            return listed;
-        }
+        // Its discovery is over once the program has left the device and scans again.
+        var listed = (await host.ScanAsync(PHY_IFACE_TYPE.BLE, p => p.DeviceStatusProperty.Value == DeviceStatusDesc.Success && !dongle.Connected && dongle.Scanning)).Properties;
+        Assert.Equal(new PhysicalAddress(dongle.Address), listed.DeviceAddress);
+        return listed;
     }
 
     [Fact]
@@ -185,15 +157,10 @@ public sealed class DeviceBleTests : IDisposable
         Assert.Empty(device.Dfu.Firmware);
 
         // The device stays in its bootloader, which scanning lists in DFU mode.
-        var found = new TaskCompletionSource<IDeviceProperties>(TaskCreationOptions.RunContinuationsAsynchronously);
-        using (Mediator.ObserveNotifications<DeviceStateChangeCommand>(n => found.TrySetResult(n.Properties)))
-        {
-            Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.BLE, true)).Success);
-            var listed = await found.Task.WaitAsync(Patience);
-            Assert.Equal(new PhysicalAddress(front!.BootloaderAddress), listed.DeviceAddress);
-            Assert.True(listed.BootloaderModeProperty.Value);
-            Assert.Equal(DEVICE_TYPE.IGLA_X, listed.NRFDeviceType.DeviceType);
-        }
+        var listed = (await host.ScanAsync(PHY_IFACE_TYPE.BLE, _ => true)).Properties;
+        Assert.Equal(new PhysicalAddress(front!.BootloaderAddress), listed.DeviceAddress);
+        Assert.True(listed.BootloaderModeProperty.Value);
+        Assert.Equal(DEVICE_TYPE.IGLA_X, listed.NRFDeviceType.DeviceType);
     }
 
     [Fact]
@@ -215,7 +182,7 @@ public sealed class DeviceBleTests : IDisposable
         Assert.True((await SendAsync<TisListeningRequest, Result, TisListeningHandler>(TisListeningRequest.Start)).IsSuccess);
         device.Tag = new TagReading(3, -70, 90, 1);
         device.Tag = new TagReading(3, -64, 90, 1);
-        for (var deadline = DateTime.UtcNow + Patience; DateTime.UtcNow < deadline; await Task.Delay(50))
+        for (var deadline = DateTime.UtcNow + DeviceTestHost.Patience; DateTime.UtcNow < deadline; await Task.Delay(50))
             lock (tags) if (tags.Contains((3, -64, 90, 1))) break;
         lock (tags) Assert.Equal([(3, -70, 90, 1), (3, -64, 90, 1)], tags.Distinct());
         Assert.True((await SendAsync<TisListeningRequest, Result, TisListeningHandler>(TisListeningRequest.Stop)).IsSuccess);

@@ -5,16 +5,8 @@ using Author.GlobalConf;
 using DORNEVAN.Bussiness;
 using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Common;
-using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
 using DORNEVAN.Bussiness.Domain.Firmware;
-using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Mediator;
-using DORNEVAN.Transport;
-using DORNEVAN.Transport.Can.CanProg;
-using DORNEVAN.Transport.RF.Bluegiga;
-using DORNEVAN.Transport.Usb.StmVirtualCom;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using StandIns.Device;
 using Xunit;
 
@@ -29,24 +21,14 @@ namespace DORNEVAN.Tests;
 [Collection(SerialPortSettingCollection.Name)]
 public sealed class DeviceCanTests : IDisposable
 {
-    private static readonly TimeSpan Patience = TimeSpan.FromSeconds(20);
     private readonly SimulatedDevice device = new() { Type = DEVICE_TYPE.IGLA_M };
     private readonly CanFront front;
-    private readonly IHost host;
+    private readonly DeviceTestHost host = new();
 
     public DeviceCanTests()
     {
         front = new CanFront(device);
-        Environment.SetEnvironmentVariable(PortsEnumerator.SerialPortsVariable, front.SettingEntry);
-        host = new HostBuilder()
-            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, DeviceUsbTests.TestEnvironment>()
-                .AddSingleton<IExternalSerialPortChangedNotifier, DeviceUsbTests.NoPortChanges>())
-            .ConfigureBussinessLayer(new Version(4, 5, 0), ApplicationBranding.Generic)
-            .Build();
-        var provider = host.Services.GetRequiredService<IDeviceManagerProvider>();
-        provider.RegisterProvider(new BluegigaDeviceRegistrationPoint());
-        provider.RegisterProvider(new StmVirtualComDeviceRegistrationPoint());
-        provider.RegisterProvider(new CanProgDeviceRegistrationPoint());
+        DeviceTestHost.Plug(front.SettingEntry);
     }
 
     public void Dispose()
@@ -55,24 +37,16 @@ public sealed class DeviceCanTests : IDisposable
         front.Dispose();
     }
 
-    private MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
+    private MediatorService Mediator => host.Mediator;
 
     private PhysicalAddress Address => new(Encoding.ASCII.GetBytes(front.PortName));
 
     /// <summary>The detection screen on CAN: scan until the device is listed and discovered, then stop.</summary>
     private async Task<DeviceStateChangeCommand> ScanAsync()
     {
-        var found = new TaskCompletionSource<DeviceStateChangeCommand>(TaskCreationOptions.RunContinuationsAsynchronously);
-        using (Mediator.ObserveNotifications<DeviceStateChangeCommand>(n => found.TrySetResult(n)))
-        {
-            Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.PHY_CAN, true)).Success);
-            var listed = await found.Task.WaitAsync(Patience);
-            var deadline = DateTime.UtcNow + Patience;
-            while (listed.Properties.DeviceStatusProperty.Value != DeviceStatusDesc.Success && DateTime.UtcNow < deadline)
-                await Task.Delay(50);
-            await Mediator.StopScanningForDevicesAsync();
-            return listed;
-        }
+        var listed = await host.ScanAsync(PHY_IFACE_TYPE.PHY_CAN);
+        await Mediator.StopScanningForDevicesAsync();
+        return listed;
     }
 
     [Fact]
@@ -133,6 +107,6 @@ public sealed class DeviceCanTests : IDisposable
 
         var clock = Stopwatch.StartNew();
         Assert.False((await Mediator.AttachToDeviceAsync(PHY_IFACE_TYPE.PHY_CAN, Address)).Success);
-        Assert.InRange(clock.Elapsed, TimeSpan.Zero, Patience);
+        Assert.InRange(clock.Elapsed, TimeSpan.Zero, DeviceTestHost.Patience);
     }
 }

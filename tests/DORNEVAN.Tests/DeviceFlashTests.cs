@@ -9,15 +9,8 @@ using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.Flashing;
 using DORNEVAN.Bussiness.Domain.Firmware;
 using DORNEVAN.Bussiness.Logic.Firmware;
-using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Mediator;
-using DORNEVAN.Transport;
-using DORNEVAN.Transport.Can.CanProg;
-using DORNEVAN.Transport.RF.Bluegiga;
-using DORNEVAN.Transport.Usb.StmVirtualCom;
 using IglaLib.StmX;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using StandIns.Device;
 using Xunit;
 
@@ -31,24 +24,10 @@ namespace DORNEVAN.Tests;
 [Collection(SerialPortSettingCollection.Name)]
 public sealed class DeviceFlashTests : IDisposable
 {
-    private static readonly TimeSpan Patience = TimeSpan.FromSeconds(20);
     private const uint Start = 0x08004000;
     private readonly string dir = Directory.CreateTempSubdirectory("flash").FullName;
-    private readonly IHost host;
+    private readonly DeviceTestHost host = new();
     private UsbFront? front;
-
-    public DeviceFlashTests()
-    {
-        host = new HostBuilder()
-            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, DeviceUsbTests.TestEnvironment>()
-                .AddSingleton<IExternalSerialPortChangedNotifier, DeviceUsbTests.NoPortChanges>())
-            .ConfigureBussinessLayer(new Version(4, 5, 0), ApplicationBranding.Generic)
-            .Build();
-        var provider = host.Services.GetRequiredService<IDeviceManagerProvider>();
-        provider.RegisterProvider(new BluegigaDeviceRegistrationPoint());
-        provider.RegisterProvider(new StmVirtualComDeviceRegistrationPoint());
-        provider.RegisterProvider(new CanProgDeviceRegistrationPoint());
-    }
 
     public void Dispose()
     {
@@ -57,28 +36,14 @@ public sealed class DeviceFlashTests : IDisposable
         Directory.Delete(dir, true);
     }
 
-    private MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
+    private MediatorService Mediator => host.Mediator;
 
     /// <summary>The detection screen: scan on USB until the device is discovered, stop, attach to it.</summary>
     private async Task AttachAsync(SimulatedDevice device)
     {
         front = new UsbFront(device);
-        Environment.SetEnvironmentVariable(PortsEnumerator.SerialPortsVariable, front.SettingEntry);
-        var found = new TaskCompletionSource<IDeviceProperties>(TaskCreationOptions.RunContinuationsAsynchronously);
-        using (Mediator.ObserveNotifications<DeviceStateChangeCommand>(n => found.TrySetResult(n.Properties)))
-        {
-            Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.PHY_USB, true)).Success);
-            var listed = await found.Task.WaitAsync(Patience);
-            await Until(() => listed.DeviceStatusProperty.Value == DeviceStatusDesc.Success);
-        }
-        await Mediator.StopScanningForDevicesAsync();
-        Assert.True((await Mediator.AttachToDeviceAsync(PHY_IFACE_TYPE.PHY_USB, new PhysicalAddress(Encoding.ASCII.GetBytes(front.PortName)))).Success);
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        var deadline = DateTime.UtcNow + Patience;
-        while (!condition() && DateTime.UtcNow < deadline) await Task.Delay(50);
+        DeviceTestHost.Plug(front.SettingEntry);
+        await host.AttachAsync(PHY_IFACE_TYPE.PHY_USB, new PhysicalAddress(Encoding.ASCII.GetBytes(front.PortName)));
     }
 
     private IDisposable ObserveStages<TStage>(List<(TStage, StageStatus)> stages) =>
@@ -121,7 +86,7 @@ public sealed class DeviceFlashTests : IDisposable
         using (Mediator.ObserveNotifications<FlashDeviceMessageStatusNotification>(_ => Interlocked.Increment(ref packets)))
         {
             Assert.True((await Mediator.FlashDeviceStmXAsync(xbin.Header, xbin.Metadata, xbin.Binaries)).IsSuccess);
-            await Until(() => progress.Count == packets + 1);
+            await DeviceTestHost.Until(() => progress.Count == packets + 1);
         }
 
         Assert.Equal([

@@ -5,17 +5,8 @@ using DORNEVAN.Bussiness;
 using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
-using DORNEVAN.Common;
-using DORNEVAN.Common.Async;
-using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Mediator;
-using DORNEVAN.Transport;
-using DORNEVAN.Transport.Usb.StmVirtualCom;
-using DORNEVAN.Transport.Can.CanProg;
-using DORNEVAN.Transport.RF.Bluegiga;
 using IglaLib;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using StandIns.Device;
 using Xunit;
 using DeviceCaps = DORNEVAN.Bussiness.Api.DeviceInteraction.DeviceCaps;
@@ -31,22 +22,8 @@ namespace DORNEVAN.Tests;
 [Collection(SerialPortSettingCollection.Name)]
 public sealed class DeviceUsbTests : IDisposable
 {
-    private static readonly TimeSpan Patience = TimeSpan.FromSeconds(20);
     private readonly List<UsbFront> fronts = [];
-    private readonly IHost host;
-
-    public DeviceUsbTests()
-    {
-        host = new HostBuilder()
-            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, TestEnvironment>()
-                .AddSingleton<IExternalSerialPortChangedNotifier, NoPortChanges>())
-            .ConfigureBussinessLayer(new Version(4, 5, 0), ApplicationBranding.Generic)
-            .Build();
-        var provider = host.Services.GetRequiredService<IDeviceManagerProvider>();
-        provider.RegisterProvider(new BluegigaDeviceRegistrationPoint());
-        provider.RegisterProvider(new StmVirtualComDeviceRegistrationPoint());
-        provider.RegisterProvider(new CanProgDeviceRegistrationPoint());
-    }
+    private readonly DeviceTestHost host = new();
 
     public void Dispose()
     {
@@ -54,43 +31,20 @@ public sealed class DeviceUsbTests : IDisposable
         fronts.ForEach(f => f.Dispose());
     }
 
-    internal MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
+    internal MediatorService Mediator => host.Mediator;
 
     /// <summary>Plugs a device in: its port joins the serial port setting.</summary>
     private UsbFront Plug(SimulatedDevice device)
     {
         fronts.Add(new UsbFront(device));
-        Environment.SetEnvironmentVariable(PortsEnumerator.SerialPortsVariable, string.Join(';', fronts.Select(f => f.SettingEntry)));
+        DeviceTestHost.Plug([.. fronts.Select(f => f.SettingEntry)]);
         return fronts[^1];
     }
 
     private static PhysicalAddress AddressOf(UsbFront front) => new(Encoding.ASCII.GetBytes(front.PortName));
 
-    /// <summary>
-    /// The detection screen: scan on USB until the device is listed and its discovery is done (the user picks it
-    /// then), stop, attach to it.
-    /// </summary>
-    internal async Task<IDeviceProperties> AttachAsync(SimulatedDevice device)
-    {
-        var front = Plug(device);
-        var found = new TaskCompletionSource<IDeviceProperties>(TaskCreationOptions.RunContinuationsAsynchronously);
-        using (Mediator.ObserveNotifications<DeviceStateChangeCommand>(n => found.TrySetResult(n.Properties)))
-        {
-            Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.PHY_USB, true)).Success);
-            var listed = await found.Task.WaitAsync(Patience);
-            await Until(() => listed.DeviceStatusProperty.Value == DeviceStatusDesc.Success);
-        }
-
-        await Mediator.StopScanningForDevicesAsync();
-        Assert.True((await Mediator.AttachToDeviceAsync(PHY_IFACE_TYPE.PHY_USB, AddressOf(front))).Success);
-        return (await Mediator.GetCurrentDevicePropertiesAsync())!;
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        var deadline = DateTime.UtcNow + Patience;
-        while (!condition() && DateTime.UtcNow < deadline) await Task.Delay(50);
-    }
+    /// <summary>The detection screen on USB (the user picks the device once its discovery is done).</summary>
+    internal Task<IDeviceProperties> AttachAsync(SimulatedDevice device) => host.AttachAsync(PHY_IFACE_TYPE.PHY_USB, AddressOf(Plug(device)));
 
     [Fact]
     public async Task ScanningReportsTheDeviceWithItsNameAndType_AndStopEndsIt()
@@ -100,7 +54,7 @@ public sealed class DeviceUsbTests : IDisposable
         using var subscription = Mediator.ObserveNotifications<DeviceStateChangeCommand>(n => { lock (reported) reported.Add(n); });
 
         Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.PHY_USB, true)).Success);
-        await Until(() => reported.Count > 0);
+        await DeviceTestHost.Until(() => reported.Count > 0);
         await Mediator.StopScanningForDevicesAsync();
 
         var found = Assert.Single(reported);
@@ -177,17 +131,5 @@ public sealed class DeviceUsbTests : IDisposable
 
         device.Answering = false;
         await Assert.ThrowsAsync<TimeoutException>(async () => await Mediator.GetParamAsync(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZ_TIME));
-    }
-
-    internal sealed class NoPortChanges : IExternalSerialPortChangedNotifier
-    {
-        public event SyncEventHandler<IExternalSerialPortChangedNotifier>? NotifyStatusChanged;
-    }
-
-    internal sealed class TestEnvironment : IEnvironmentService
-    {
-        public VersionInfo Version => VersionInfo.FromString("4.5.0");
-        public ApplicationBranding Branding => ApplicationBranding.Generic;
-        public string ApplicationName => "test";
     }
 }

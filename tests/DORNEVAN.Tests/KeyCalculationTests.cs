@@ -6,15 +6,7 @@ using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Common;
-using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Mediator;
-using DORNEVAN.Transport;
-using DORNEVAN.Transport.Usb.StmVirtualCom;
-using DORNEVAN.Transport.Can.CanProg;
-using DORNEVAN.Transport.RF.Bluegiga;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using StandIns.Device;
 using StandIns.Keys;
 using Xunit;
@@ -33,23 +25,14 @@ public sealed class KeyCalculationTests : IDisposable
     private readonly SimulatedDevice device = new() { Type = DEVICE_TYPE.IGLA_M };
     private readonly KeyService service = new([SupportedDescriptor]);
     private readonly UsbFront front;
-    private readonly IHost host;
+    private readonly DeviceTestHost host;
     private readonly List<(CalculationStage, StageStatus)> stages = [];
 
     public KeyCalculationTests()
     {
         front = new UsbFront(device);
-        Environment.SetEnvironmentVariable(PortsEnumerator.SerialPortsVariable, front.SettingEntry);
-        host = new HostBuilder()
-            .ConfigureAppConfiguration(b => b.AddInMemoryCollection(new Dictionary<string, string?> { ["gsmatlassettings:BaseAddress"] = service.BaseAddress.ToString() }))
-            .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, DeviceUsbTests.TestEnvironment>()
-                .AddSingleton<IExternalSerialPortChangedNotifier, DeviceUsbTests.NoPortChanges>())
-            .ConfigureBussinessLayer(new Version(4, 5, 0), ApplicationBranding.Generic)
-            .Build();
-        var provider = host.Services.GetRequiredService<IDeviceManagerProvider>();
-        provider.RegisterProvider(new BluegigaDeviceRegistrationPoint());
-        provider.RegisterProvider(new StmVirtualComDeviceRegistrationPoint());
-        provider.RegisterProvider(new CanProgDeviceRegistrationPoint());
+        DeviceTestHost.Plug(front.SettingEntry);
+        host = new DeviceTestHost(new() { ["gsmatlassettings:BaseAddress"] = service.BaseAddress.ToString() });
         Mediator.ObserveNotifications<FlashDeviceStageStatusNotification<CalculationStage>>(n => stages.Add((n.Stage, n.Status)));
     }
 
@@ -60,23 +43,12 @@ public sealed class KeyCalculationTests : IDisposable
         service.Dispose();
     }
 
-    private MediatorService Mediator => host.Services.GetRequiredService<MediatorService>();
+    private MediatorService Mediator => host.Mediator;
 
     private byte[] Parameter(PARAM_ID_TYPE id) => device.GetParameter(SERVER_CODE_TYPE.STM, id)!.Value;
 
-    /// <summary>The detection screen: scan on USB until the device is reported, stop, attach to it.</summary>
-    private async Task AttachAsync()
-    {
-        var found = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-        using (Mediator.ObserveNotifications<DeviceStateChangeCommand>(_ => found.TrySetResult()))
-        {
-            Assert.True((await Mediator.StartScanningForDevicesAsync(PHY_IFACE_TYPE.PHY_USB, true)).Success);
-            await found.Task.WaitAsync(TimeSpan.FromSeconds(20));
-        }
-
-        await Mediator.StopScanningForDevicesAsync();
-        Assert.True((await Mediator.AttachToDeviceAsync(PHY_IFACE_TYPE.PHY_USB, new PhysicalAddress(Encoding.ASCII.GetBytes(front.PortName)))).Success);
-    }
+    /// <summary>The detection screen: scan on USB until the device is discovered, stop, attach to it.</summary>
+    private Task AttachAsync() => host.AttachAsync(PHY_IFACE_TYPE.PHY_USB, new PhysicalAddress(Encoding.ASCII.GetBytes(front.PortName)));
 
     [Fact]
     public async Task StatusTab_ReadsTheDescriptorAndTheAutostartInAndOutData()
