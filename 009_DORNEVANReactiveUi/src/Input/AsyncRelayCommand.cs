@@ -4,6 +4,8 @@ using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
+using DORNEVAN.Common;
+using DORNEVAN.Common.Threading;
 using DORNEVAN.Reactive.Ui.ComponentModel;
 
 namespace DORNEVAN.Reactive.Ui.Input
@@ -12,6 +14,8 @@ namespace DORNEVAN.Reactive.Ui.Input
     /// Runs execute with the parameter and a token that Cancel and Dispose cancel. Each result goes
     /// to the observers, a failure to ObserveExceptions, and a cancellation nowhere. While canExecute
     /// has given no value yet, the command cannot execute; without canExecute it always can.
+    /// PropertyChanged and CanExecuteChanged are raised on TaskEx.MainThreadContext when one is set
+    /// and the change comes from another thread (WPF reads a command source on the UI thread only).
     /// </summary>
     public sealed class AsyncRelayCommand<TIn, TOut> : IAsyncRelayCommand<TIn, TOut>
     {
@@ -85,7 +89,7 @@ namespace DORNEVAN.Reactive.Ui.Input
         public void Cancel()
         {
             cancellation?.Cancel();
-            PropertyChanged?.Invoke(this, PropertyChangedEventArgsCache.Instance.Get(nameof(IsCancellationRequested)));
+            OnMainThread(() => PropertyChanged?.Invoke(this, PropertyChangedEventArgsCache.Instance.Get(nameof(IsCancellationRequested))));
         }
 
         public bool CanExecute(object? parameter) => CanExecuteCommand && !IsExecutingCommand;
@@ -110,8 +114,23 @@ namespace DORNEVAN.Reactive.Ui.Input
             }
 
             field = value;
-            PropertyChanged?.Invoke(this, PropertyChangedEventArgsCache.Instance.Get(propertyName));
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            OnMainThread(() =>
+            {
+                PropertyChanged?.Invoke(this, PropertyChangedEventArgsCache.Instance.Get(propertyName));
+                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            });
+        }
+
+        private static void OnMainThread(Action raise)
+        {
+            if (TaskEx.IsMainThreadContextSet && !TaskEx.IsCurrentThreadMain)
+            {
+                TaskEx.MainThreadContext.Post(raise);
+            }
+            else
+            {
+                raise();
+            }
         }
     }
 }
