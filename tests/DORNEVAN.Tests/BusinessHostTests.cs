@@ -136,7 +136,7 @@ public sealed class BusinessHostTests : IDisposable
     /// .xbin with metadata revision 1: settings records (id bits 0-10, type bits 13-15) from the preamble to
     /// TERMINATE, then the blobs they point at; the header's CRC-32/POSIX covers everything after it.
     /// </summary>
-    private static byte[] XBin(DEVICE_TYPE deviceType, byte hardwareRevision, byte[] firmware)
+    internal static byte[] XBin(DEVICE_TYPE deviceType, byte hardwareRevision, byte[] firmware)
     {
         byte[] version = "1.2.3"u8.ToArray(), name = "IGLA X2\0"u8.ToArray();
         static byte[] Record(PARAM_ID_TYPE id, PARAM_DATA_TYPE type, params byte[] value) => [.. BitConverter.GetBytes((ushort)((int)id | (int)type << 13)), .. value];

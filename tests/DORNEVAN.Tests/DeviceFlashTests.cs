@@ -3,6 +3,7 @@ using System.Text;
 using Author.GlobalConf;
 using DORNEVAN.Bussiness;
 using DORNEVAN.Bussiness.Api.DeviceInteraction;
+using DORNEVAN.Bussiness.Api.Firmware;
 using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
@@ -98,6 +99,25 @@ public sealed class DeviceFlashTests : IDisposable
         Assert.Equal(Enumerable.Range(1, packets).Select(i => Math.Round(100.0 * i / packets, 6)).Append(100), progress.Order().Select(p => Math.Round(p, 6)));
         Assert.Equal(firmware, device.InstalledFirmware);
         Assert.False(device.InBootloader);
+    }
+
+    /// <summary>J9 with an IGLA X (hardware revision 3) attached: files the flash screen must refuse fail their check with a model.</summary>
+    [Fact]
+    public async Task ARevision0XBinAndAnXBinForAnotherHardwareRevisionFailTheirCheckWithAModel()
+    {
+        await AttachAsync(new SimulatedDevice { Type = DEVICE_TYPE.IGLA_X });
+        var revision0 = Path.Combine(dir, "rev0.xbin");
+        File.WriteAllBytes(revision0, FirmwareLoaderTests.XBin(DEVICE_TYPE.IGLA_X, "1.2.3", [1, 2, 3, 4]));
+        var otherHardware = Path.Combine(dir, "hw4.xbin");
+        File.WriteAllBytes(otherHardware, BusinessHostTests.XBin(DEVICE_TYPE.IGLA_X, hardwareRevision: 4, firmware: [1, 2, 3, 4]));
+
+        var revision0Check = await Mediator.CheckFirmwareRequirementsAsync(revision0);
+        var otherHardwareCheck = await Mediator.CheckFirmwareRequirementsAsync(otherHardware);
+
+        Assert.Equal(FirmwareValidation.FileIntegrityCheckFailed, revision0Check.Validation);
+        Assert.IsType<CheckFirmwareModel>(revision0Check.Model);
+        Assert.Equal(FirmwareValidation.ErrorUnsupportedHardwareRevision, otherHardwareCheck.Validation);
+        Assert.IsType<CheckFirmwareModel>(otherHardwareCheck.Model);
     }
 
     /// <summary>On a UIMP 2.0 device (IGLA_M) and a UIMP 1.0 one (IGLA2).</summary>

@@ -104,17 +104,17 @@ sealed internal class CheckFirmwareRequirementsHandler : IQueryHandler<CheckFirm
             deviceTypeEnum = metadataSection.DeviceType;
 
             // The revision check runs only when the parameter and the file setting both exist; if
-            // either is absent the file passes. The setting is read as a byte: device 3 with file
-            // 3 passes, device 3 with file 4 fails.
+            // either is absent (a revision-0 section has no settings) the file passes. The setting
+            // is read as a byte: device 3 with file 3 passes, device 3 with file 4 fails.
             if (parameters.TryGetValue<int>("igla.parameters.hwrevision".AsSpan(), out int deviceHwRevision) &&
-                metadataSection.Settings.TryGetById(PARAM_ID.PAR_STM32_HW_REVISION, out var hwRevSetting))
+                metadataSection.Settings?.TryGetById(PARAM_ID.PAR_STM32_HW_REVISION, out var hwRevSetting) == true)
             {
                 var fileHwRevision = hwRevSetting.AsU8();
                 
                 if (deviceHwRevision != fileHwRevision)
                 {
-                    // On a mismatch no model is returned, only the error.
-                    return new CheckFirmwareRequirementsResponse(FirmwareValidation.ErrorUnsupportedHardwareRevision, default);
+                    // On a mismatch the error goes with the placeholder model from CreateInvalid.
+                    return CheckFirmwareRequirementsResponse.CreateInvalid(FirmwareValidation.ErrorUnsupportedHardwareRevision);
                 }
             }
 
