@@ -207,7 +207,7 @@ namespace DORNEVAN.I18N.AppBase {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Firmware files (*.hex;*.bin;*.xbin;*.zip)|*.hex;*.bin;*.xbin;*.zip.
+        ///   Looks up a localized string similar to Firmware files (*.hex;*.bin;*.xbin)|*.hex;*.bin;*.xbin.
         /// </summary>
         public static string FlashSelectFirmwareFilter {
             get {
