@@ -22,7 +22,8 @@ namespace DORNEVAN.Tests;
 public sealed class KeyCalculationTests : IDisposable
 {
     private const uint SupportedDescriptor = 1001;
-    private readonly SimulatedDevice device = new() { Type = DEVICE_TYPE.IGLA_M };
+    // The screen offers key calculation to the IGLA X family, whose input depends on the autostart control mode.
+    private readonly SimulatedDevice device = new() { Type = DEVICE_TYPE.IGLA_X };
     private readonly KeyService service = new([SupportedDescriptor]);
     private readonly UsbFront front;
     private readonly DeviceTestHost host;
@@ -51,15 +52,18 @@ public sealed class KeyCalculationTests : IDisposable
     private Task AttachAsync() => host.AttachAsync(PHY_IFACE_TYPE.PHY_USB, new PhysicalAddress(Encoding.ASCII.GetBytes(front.PortName)));
 
     [Fact]
-    public async Task StatusTab_ReadsTheDescriptorAndTheAutostartInAndOutData()
+    public async Task StatusTab_ReadsTheDescriptorAndTheAutostartInAndOutData_AndTheStandardDataInControlMode()
     {
         await AttachAsync();
 
         var data = await Mediator.AutostartDataAsync(AutostartDataFlags.All);
+        device.SetParameter(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZ_CTL_MODE, DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_2_BYTE, (long)AZ_CTL_MODE.AZ_CTL_MODE_CONTROL));
+        var controlled = await Mediator.AutostartDataAsync(AutostartDataFlags.In);
 
         Assert.Equal((AutostartDataFlags.All, SupportedDescriptor), (data.Flags, data.Id));
         Assert.Equal(Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_IN), data.In);
         Assert.Equal(Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_OUT), data.Out);
+        Assert.Equal(Parameter(PARAM_ID_TYPE.PARAM_ID_AZL_STD), controlled.In);
     }
 
     [Fact]

@@ -48,10 +48,13 @@ public sealed partial class SimulatedDevice
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_GYRO_SHOCK1_LEVEL)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_2_BYTE, 300),
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_PROD_DATE)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_4_BYTE, 0x00220315, RO),
         [(SERVER_CODE_TYPE.NRF, PARAM_ID_TYPE.PARAM_ID_DESCR_CONFIG_ID)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, 1),
-        // Autostart (SimulatedDevice.Autostart.cs): descriptor id, input data read from the car, output data written back.
+        // Autostart (SimulatedDevice.Autostart.cs): descriptor id, input data read from the car, output data written back,
+        // the control mode (the engine's own, not the car's standard system) and the standard system's data.
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_ASTRT1_ID)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_4_BYTE, 1001, RO),
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZL_IN)] = new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, PARAM_ACCESS_TYPE.PARAM_ACCESS_RW, [0x4B, 0x45, 0x59, 0x2D, 0x49, 0x4E, 0x01, 0x02]),
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZL_OUT)] = new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, PARAM_ACCESS_TYPE.PARAM_ACCESS_RW, [0]),
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZ_CTL_MODE)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_2_BYTE, (long)AZ_CTL_MODE.AZ_CTL_MODE_MOTOR),
+        [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZL_STD)] = new(PARAM_DATA_TYPE.PARAM_DATA_BLOB, PARAM_ACCESS_TYPE.PARAM_ACCESS_RW, [0x53, 0x54, 0x44, 0x2D, 0x03, 0x04]),
         // Advanced options (SimulatedDevice.Advanced.cs): learned SOS, warning and alternative service buttons (0xFF none),
         // the count of ignored buttons, the radio's HID mode (phone pairing).
         [(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_ALARM_BTN)] = DeviceParameter.Number(PARAM_DATA_TYPE.PARAM_DATA_1_BYTE, 0xFF),
