@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Data.HashFunction.CRC;
 
 namespace IglaLib.StmX
 {
@@ -127,26 +128,12 @@ namespace IglaLib.StmX
 
         private static void CheckFileCRC(HeaderSection header, byte[] data)
         {
-            uint data_crc = Crc32Posix(data, 24);
+            var crc_calc = CRCFactory.Instance.Create(CRCConfig.CRC32_POSIX);
+            var sh = crc_calc.ComputeHash(data.Skip(24).ToArray());
+            uint data_crc = BitConverter.ToUInt32(sh.Hash, 0);
 
             if (data_crc != header.CRC)
                 throw new XBinFileParserInvalidCrcException();
-        }
-
-        /// <summary>
-        /// CRC-32/POSIX of data from offset on: polynomial 0x04C11DB7, init 0, not reflected,
-        /// final XOR 0xFFFFFFFF.
-        /// </summary>
-        private static uint Crc32Posix(byte[] data, int offset)
-        {
-            uint crc = 0;
-            for (int i = offset; i < data.Length; i++)
-            {
-                crc ^= (uint)data[i] << 24;
-                for (int bit = 0; bit < 8; bit++)
-                    crc = (crc & 0x80000000) != 0 ? (crc << 1) ^ 0x04C11DB7 : crc << 1;
-            }
-            return ~crc;
         }
 
         private static MetadataSection ParseMetadata(HeaderSection header, byte[] data)

@@ -19,16 +19,13 @@ public partial class BleDeviceDetectorView : ReactivePageView<BleDeviceDetectorV
 	{
 		this.InitializeComponent();
 
-        // A connect request whose attach succeeded switches the main window to the default
-        // workbench workspace; a failed attach stays on detection.
+        // Every connect request switches the main window to the default workbench workspace; the
+        // request payload is not passed on.
         this.ViewModel!
 			.ConnectoToDeviceRequested
 			.Subscribe(
 				 cmd =>
 				 {
-					 if (!cmd)
-						 return;
-
 					 // Resolved at request time rather than in the constructor; the null-forgiving
 					 // call throws if no IMainWindow is registered.
 					 var mainWindow = serviceProvider.GetService<IMainWindow>();

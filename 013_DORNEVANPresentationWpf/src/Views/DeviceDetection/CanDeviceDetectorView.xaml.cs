@@ -19,16 +19,13 @@ public partial class CanDeviceDetectorView : ReactivePageView<CanDeviceDetectorV
 	{
 		this.InitializeComponent();
 
-        // Same handling as the other detector views: a connect request whose attach succeeded opens
-        // the default workbench workspace with a null argument.
+        // Same handling as the other detector views: any connect request opens the default
+        // workbench workspace with a null argument.
         this.ViewModel!
 			.ConnectoToDeviceRequested
 			.Subscribe(
 				 cmd =>
 				 {
-					 if (!cmd)
-						 return;
-
 					 // Looked up per request; a missing IMainWindow registration surfaces as a
 					 // NullReferenceException here.
 					 var mainWindow = serviceProvider.GetService<IMainWindow>();

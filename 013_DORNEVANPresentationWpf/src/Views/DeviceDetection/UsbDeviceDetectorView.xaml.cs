@@ -19,16 +19,13 @@ public partial class UsbDeviceDetectorView : ReactivePageView<UsbDeviceDetectorV
 	{
 		this.InitializeComponent();
 
-        // Each connect request whose attach succeeded opens the default workbench workspace; a
-        // failed attach stays on detection.
+        // Each connect request opens the default workbench workspace; the command value itself is
+        // ignored.
         this.ViewModel!
 			.ConnectoToDeviceRequested
 			.Subscribe(
 				 cmd =>
 				 {
-					 if (!cmd)
-						 return;
-
 					 // Resolved on demand; if no IMainWindow is registered, the following call
 					 // throws.
 					 var mainWindow = serviceProvider.GetService<IMainWindow>();
