@@ -37,7 +37,8 @@ sealed class InstallUpdateHandler : IQueryHandler<InstallUpdateRequest, Result>
 
             var libs = Directory.GetFiles(currentDirecory, "*.exe");
             var deps = Directory.GetFiles(currentDirecory, "*.dll");
-            foreach (var file in libs.Concat(deps).ToArray())
+            var moved = libs.Concat(deps).ToArray();
+            foreach (var file in moved)
             {
                 File.Move(file, file + ".old", overwrite: true);
             }
@@ -48,7 +49,18 @@ sealed class InstallUpdateHandler : IQueryHandler<InstallUpdateRequest, Result>
             {
                 var extractFrom = Path.GetFileName(file);
                 var extractTo = Path.Combine(currentDirecory, extractFrom);
-                File.Copy(file, extractTo);
+                try
+                {
+                    File.Copy(file, extractTo);
+                }
+                catch
+                {
+                    foreach (var original in moved)
+                    {
+                        File.Move(original + ".old", original, overwrite: true);
+                    }
+                    throw;
+                }
             }
 
             return Result.Ok();
