@@ -10,7 +10,7 @@ public readonly struct EraseFlashData
     public readonly uint StartAddress;
     public readonly uint EndAddress;
 
-    public int Size => (int)(this.EndAddress - this.StartAddress);
+    public int Size => (int)(this.EndAddress - this.StartAddress + 1);
 
     public EraseFlashData(uint startAddress, uint endAddress)
     {
@@ -20,7 +20,7 @@ public readonly struct EraseFlashData
 
     /// <summary>
     /// EndAddress is the last byte, inclusive. For example, start 0x100 with length 16 gives
-    /// EndAddress 0x10F, so Size is 15.
+    /// EndAddress 0x10F, so Size is 16.
     /// </summary>
     public EraseFlashData(uint startAddress, int length)
     {
