@@ -73,6 +73,8 @@ internal sealed class UARTStuffedDataStream : IStuffedDataStream
         {
             Array.Clear(unstuffedDataBlock);
         }
+
+        rawDataPosition = 0;
     }
 
     private void ReceiveDataNoLock(ReadOnlySpan<byte> bytesRead)
