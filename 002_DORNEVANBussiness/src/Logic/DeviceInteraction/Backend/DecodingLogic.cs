@@ -126,9 +126,8 @@ internal sealed class DecodingLogic: IDisposable
     }
 
     /// <summary>
-    /// Grows by one fixed step only. Example: 2048 buffered plus 3000 incoming gives 4096, which is
-    /// still too small, so one chunk must stay under GrowLength for the write loop to stay in
-    /// range.
+    /// Grows by at least one fixed step, and further when the incoming chunk needs more room, so
+    /// the write loop stays in range.
     /// </summary>
     private void GrowBuffers(ReadOnlySpan<byte> eventData)
     {
@@ -141,8 +140,8 @@ internal sealed class DecodingLogic: IDisposable
             // Uses >= rather than >, so the buffer grows even when the data would fill it exactly.
             if (length + this.rawDataPosition >= inputLength)
             {
-                var newInLength = inputLength + GrowLength;
-                var newOutLength = unstuffedLength + UnstuffedGrowLength;
+                var newInLength = Math.Max(inputLength + GrowLength, length + this.rawDataPosition + 1);
+                var newOutLength = unstuffedLength + (newInLength - inputLength) * 2;
 
                 this.memoryPool.Resize(ref this.inputData, newInLength);
                 this.memoryPool.Resize(ref this.unstuffedDataBlock, newOutLength);
