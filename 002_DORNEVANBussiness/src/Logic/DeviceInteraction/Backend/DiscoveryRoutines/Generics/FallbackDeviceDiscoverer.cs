@@ -60,7 +60,8 @@ internal sealed class FallbackDeviceDiscoverer : IDeviceDiscoverer
 	/// <summary>
 	/// Read order: NRF firmware, NRF state and protocol version for wireless devices, notification,
 	/// UIMP20 hardware revision, STM state and firmware, serial number, manufactory info. Returns
-	/// Zombied when the NRF state cannot be read, Discarded when it is not ModeSlaveBlockedSystem,
+	/// Zombied when the NRF state cannot be read, Discarded when it is neither ModeSlaveBlockedSystem
+	/// nor ModeSlaveNoConnectionBootloader,
 	/// otherwise Accepted.
 	/// </summary>
 	public async ValueTask<Result<DeviceDispatcherDiscover<IglaDevice>>> DiscoverDeviceAsync(IglaDevice device, DeviceReloadFlags flags, CancellationToken cancellationToken)
@@ -114,7 +115,8 @@ internal sealed class FallbackDeviceDiscoverer : IDeviceDiscoverer
 
 		if(isWireless)
 		{
-			// A dual-mode NRF52 device must report ModeSlaveBlockedSystem. Both rejections set
+			// A dual-mode NRF52 device must report ModeSlaveBlockedSystem, or the no-connection
+			// bootloader mode, which is switched to ModeSlaveBlockedSystem. Both rejections set
 			// DiscoveryFailure and disconnect before returning.
 			if(deviceTypeIDENTITY.DeviceType.isDualModeNRF52Device()
 			   && !(isNRFOnlyDevice | bootloaderNRF))
@@ -131,7 +133,8 @@ internal sealed class FallbackDeviceDiscoverer : IDeviceDiscoverer
 				}
 
 				var state = nrfState.Value;
-				if(state != CMD_NRF_ID_MODE.ModeSlaveBlockedSystem)
+				if(state != CMD_NRF_ID_MODE.ModeSlaveBlockedSystem
+				   && state != CMD_NRF_ID_MODE.ModeSlaveNoConnectionBootloader)
 				{
 					device.UpdateDeviceStatus(DeviceProperties.DeviceStatusDesc.DiscoveryFailure);
 					await iglaProtocolClient.DisconnectAsync()
