@@ -259,7 +259,7 @@ internal sealed class IglaNRF52DeviceDiscoverer(MediatorService mediator,
         {
             // Apply for the device w/ STM version <= 2.4.27 the descriptor command doesn't supported
             if (!(device.STMVersionProperty.Value >= (2, 5, 0)))
-                device.AddCoreCapability(DeviceCaps.SupportsDescriptionConfig);
+                return;
 
             var param = new SettingReadRequest<DESC_TYPE>
             {
