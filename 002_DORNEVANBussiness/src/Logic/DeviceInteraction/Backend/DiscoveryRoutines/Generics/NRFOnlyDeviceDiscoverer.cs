@@ -111,11 +111,14 @@ internal sealed class NRFOnlyDeviceDiscoverer : IDeviceDiscoverer
             }
         }
 
+        // The device answered in app mode, so any bootloader flag left by an earlier discovery is cleared.
+        device.UpdateBootloaderMode(false);
+
         // Published before the version queries, so subscribers see the mode before the firmware
         // fields are filled.
         await mediator.PublishNotificationAsync(new DeviceStateChangeCommand(device.LowLevelDevice.DeviceType, device), cancellationToken);
 
-        // This path never sets the bootloader flag, so this reads whatever earlier updates left on
+        // This path clears the bootloader flag above, so this reads the value set for app mode on
         // the device.
         if (device.BootloaderModeProperty.Value)
         {
