@@ -300,7 +300,12 @@ internal sealed class IglaDiscoveryManager : IDisposable
 
         try
         {
-            await TaskEx.ToResult(discoverySemaphore.WaitAsync(cancellationToken), true);
+            var waitResult = await TaskEx.ToResult(discoverySemaphore.WaitAsync(cancellationToken), true);
+
+            if (!waitResult)
+            {
+                return Result.Error<DeviceDispatcherDiscover<IglaDevice>>(waitResult.Exception);
+            }
 
             locked = true;
 
@@ -747,7 +752,7 @@ internal sealed class IglaDiscoveryManager : IDisposable
             oldCancellationTokenSource.Dispose();
         }
 
-        if (discoveredDevices.Count > 0 && discoveredDevices.Count > 0)
+        if (!discoveringDevice.IsEmpty)
         {
             // This blocks the calling thread for up to 5 seconds while cancelled discoveries
             // remove themselves from discoveringDevice. It returns after the timeout even if some
