@@ -26,6 +26,9 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserializ
                 if (len < 1)
                     return string.Empty;
 
+                if (bytes.Length - 1 < len)
+                    return new InvalidOperationException($"Insufficient length [{bytes.Length}] for response");
+
                 return System.Text.Encoding.ASCII.GetString(bytes.Slice(1, len));
             }
             else
