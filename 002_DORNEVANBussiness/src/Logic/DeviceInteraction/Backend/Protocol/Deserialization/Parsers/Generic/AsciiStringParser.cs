@@ -48,6 +48,12 @@ internal readonly struct AsciiStringParser
                 return string.Empty;
             }
 
+            if (bytes.Length - 1 < receivedStringLength)
+            {
+                return new InvalidOperationException(
+                    $"Insufficient length [{bytes.Length}] for declared string length [{receivedStringLength}]");
+            }
+
             return Encoding.ASCII.GetString(
                 bytes.Slice(start: 1, length: receivedStringLength));
         }
