@@ -10,8 +10,8 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserializ
     {
         public Result Execute(ReadOnlySpan<byte> bytes)
         {
-            if (bytes.Length < sizeof(TRG))
-                return new InvalidOperationException($"Insufficient length [{bytes.Length}] for ignore button training (clear) response; awaiting [{sizeof(TRG)}]");
+            if (bytes.Length < Unsafe.SizeOf<TRG>())
+                return new InvalidOperationException($"Insufficient length [{bytes.Length}] for ignore button training (clear) response; awaiting [{Unsafe.SizeOf<TRG>()}]");
 
             var result = Unsafe.As<byte, TRG>(ref MemoryMarshal.GetReference(bytes));
 
