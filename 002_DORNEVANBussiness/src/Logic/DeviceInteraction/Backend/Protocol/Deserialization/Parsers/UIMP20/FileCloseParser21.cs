@@ -8,8 +8,8 @@ using Author.GlobalConf;
 using DORNEVAN.Common;
 
 /// <summary>
-/// Only RUNNING means success here; OK is not listed and falls through to the unknown-status
-/// branch.
+/// OK and RUNNING (the device's answer for a finished close, as for a file open) mean success;
+/// other statuses fall through to the unknown-status branch.
 /// </summary>
 internal readonly struct FileCloseParser21(
     ) : IUserDataProcessor 
@@ -30,7 +30,7 @@ internal readonly struct FileCloseParser21(
                 );
 
         return status switch {
-            CMD_STATUS.RUNNING => Result.Ok(),
+            CMD_STATUS.OK or CMD_STATUS.RUNNING => Result.Ok(),
             CMD_STATUS.ERROR => Result.From(new InvalidOperationException("Failed to close file")),
             _ => Result.From(new InvalidOperationException("Unknown status for close file command"))
         };
