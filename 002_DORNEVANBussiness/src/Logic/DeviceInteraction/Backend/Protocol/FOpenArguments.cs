@@ -29,6 +29,7 @@ internal static class FOpenArguments
             return 0;
 
         var written = System.Text.Encoding.UTF8.GetBytes(fileName.AsSpan(), data);
+        data[written] = 0;
         // The mode string starts one byte past the name. The count includes that byte, so "a.txt"
         // gives 5 + 3 + 1 = 9.
         written += System.Text.Encoding.UTF8.GetBytes(mode == FOpenMode.ReadBinary ? "rb\0" : "wb\0", data[(written + 1)..]) + 1;
