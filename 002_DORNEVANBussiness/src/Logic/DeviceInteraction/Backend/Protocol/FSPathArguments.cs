@@ -20,6 +20,8 @@ internal static class FSPathArguments
             return 0;
 
         // The count includes the one byte following the name.
-        return System.Text.Encoding.UTF8.GetBytes(fileName.AsSpan(), data) + 1;
+        var written = System.Text.Encoding.UTF8.GetBytes(fileName.AsSpan(), data);
+        data[written] = 0;
+        return written + 1;
     }
 }
