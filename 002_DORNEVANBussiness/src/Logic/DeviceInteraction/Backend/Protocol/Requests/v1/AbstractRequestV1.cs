@@ -11,6 +11,7 @@ public abstract class AbstractRequestV1<TResponse, TResult> : IProtocolRequest<T
     where TResponse : IProtocolResponse<TResult>
 {
     private readonly ICommandByteArrayBuilder commandByteArrayBuilder;
+    private bool dataAdded;
 
     protected AbstractRequestV1(
         SERVER_CODE_TYPE destination,
@@ -35,12 +36,15 @@ public abstract class AbstractRequestV1<TResponse, TResult> : IProtocolRequest<T
     }
 
     /// <summary>
-    /// Each call runs AddData again on the same builder. A second call may therefore append the
-    /// payload twice.
+    /// AddData runs only on the first call, so later calls reuse the payload already in the builder.
     /// </summary>
     public byte[] ToByteArray()
     {
-        AddData(commandByteArrayBuilder);
+        if (!dataAdded)
+        {
+            AddData(commandByteArrayBuilder);
+            dataAdded = true;
+        }
         return commandByteArrayBuilder.ToByteArray();
     }
 }

@@ -14,6 +14,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Requests.v
         where TId : struct
     {
         private readonly StmNrfV2CommandByteArrayBuilder<TId> commandByteArrayBuilder;
+        private bool dataAdded;
 
         /// <summary>
         /// Called on every ToByteArray; implementations append payload to the shared builder.
@@ -35,9 +36,12 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Requests.v
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public byte[] ToByteArray()
         {
-            // AddData runs on each call, so calling ToByteArray twice may append the payload twice
-            // if the builder keeps state.
-            this.AddData(this.commandByteArrayBuilder);
+            // AddData runs only on the first call; later calls reuse the payload in the builder.
+            if (!this.dataAdded)
+            {
+                this.AddData(this.commandByteArrayBuilder);
+                this.dataAdded = true;
+            }
             return this.commandByteArrayBuilder.ToByteArray();
         }
     }
