@@ -11,7 +11,7 @@ public sealed class FWriteRequestV2 : AbstractRunCommandRequestV2<FWriteResponse
     private readonly byte[] data;
 
     public FWriteRequestV2(byte[] data) 
-        : base(SERVER_CODE_TYPE.SERVER_STM, CMD_GROUP_ID.CMD_GROUP_FS, CMD_FS_ID.CMD_FS_ID_READ)
+        : base(SERVER_CODE_TYPE.SERVER_STM, CMD_GROUP_ID.CMD_GROUP_FS, CMD_FS_ID.CMD_FS_ID_WRITE)
     {
         this.data = data;
     }
