@@ -25,10 +25,9 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Responses.
             // 00 05 gives 2.5.
             var v = this.Data.Span.Slice(0 + 4, versionSize);
 
-            var major = BinaryPrimitives.ReadInt16BigEndian(v.Slice(0, 2));
-            // The minor field reads bytes 2 and 3 of v, so the 2-byte slice used for 6-byte
-            // replies is not enough for this read.
-            var minor = BinaryPrimitives.ReadInt16BigEndian(v.Slice(2, 2));
+            // Old 6-byte replies carry one byte each for major and minor, so 07 09 gives 7.9.
+            var major = v.Length == VersionSizeOld ? v[0] : BinaryPrimitives.ReadInt16BigEndian(v.Slice(0, 2));
+            var minor = v.Length == VersionSizeOld ? v[1] : BinaryPrimitives.ReadInt16BigEndian(v.Slice(2, 2));
 
             var version = new FirmwareNumericVersion(major, minor, 0);
             return ProtocolResult<FirmwareNumericVersion>.ValidResult(ProtocolVersion.v1, version);
