@@ -15,7 +15,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Responses.
         private const Author.GlobalConf.CLIENT_CODE_TYPE client = Author.GlobalConf.CLIENT_CODE_TYPE.CLIENT_CODE_MAIN;
         private const Author.GlobalConf.COMMAND_CODE_TYPE command = Author.GlobalConf.COMMAND_CODE_TYPE.CMD_CODE_ANSWER;
         private const Author.GlobalConf.CMD_GROUP_ID group = Author.GlobalConf.CMD_GROUP_ID.CMD_GROUP_ID_STM_FSFAPI;
-        private const Author.GlobalConf.CMD_FS_ID fs = Author.GlobalConf.CMD_FS_ID.CMD_STM_ID_FS_FAPI_FOPEN;
+        private const Author.GlobalConf.CMD_FS_ID fs = Author.GlobalConf.CMD_FS_ID.CMD_STM_ID_FS_FAPI_FREAD;
 
         public ProtocolResult<Byte[]> FromByteArray(byte[] input)
         {
