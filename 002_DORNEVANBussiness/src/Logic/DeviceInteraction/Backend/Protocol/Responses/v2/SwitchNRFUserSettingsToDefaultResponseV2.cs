@@ -54,6 +54,6 @@ public sealed class SwitchNRFUserSettingsToDefaultResponseV2 : IProtocolResponse
         var status = (CMD_STATUS)body[0];
         // Both "updated" and "no update needed" count as a successful restore.
         var isSuccessful = status is CMD_STATUS.CMD_STATUS_UPDATE_SUCCESSFUL or CMD_STATUS.CMD_STATUS_NO_NEED_UPDATE;
-        return ProtocolResult<bool>.ValidResult(ProtocolVersion.v2, isSuccessful || true);
+        return ProtocolResult<bool>.ValidResult(ProtocolVersion.v2, isSuccessful);
     }
 }
