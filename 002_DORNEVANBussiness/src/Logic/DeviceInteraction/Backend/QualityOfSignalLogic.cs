@@ -116,13 +116,12 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
             }
             else
             {
-                // Without RSSI, raw values only go to qosValue, which nothing in this class
-                // subscribes to, so qos keeps its initial value.
+                // Without RSSI, raw values are published to qos directly.
                 pendingQoSDisposable = Disposable.Empty;
 
                 rssiDisposable = lowLevelDevice.QualityOfSignal.Subscribe(e =>
                 {
-                    qosValue.OnNext(e);
+                    qos.OnNext(e);
                 });
             }
         }
