@@ -42,7 +42,7 @@ internal sealed class StuffedRepliesDecoder: IObservable<byte[]>
                     // their terminating zero arrives.
                     obs.OnNext(result.Data);
                 }
-            });
+            }, obs.OnError, obs.OnCompleted);
 
             // OnCompleted fires on unsubscribe, before the source is detached and the pooled
             // buffers are returned.
