@@ -138,7 +138,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 			{
 				// Scanning is turned off on every exit from this lookup, including failure and
 				// cancellation.
-				await ModuleConnection.SendCommandAsync(deactivateCmd, cancellationToken).ConfigureAwait(false);
+				await ModuleConnection.SendCommandAsync(deactivateCmd, CancellationToken.None).ConfigureAwait(false);
 				bglib.BLEEventGAPScanResponse -= gap_ScanResponse;
 			}
 		}

@@ -168,16 +168,17 @@ internal sealed class FlashDeviceNRFHandler : IQueryHandler<FlashDeviceNRFReques
 				return new InvalidOperationException("Unable to deactivate current device to start DFU");
 			}
 
+			// The search is cancelled after 10 seconds; it then ends as a failed result below.
+			using var dfuSearchCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+			dfuSearchCts.CancelAfter(TimeSpan.FromSeconds(10));
 			var getDfuDeviceResult = await ((IBleDeviceByAddress)deviceManager).GetDeviceByAddressAsync(
 				addr =>
 					{
 						// Matches the device whose address is one above the current device's
 						// address: if the current address parses to N, the match is N + 1.
-						// WaitAsync limits the search to 10 seconds.
 						var addrVal = RFDeviceAddress.ParseBytes(lowLevelDevice.Address.GetAddressBytes());
 						return  addr == addrVal + 1; },
-				cancellationToken)
-				.AsTask().WaitAsync(TimeSpan.FromSeconds(10)).ConfigureAwait(false);
+				dfuSearchCts.Token).ConfigureAwait(false);
 
 			if (!getDfuDeviceResult)
 			{
