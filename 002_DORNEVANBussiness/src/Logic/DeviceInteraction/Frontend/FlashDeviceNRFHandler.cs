@@ -132,13 +132,14 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
                     return Result.Error(new InvalidOperationException("Unable to deactivate current device to start DFU"));
 
                 // The bootloader is matched at the application address plus one. If nothing
-                // matches within 10 seconds, WaitAsync throws TimeoutException rather than
-                // returning a failed result.
+                // matches within 10 seconds, the stage is reported as an error.
+                using var searchCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                searchCts.CancelAfter(TimeSpan.FromSeconds(10));
                 var deviceResult= await (deviceManager as IBleDeviceByAddress)!.GetDeviceByAddressAsync(addr =>
                 {
                     var targetedDeviceAddr = RFDeviceAddress.ParseBytes(lowDevice.Address.GetAddressBytes());
                     return addr == targetedDeviceAddr + 1u;
-                }, cancellationToken).AsTask().WaitAsync(TimeSpan.FromSeconds(10)).ConfigureAwait(false);
+                }, searchCts.Token).ConfigureAwait(false);
                 if (!deviceResult)
                 {
                     await mediator.PublishNotificationAsync(new FlashDeviceStageStatusNotification<FlashNRFStage>(FlashNRFStage.StageBootloaderEnabling, StageStatus.Error));
