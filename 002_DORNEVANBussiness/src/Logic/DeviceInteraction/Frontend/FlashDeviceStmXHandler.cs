@@ -304,7 +304,7 @@ internal sealed class FlashDeviceStmXHandler
             return StageResult.Interrupted;
         }
 
-        if (openResult.ErrorIs<InvalidOperationException>())
+        if (openResult.IsFailed)
         {
             return StageResult.Failure;
         }
@@ -393,7 +393,7 @@ internal sealed class FlashDeviceStmXHandler
             return StageResult.Interrupted;
         }
         
-        if (closeResult.ErrorIs<InvalidOperationException>())
+        if (closeResult.IsFailed)
         {
             return StageResult.Failure;
         }
