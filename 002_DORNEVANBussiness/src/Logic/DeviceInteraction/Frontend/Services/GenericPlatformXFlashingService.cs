@@ -161,8 +161,8 @@ internal sealed class GenericPlatformXFlashingService : BasePlatformXFlashingSer
         DeviceTypeIdentity deviceType = device.NRFDeviceType;
         FirmwareNumericVersion nrfVersion = device.NRFVersionProperty.Value;
 
-        // Особый случай: смена режима перед перезагрузкой для устройств без NRF
-        if (deviceType.IsDeviceWithoutNRF() && nrfVersion >= (0x07, 0x09))
+        // Особый случай: смена режима перед перезагрузкой для устройств с NRF
+        if (!deviceType.IsDeviceWithoutNRF() && nrfVersion >= (0x07, 0x09))
         {
             await session.ModeChangedAsync(ModeChangedOpenArg, cancellationToken)
                 .ConfigureAwait(continueOnCapturedContext: false);
