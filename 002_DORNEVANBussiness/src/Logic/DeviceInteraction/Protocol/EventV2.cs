@@ -17,7 +17,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Protocol
 
         /// <summary>
         /// Returns false only when the reply is shorter than the header. Payload bytes are copied
-        /// only when the destination is longer than the header, and the destination must hold at
+        /// only when the reply is longer than the header, and the destination must hold at
         /// least the whole payload, or CopyTo throws.
         /// </summary>
         public static bool Deserialize(ReadOnlySpan<byte> span, Span<byte> data)
@@ -26,7 +26,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Protocol
             if (!valid)
                 return false;
 
-            var hasSomeData = data.Length > ResponseHeader;
+            var hasSomeData = span.Length > ResponseHeader;
             if (hasSomeData)
                 span.Slice(ResponseHeader).CopyTo(data);
 
