@@ -94,8 +94,8 @@ internal readonly struct SecureDfuManifestSupplier : DotNext.ISupplier<JsonManif
 
         return new SecureDfuManifest(
             InitializeDfu(jsonManifest.SoftDevice),
-            InitializeDfu(jsonManifest.Bootloader),
-            InitializeDfu(jsonManifest.Application)
+            InitializeDfu(jsonManifest.Bootloader, DfuType.Bootloader),
+            InitializeDfu(jsonManifest.Application, DfuType.Application)
         );
     }
 
@@ -103,11 +103,13 @@ internal readonly struct SecureDfuManifestSupplier : DotNext.ISupplier<JsonManif
     /// An absent part stays null, so the manifest can tell which parts are present. Init takes the
     /// .dat name and Firmware takes the .bin name.
     /// </summary>
-    private static SecureDfuContent? InitializeDfu(JsonDfuContents contents)
+    private static SecureDfuContent? InitializeDfu(JsonDfuContents contents) => InitializeDfu(contents, DfuType.SoftDevice);
+
+    private static SecureDfuContent? InitializeDfu(JsonDfuContents contents, DfuType type)
     {
         return contents == null ? null : new SecureDfuContent
         {
-            Type = DfuType.SoftDevice,
+            Type = type,
             Init = contents.DatFile,
             Firmware = contents.BinFile,
         };
