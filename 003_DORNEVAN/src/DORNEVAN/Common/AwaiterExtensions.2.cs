@@ -39,6 +39,11 @@ public static class AwaiterExtensions
         // A date in the past gives a negative span, and Task.Delay rejects spans below -1 ms.
         // Exactly -1 ms waits forever.
         var timeSpan = dateTimeOffset - now;
+        if (timeSpan < TimeSpan.Zero)
+        {
+            timeSpan = TimeSpan.Zero;
+        }
+
         return timeSpan.GetAwaiter();
     }
 
