@@ -46,7 +46,7 @@ public static class AwaiterExtensions
     /// <returns>awaiter</returns>
     public static TaskAwaiter GetAwaiter(
         this DateTimeOffset dateTimeOffset)
-        => (dateTimeOffset - DateTimeOffset.UtcNow)
+        => TimeSpan.FromTicks(Math.Max(0L, (dateTimeOffset - DateTimeOffset.UtcNow).Ticks))
             .GetAwaiter();
 
     /// <summary>
