@@ -17,7 +17,7 @@ public static class ByteArrayServices
             throw new InvalidOperationException("Invalid type: struct must not contain GC-pointers or raw pointers");
         }
 
-        var buffer = GC.AllocateUninitializedArray<byte>(Marshal.SizeOf<T>(), false);
+        var buffer = GC.AllocateUninitializedArray<byte>(Unsafe.SizeOf<T>(), false);
         // This is an unaligned write because the start of a byte array's data has no alignment
         // guarantee for T.
         Unsafe.WriteUnaligned(ref MemoryMarshal.GetArrayDataReference(buffer), source);
