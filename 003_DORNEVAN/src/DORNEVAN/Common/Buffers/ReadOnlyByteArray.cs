@@ -275,7 +275,7 @@ public readonly struct ByteArraySlice
 
   [MethodImpl(MethodImplOptions.AggressiveInlining)]
   public override bool Equals(object? obj)
-    => throw new NotSupportedException();
+    => obj is ByteArraySlice other && Equals(other);
 
   [MethodImpl(MethodImplOptions.AggressiveInlining)]
   public static bool operator ==(ByteArraySlice first, ByteArraySlice second)
