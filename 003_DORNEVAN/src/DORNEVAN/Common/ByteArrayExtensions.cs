@@ -156,24 +156,27 @@ public static class ByteArrayExtensions
     {
         var length = buffer.Length;
         var chars_length = length * 2;
-        // The output is built on the stack, two chars per input byte, and then copied into the
+        // The output is built in a char array, two chars per input byte, and then copied into the
         // returned string.
-        var chars = stackalloc char[chars_length];
-        var c = chars;
-
-        for (var i = 0; i < length; i++)
+        var chars_array = new char[chars_length];
+        fixed (char* chars = chars_array)
         {
-            // 48 is '0' and 0x57 is 'a' minus 10, so nibbles 0-9 map to '0'-'9' and 10-15 map to
-            // 'a'-'f'. For example, 0x3C gives '3' then 'c'.
-            var b = buffer[i] >> 4;
-            *c = (char)(b + (b < 10 ? 48 : 0x57));
-            c += 1;
-            b = buffer[i] & 0xF;
-            *c = (char)(b + (b < 10 ? 48 : 0x57));
-            c += 1;
-        }
+            var c = chars;
 
-        return new string(chars, 0, chars_length);
+            for (var i = 0; i < length; i++)
+            {
+                // 48 is '0' and 0x57 is 'a' minus 10, so nibbles 0-9 map to '0'-'9' and 10-15 map to
+                // 'a'-'f'. For example, 0x3C gives '3' then 'c'.
+                var b = buffer[i] >> 4;
+                *c = (char)(b + (b < 10 ? 48 : 0x57));
+                c += 1;
+                b = buffer[i] & 0xF;
+                *c = (char)(b + (b < 10 ? 48 : 0x57));
+                c += 1;
+            }
+
+            return new string(chars, 0, chars_length);
+        }
     }
 
     /// <summary>
@@ -185,20 +188,22 @@ public static class ByteArrayExtensions
     public static unsafe string ToHexStringFast(byte* buffer, int length)
     {
         var chars_length = length * 2;
-        var chars = stackalloc char[chars_length];
-
-        var c = chars;
-        for (var i = 0; i < length; i++)
+        var chars_array = new char[chars_length];
+        fixed (char* chars = chars_array)
         {
-            var b = buffer[i] >> 4;
-            *c = (char)(b + (b < 10 ? 48 : 0x57));
-            c += 1;
-            b = buffer[i] & 0xF;
-            *c = (char)(b + (b < 10 ? 48 : 0x57));
-            c += 1;
-        }
+            var c = chars;
+            for (var i = 0; i < length; i++)
+            {
+                var b = buffer[i] >> 4;
+                *c = (char)(b + (b < 10 ? 48 : 0x57));
+                c += 1;
+                b = buffer[i] & 0xF;
+                *c = (char)(b + (b < 10 ? 48 : 0x57));
+                c += 1;
+            }
 
-        return new string(chars, 0, chars_length);
+            return new string(chars, 0, chars_length);
+        }
     }
 
     /// <summary>
