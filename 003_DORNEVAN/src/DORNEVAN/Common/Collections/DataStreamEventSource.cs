@@ -44,7 +44,12 @@ public sealed class DataStreamEventSource
     public void Trigger(ReadOnlySpan<byte> bytes)
     {
         // Streams receive the bytes in registration order.
-        var snapshot = CollectionsMarshal.AsSpan(dataStreams);
+        IDataStream[] copy;
+        using (gate.ScopedLock())
+        {
+            copy = dataStreams.ToArray();
+        }
+        var snapshot = copy.AsSpan();
         var count = snapshot.Length;
         ref var p = ref MemoryMarshal.GetReference(snapshot);
         if (Unsafe.IsNullRef(in p)) return;
