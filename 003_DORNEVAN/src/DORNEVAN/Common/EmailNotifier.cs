@@ -86,7 +86,18 @@ namespace dornevan.common
             Thread threadEmailSender = this._threadEmailSender;
             this._threadEmailSender = (Thread)null;
             if (threadEmailSender != null)
-                threadEmailSender.Abort();
+            {
+                try
+                {
+                    threadEmailSender.Abort();
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Where aborting is not available, the stop flag already set ends the sender
+                    // loop after its current pass.
+                    threadEmailSender.Join();
+                }
+            }
             this._scheduledEmails.Clear();
         }
 
