@@ -92,9 +92,8 @@ public sealed class GenericParameters<TEnum>
     
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public IEnumerable<T> GetValues<T>(TEnum lookupKey) =>
-        this.TryGetValue<IEnumerable<T>>(
-            lookupKey,
-            out var values) 
+        this.ContainsKey(lookupKey) &&
+        parameters[Unsafe.As<TEnum, int>(ref lookupKey)] is IEnumerable<T> values
             ? values
             : Enumerable.Empty<T>();
 }
