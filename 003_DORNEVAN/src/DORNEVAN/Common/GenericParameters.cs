@@ -82,6 +82,7 @@ public sealed class GenericParameters
         // Exact runtime type match, not assignability: a stored List<int> is not returned for T =
         // IEnumerable<int>, nor a derived type for its base.
         if (lookup.TryGetValue(lookupKey, out var objValue)
+            && objValue is not null
             && objValue.GetType() == targetType)
         {
             value = (T)objValue!;
@@ -99,12 +100,14 @@ public sealed class GenericParameters
             : OptionalValue.None<T>();
 
     /// <summary>
-    /// Succeeds only when the stored object's runtime type is exactly IEnumerable&lt;T&gt;;
+    /// Succeeds when the stored object is an IEnumerable&lt;T&gt;, such as a list or array;
     /// otherwise an empty sequence is returned.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public IEnumerable<T> GetValues<T>(ReadOnlySpan<char> lookupKey) =>
-        TryGetValue<IEnumerable<T>>(lookupKey, out var values)
+        !lookupKey.IsEmpty
+        && parameters.GetAlternateLookup<ReadOnlySpan<char>>().TryGetValue(lookupKey, out var objValue)
+        && objValue is IEnumerable<T> values
             ? values
             : Enumerable.Empty<T>();
 }
