@@ -224,7 +224,7 @@ namespace dornevan.common
                     "\\" + SQSUtil.ToBase64String(_macroName) +
                     "\\" + _clientTag +
                     "\\" + _timestamp.ToBinary() +
-                    "\\" + false.ToString() +
+                    "\\" + _screenshotReqd.ToString() +
                     "\\" + _clientTagExcept +
                     "\\" + (byte)_takeScreenshot +
                     "\\" + (byte)_exportHar +
@@ -425,6 +425,7 @@ namespace dornevan.common
                 m0._takeScreenshot,
                 m0._exportHar,
                 m0._logPerformance);
+            m._timestamp = m0._timestamp;
             return m;
         }
 
