@@ -431,7 +431,7 @@ namespace dornevan.common
             if( _LookupResults( sensorId, out list ) )
             {
                 foreach( Result r in list.Where( 
-                    r=>null != r.result && ( r.result._retCode == 1 || null == r.measurement || 0 == r.measurement._retriesLeft ) ) )
+                    r=>null != r.result && ( r.result._retCode == 1 || null == r.measurement || 0 >= r.measurement._retriesLeft ) ) )
                 {
                     res = r.result;
                     mes = r.measurement;
@@ -635,7 +635,7 @@ namespace dornevan.common
                                 }
 
                                 // r.retries holds the initial retry count, and _retriesLeft goes
-                                // down on each failed-result repost. When they differ, this is a
+                                // down on each repost. When they differ, this is a
                                 // retry that timed out. Instead of reposting, a synthetic final
                                 // result with code -1 is stored, which _PopResult will hand out
                                 // because _retriesLeft is now 0.
@@ -664,6 +664,7 @@ namespace dornevan.common
                                     if (m._clientTag.StartsWith("AP")) reg = AP;
                                     if (m._clientTag.StartsWith("IDRONE")) reg = IDRONE;
 
+                                    m._retriesLeft--;
                                     Guid guid;
                                     PostMeasurement(r.owner, m, reg , r.timeout, r.retries, out guid);
                                     _OnRepostMeasurement(
@@ -995,8 +996,9 @@ namespace dornevan.common
 
         public void ClearPostedMeasurements()
         {
-            // This call does not take the lock, unlike the other members that change the maps.
-            _postedMeasurements.Clear();
+            // This call takes the lock, like the other members that change the maps.
+            lock (_syncRoot)
+                _postedMeasurements.Clear();
         }
 
 		public bool Dump( string fileName )
