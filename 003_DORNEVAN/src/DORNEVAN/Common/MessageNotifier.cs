@@ -24,13 +24,13 @@ namespace dornevan.common
                 {
                     int ind2 = macroline.ToUpper().IndexOf(" ", ind);
 
-                    if (ind2 > 0)
+                    if (ind2 > ind)
                     {
                         // Replace swaps every occurrence of the value text in the line, not just
                         // the one after the marker.
                         macroline = macroline.Replace(macroline.Substring(ind, ind2 - ind), "**********");
                     }
-                    else
+                    else if (ind2 < 0 && ind < macroline.Length)
                     {
                         macroline = macroline.Replace(macroline.Substring(ind), "**********");
                     }
@@ -48,11 +48,11 @@ namespace dornevan.common
                 {
                     int ind2 = macroline.ToUpper().IndexOf(" ", ind);
 
-                    if (ind2 > 0)
+                    if (ind2 > ind)
                     {
                         macroline = macroline.Replace(macroline.Substring(ind, ind2 - ind), "**********");
                     }
-                    else
+                    else if (ind2 < 0 && ind < macroline.Length)
                     {
                         macroline = macroline.Replace(macroline.Substring(ind), "**********");
                     }
