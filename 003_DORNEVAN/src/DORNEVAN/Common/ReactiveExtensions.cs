@@ -129,8 +129,8 @@ public static class ReactiveExtensions
                         else
                         {
                             // WaitToReadAsync returns false once the channel is completed and
-                            // emptied; OnCompleted is raised only when the subscription is
-                            // disposed.
+                            // emptied; the observer is completed then.
+                            obs.OnCompleted();
                             break;
                         }
                     }
