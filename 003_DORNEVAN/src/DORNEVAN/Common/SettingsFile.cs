@@ -60,7 +60,7 @@ namespace dornevan.common
 
             try
             {
-                fs = new FileStream(filePath, FileMode.Open);
+                fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 // If this line or the file open fails, newSettingsObject stays null and the
                 // caller's object is left unchanged.
                 newSettingsObject = (SettingsFile)ser.Deserialize(fs);
