@@ -62,9 +62,8 @@ namespace dornevan.common
             }
             catch (SoapException e)
             {
-                // e.Detail may be null for some faults, which would throw from inside this
-                // handler.
-                resultText = "SOAP Error: " + e.Detail.InnerText;
+                // e.Detail may be null for some faults; the fault message is used then.
+                resultText = "SOAP Error: " + (e.Detail != null ? e.Detail.InnerText : e.Message);
                 return false;
             }
             catch (Exception e)
