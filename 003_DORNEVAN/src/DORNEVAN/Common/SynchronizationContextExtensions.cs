@@ -164,7 +164,8 @@ public static class SynchronizationContextExtensions
 
         if (state is null)
         {
-            throw new InvalidOperationException("input state is null");
+            taskCompletionSource.SetException(new InvalidOperationException("input state is null"));
+            return;
         }
 
         if (action is null)
