@@ -143,6 +143,7 @@ internal class StmVirtualComLowLevelDeviceManager : ILowLevelDeviceManager
             return Task.CompletedTask;
 
         comDeviceScannerTimer.Start();
+        CurrentDiscoveryMode = DiscoveryModeStatus.Runned;
         logger?.ZeroLogDebug("Start device discovery");
 
         // Guards against publishing on the subject after Dispose.
@@ -163,6 +164,7 @@ internal class StmVirtualComLowLevelDeviceManager : ILowLevelDeviceManager
             this.discoveryMode.OnNext(DiscoveryModeStatus.Stopped);
 
         comDeviceScannerTimer.Stop();
+        CurrentDiscoveryMode = DiscoveryModeStatus.Stopped;
         logger?.ZeroLogDebug("Stop device discovery");
         return Task.CompletedTask;
     }

@@ -176,6 +176,7 @@ internal sealed class StmVirtualComLowLevelDeviceManager : ILowLevelDeviceManage
         }
 
         this.comDeviceScannerTimer.Start();
+        this.CurrentDiscoveryMode = DiscoveryModeStatus.Start;
         this.logger?.ZeroLogDebug("Start device discovery");
 
         return Result.Ok();
@@ -189,6 +190,7 @@ internal sealed class StmVirtualComLowLevelDeviceManager : ILowLevelDeviceManage
         }
 
         this.comDeviceScannerTimer.Stop();
+        this.CurrentDiscoveryMode = DiscoveryModeStatus.Stop;
         this.logger?.ZeroLogDebug("Stop device discovery");
 
         return Result.Ok();

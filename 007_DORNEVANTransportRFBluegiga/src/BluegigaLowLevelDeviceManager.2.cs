@@ -357,6 +357,7 @@ internal sealed class BluegigaLowLevelDeviceManager
         // IsInScanning is set only after both steps succeed; on failure it keeps its previous
         // value.
         this.IsInScanning = true;
+        this.CurrentDiscoveryMode = DiscoveryModeStatus.Active;
         return Result.Ok();
     }
 
@@ -381,6 +382,7 @@ internal sealed class BluegigaLowLevelDeviceManager
         // Cleared only after the dongle confirms the end of the procedure, or when scanning was
         // not enabled.
         this.IsInScanning = false;
+        this.CurrentDiscoveryMode = DiscoveryModeStatus.Deactivated;
         return Result.Ok();
     }
 
