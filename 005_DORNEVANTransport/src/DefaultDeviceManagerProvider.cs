@@ -85,17 +85,23 @@ public class DefaultDeviceManagerProvider : IDeviceManagerProvider
         if (bleDeviceManager != null) return bleDeviceManager;
         bleDeviceManagerSetup.Set();
 
-        // Providers are tried in ascending Priority order. Every one that passes TestProvider is
-        // registered, and the last to pass is the one kept.
-        var deviceManagers = deviceRegistrationPoints.Where(e => e.Interface == PHY_IFACE.wireless).OrderBy(e => e.Priority);
-        foreach (var deviceManagerProvider in deviceManagers)
+        try
         {
-            if (!deviceManagerProvider.TestProvider()) continue;
-            bleDeviceManager = deviceManagerProvider.RegisterProvider(serviceProvider);
+            // Providers are tried in ascending Priority order. Every one that passes TestProvider is
+            // registered, and the last to pass is the one kept.
+            var deviceManagers = deviceRegistrationPoints.Where(e => e.Interface == PHY_IFACE.wireless).OrderBy(e => e.Priority);
+            foreach (var deviceManagerProvider in deviceManagers)
+            {
+                if (!deviceManagerProvider.TestProvider()) continue;
+                bleDeviceManager = deviceManagerProvider.RegisterProvider(serviceProvider);
+            }
         }
-        // If TestProvider or RegisterProvider throws, the flag stays set and later callers spin
-        // forever.
-        bleDeviceManagerSetup.Reset();
+        finally
+        {
+            // If TestProvider or RegisterProvider throws, the flag is still cleared so later
+            // callers do not wait forever.
+            bleDeviceManagerSetup.Reset();
+        }
 
         // Returns null when no provider for the interface passes its test; the next call then
         // tries again.
@@ -112,13 +118,19 @@ public class DefaultDeviceManagerProvider : IDeviceManagerProvider
         if (usbDeviceManager != null) return usbDeviceManager;
         usbDeviceManagerSetup.Set();
 
-        var deviceManagers = deviceRegistrationPoints.Where(e => e.Interface == PHY_IFACE.usb).OrderBy(e => e.Priority);
-        foreach (var deviceManagerProvider in deviceManagers)
+        try
         {
-            if (!deviceManagerProvider.TestProvider()) continue;
-            usbDeviceManager = deviceManagerProvider.RegisterProvider(serviceProvider);
+            var deviceManagers = deviceRegistrationPoints.Where(e => e.Interface == PHY_IFACE.usb).OrderBy(e => e.Priority);
+            foreach (var deviceManagerProvider in deviceManagers)
+            {
+                if (!deviceManagerProvider.TestProvider()) continue;
+                usbDeviceManager = deviceManagerProvider.RegisterProvider(serviceProvider);
+            }
         }
-        usbDeviceManagerSetup.Reset();
+        finally
+        {
+            usbDeviceManagerSetup.Reset();
+        }
 
         return usbDeviceManager;
     }
@@ -133,13 +145,19 @@ public class DefaultDeviceManagerProvider : IDeviceManagerProvider
         if (canDeviceManager != null) return canDeviceManager;
         canDeviceManagerSetup.Set();
 
-        var deviceManagers = deviceRegistrationPoints.Where(e => e.Interface == PHY_IFACE.can).OrderBy(e => e.Priority);
-        foreach (var deviceManagerProvider in deviceManagers)
+        try
         {
-            if (!deviceManagerProvider.TestProvider()) continue;
-            canDeviceManager = deviceManagerProvider.RegisterProvider(serviceProvider);
+            var deviceManagers = deviceRegistrationPoints.Where(e => e.Interface == PHY_IFACE.can).OrderBy(e => e.Priority);
+            foreach (var deviceManagerProvider in deviceManagers)
+            {
+                if (!deviceManagerProvider.TestProvider()) continue;
+                canDeviceManager = deviceManagerProvider.RegisterProvider(serviceProvider);
+            }
         }
-        canDeviceManagerSetup.Reset();
+        finally
+        {
+            canDeviceManagerSetup.Reset();
+        }
 
         return canDeviceManager;
     }
