@@ -98,8 +98,8 @@ public readonly struct RFDeviceAddress : IComparable, IComparable<RFDeviceAddres
     }
 
     /// <summary>
-    /// Each character's UTF-16 code is packed as one octet after ':' is removed, so the text is not
-    /// read as hex digits; "AB" becomes 0x4241.
+    /// After ':' is removed the text is read as hex digits, two per octet, with the first pair
+    /// becoming the lowest octet as in ToString.
     /// </summary>
     public static RFDeviceAddress Parse(ReadOnlySpan<char> s, IFormatProvider? provider)
     {
@@ -109,7 +109,7 @@ public readonly struct RFDeviceAddress : IComparable, IComparable<RFDeviceAddres
 
         Span<char> local = stackalloc char[s.Length]; // buffer copy
         var concat = s.RemoveAll(local, separator);
-        return new RFDeviceAddress(MacToUlong(concat));
+        return new RFDeviceAddress(MacToUlong(Convert.FromHexString(concat)));
     }
 
     public static bool TryParse(ReadOnlySpan<char> s, IFormatProvider? provider, [MaybeNullWhen(false)] out RFDeviceAddress result)
@@ -127,7 +127,7 @@ public readonly struct RFDeviceAddress : IComparable, IComparable<RFDeviceAddres
 
         Span<char> local = stackalloc char[s.Length]; // buffer copy
         var concat = s.RemoveAll(local, separator);
-        result = new RFDeviceAddress(MacToUlong(concat));
+        result = new RFDeviceAddress(MacToUlong(Convert.FromHexString(concat)));
 
 
         return true;
@@ -310,9 +310,9 @@ public readonly struct RFDeviceAddress : IComparable, IComparable<RFDeviceAddres
         Span<byte> bytes = stackalloc byte[6];
         UlongToMac(macAddress, bytes);
 
-        // This writes the six octets decoded as UTF-8 text, not as hex digits, so its output
-        // differs from ToString with the same format.
-        charsWritten = Utf8TextHelpers.NoBom.GetChars(bytes, destination);
-        return true;
+        // Output matches ToString with the same format: 12 hex digits with no separators.
+        return lowerCase
+            ? Convert.TryToHexStringLower(bytes, destination, out charsWritten)
+            : Convert.TryToHexString(bytes, destination, out charsWritten);
     }
 }
