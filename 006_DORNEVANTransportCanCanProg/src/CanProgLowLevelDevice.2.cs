@@ -170,7 +170,11 @@ namespace DORNEVAN.Transport.Can.CanProg
                 var deviceSpeedFound = await deviceSpeedDiscoverer
                     .DiscoverAsync(cancellationToken)
                     .FreeContext();
-                if (deviceSpeedFound.IsFailed) return DeviceConnectResult.Error;
+                if (deviceSpeedFound.IsFailed)
+                {
+                    await this.asyncCommunication.CloseAsync();
+                    return DeviceConnectResult.Error;
+                }
 
                 return DeviceConnectResult.Connected;
             }
@@ -241,7 +245,7 @@ namespace DORNEVAN.Transport.Can.CanProg
             return service switch
             {
                 DeviceServiceType.DiscoverSpeed => this.RunSpeedDiscoveryAsync(ct),
-                _ => Result.NotSupported("Service not supported")
+                _ => new ValueTask<Result>(Result.NotSupported("Service not supported"))
             };
         }
 
@@ -320,14 +324,14 @@ namespace DORNEVAN.Transport.Can.CanProg
                 }
 
                 if (response.IsFlow(FrameResponseState.PauseRequest))
-                    await ConvertDelayToTimeSpan(response.Time);
+                    await Task.Delay(ConvertDelayToTimeSpan(response.Time));
 
                 // Inner loop: Send data until we exchange with maximum packets the device allowed
                 int currentPacketIndex = 0;
                 // Each round sends no more packets than the device allowed in its last response.
                 // localPacketsToReceive then drops by that amount, so a device that grants 2 of 4
                 // packets causes a second wait for another response.
-                int localMaxPacketsToReceive = maxPacketsToReceive < allowedPackets ? maxPacketsToReceive : allowedPackets;
+                int localMaxPacketsToReceive = localPacketsToReceive < allowedPackets ? localPacketsToReceive : allowedPackets;
                 int preambleSize = Unsafe.SizeOf<IWMFrameDataOnlyPreambuleAndFrame>();
                 for (int localPacketIndex = 0; localPacketIndex < localMaxPacketsToReceive; ++localPacketIndex)
                 {
@@ -441,7 +445,7 @@ namespace DORNEVAN.Transport.Can.CanProg
                 // Each round reads no more than the device-side count in the response.
                 // packetsToReceive decreases by the same amount, which keeps the outer loop
                 // running until every packet has been read.
-                int maxPacketsToReceive = overallPacketsCount < response.Size ? overallPacketsCount : response.Size;
+                int maxPacketsToReceive = packetsToReceive < response.Size ? packetsToReceive : response.Size;
                 for (int localPacketIndex = 0; localPacketIndex < maxPacketsToReceive; ++localPacketIndex)
                 {
                     var dataReceiveResult = await this.WaitNextDataFromDeviceAsync(timeout, cancellationToken).FreeContext();
