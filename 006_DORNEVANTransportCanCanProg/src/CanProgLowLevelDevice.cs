@@ -156,6 +156,8 @@ internal sealed class CanProgLowLevelDevice : ILowLevelDevice, System.IDisposabl
         using var localCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, CancellationToken.None);
         localCancellationTokenSource.CancelAfter(TimeSpan.FromSeconds(15));
         var speedDiscoveryResult = await initialSpeedDiscoverer.DiscoverAsync(localCancellationTokenSource.Token).FreeContext();
+        if (speedDiscoveryResult.IsFailed)
+            await asyncCommunication.CloseAsync();
         if (speedDiscoveryResult.ErrorIs<OperationCanceledException>())
             return new OperationCanceledException("Connection procedure has been cancelled while discovering speed", cancellationToken);
         if (speedDiscoveryResult.IsFailed)
