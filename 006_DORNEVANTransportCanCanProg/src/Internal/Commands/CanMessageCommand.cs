@@ -11,8 +11,8 @@ using System.Threading.Tasks;
 namespace DORNEVAN.Transport.Can.CanProg.Internal.Commands;
 
 /// <summary>
-/// Sends one CAN frame and returns as soon as the write ends or a connection change, device error
-/// or cancellation settles the result.
+/// Sends one CAN frame and returns when the write ends or, after a connection change, device error
+/// or cancellation settles the result, once the cancelled write has ended.
 /// </summary>
 internal class CanMessageCommand
 {
@@ -116,6 +116,20 @@ internal class CanMessageCommand
             // Both tasks yield Result, so whichever finishes first is returned; nothing here waits
             // for a device reply after a write succeeds.
             var winner = await Task.WhenAny(writeAsyncTask, parserTask);
+
+            // The pooled buffer must outlive the write, so a pending write is cancelled and awaited.
+            if (winner != writeAsyncTask)
+            {
+                cancellationTokenSource.Cancel();
+                try
+                {
+                    await writeAsyncTask;
+                }
+                catch (Exception)
+                {
+                    // The settled result is returned regardless of how the write ends.
+                }
+            }
 
             // The winner has already completed, so reading Result does not block.
             return winner.Result;
