@@ -131,9 +131,8 @@ namespace DORNEVAN.Transport.Can.CanProg.Internal.Commands
 
             void OnSpeedReceived(EventsParser sender, DirectStatus status, CanSpeed canSpeed)
             {
-                // Fails only when both the speed differs and the mode is not Normal; a differing
-                // speed reported in Normal mode still returns Ok with the reported speed.
-                if (canSpeed != newCanSpeed && status != DirectStatus.Normal)
+                // Fails whenever the reported speed differs from the requested one, in any mode.
+                if (canSpeed != newCanSpeed)
                 {
                     tcs.TrySetResult(Result.InvalidOperation<CanSpeed>("Failed to change CAN speed"));
                     return;

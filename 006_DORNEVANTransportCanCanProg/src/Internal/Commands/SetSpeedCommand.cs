@@ -87,9 +87,8 @@ internal sealed class SetSpeedCommand
         void OnSpeedReceived(EventsParser sender, SpeedReceviedArgs args)
         {
             var canSpeed = args.CanSpeed;
-            // A differing reported speed fails only outside Normal mode. In Normal mode the
-            // device's speed is returned even if it differs from the request.
-            if (canSpeed != newCanSpeed && status != DirectStatus.Normal)
+            // A reported speed other than the requested one fails, in any mode.
+            if (canSpeed != newCanSpeed)
             {
                 tcs.TrySetResult(Result.InvalidOperation<CanSpeed>("Failed to change CAN speed"));
                 return;
