@@ -10,7 +10,7 @@ internal static class BledConstants
     public static readonly TimeSpan DeviceRestartTimeout = TimeSpan.FromSeconds(10);
     public static readonly TimeSpan DeviceConnectionTimeout = TimeSpan.FromSeconds(10);
     public static readonly Byte[] CharacteristicClientConfigUuid = [0x02, 0x29];
-    public static readonly Byte[] CharacteristicUserDescriptionUuid = [0x01, 0x028];
+    public static readonly Byte[] CharacteristicUserDescriptionUuid = [0x01, 0x29];
     public static readonly Byte[] CharacteristicUuid = new [] { (Byte)0x03, (Byte)0x28 };
     public static readonly Byte[] ServiceUuid = new [] { (Byte)0x00, (Byte)0x28 };
     public static readonly Byte[] CccValueNone = new [] { (Byte)0x00, (Byte)0x00 };
