@@ -38,7 +38,7 @@ static class BledConstants {
     /// <summary>
     /// уникальный идентификатор характиристики пользовательского описания
     /// </summary>
-    public static readonly byte[] CharacteristicUserDescriptionUuid = [0x1, 0x28];
+    public static readonly byte[] CharacteristicUserDescriptionUuid = [0x1, 0x29];
 
     /// <summary>
     /// уникальный идентификатор характиристики
