@@ -23,7 +23,7 @@ internal static class AdvertisingDataParser
 		{
 			byte b = source;
 			ref byte right = ref Unsafe.Add(ref source, 1);
-			if (Unsafe.IsAddressLessThan(ref destination, ref right))
+			if (!Unsafe.IsAddressLessThan(ref right, ref destination))
 			{
 				break;
 			}
@@ -65,7 +65,7 @@ internal static class AdvertisingDataParser
 		{
 			byte b = source;
 			ref byte right = ref Unsafe.Add(ref source, 1);
-			if (Unsafe.IsAddressLessThan(ref destination, ref right))
+			if (!Unsafe.IsAddressLessThan(ref right, ref destination))
 			{
 				break;
 			}
