@@ -481,9 +481,9 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         var tisRssiCharacteristicValue = characteristicsCache.Select(CharacteristicType.TisRssi);
         var tisBatteryCharacteristic = characteristicsCache.Select(CharacteristicType.TisBattery);
         var tisTagTypeCharacteristic = characteristicsCache.Select(CharacteristicType.TisTagType);
-        // Returns early only when all four are missing. With just some present, the .Value reads
-        // below are taken on empty optionals.
-        if (!tisNumberCharacteristicValue && !tisRssiCharacteristicValue && !tisBatteryCharacteristic && !tisTagTypeCharacteristic)
+        // Returns early when any of the four is missing, so the .Value reads below always have a
+        // value.
+        if (!tisNumberCharacteristicValue || !tisRssiCharacteristicValue || !tisBatteryCharacteristic || !tisTagTypeCharacteristic)
         {
             return new NotSupportedException("TIS service is not supported by this device");
         }
@@ -561,7 +561,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         var rssi = characteristicsCache.Select(CharacteristicType.TisRssi);
         var battery = characteristicsCache.Select(CharacteristicType.TisBattery);
         var tiTagType = characteristicsCache.Select(CharacteristicType.TisTagType);
-        if (!number && !rssi && !battery && !tiTagType)
+        if (!number || !rssi || !battery || !tiTagType)
         {
             return new NotSupportedException("TIS service is not supported by this device");
         }
@@ -682,6 +682,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
             ServicesDiscovered = discoveryServicesResult.IsSuccess;
             if (!discoveryServicesResult)
             {
+                await DisconnectAsync().ConfigureAwait(false);
                 return discoveryServicesResult;
             }
         }
@@ -1217,10 +1218,15 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
             bglib.BLEEventConnectionStatus -= OnConnectionOptionalState;
         }
 
-        // The first status event settles the attempt. Bits 0 and 2 must both be set (mask 5), so
+        // The first status event for this address settles the attempt. Bits 0 and 2 must both be set (mask 5), so
         // flags 0x05 or 0x07 succeed, while 0x01 fails.
         void OnConnectionOptionalState(object? sender, StatusEventArgs e)
         {
+            if (!BluegigaHelper.ToPhysicalAddress(e.address).Equals(Address))
+            {
+                return;
+            }
+
             if ((e.flags & 5) == 5)
             {
                 taskCompletionSource.TrySetResult(e);
