@@ -474,43 +474,43 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         if (!tisNumberCharacteristic && !tisRssiCharacteristic && !tisBatteryCharacteristic && !tisTagTypeCharacteristic)
             return new NotSupportedException("TIS service is not supported by this device");
 
-        var tisNumerCharacteristic = tisNumberCharacteristic.Value;
-        if (!tisNumerCharacteristic.HasCCC)
+        var tisNumerCharacteristic = tisNumberCharacteristic.HasValue ? tisNumberCharacteristic.Value : default;
+        if (tisNumberCharacteristic.HasValue && !tisNumerCharacteristic.HasCCC)
             return new InvalidOperationException("TIS number characterstic doesn't support CCC");
 
-        var tisRssisCharacteristic = tisRssiCharacteristic.Value;
-        if (!tisRssisCharacteristic.HasCCC)
+        var tisRssisCharacteristic = tisRssiCharacteristic.HasValue ? tisRssiCharacteristic.Value : default;
+        if (tisRssiCharacteristic.HasValue && !tisRssisCharacteristic.HasCCC)
             return new InvalidOperationException("TIS RSSI characterstic doesn't support CCC");
 
-        var tisBatteriesCharacteristic = tisBatteryCharacteristic.Value;
-        if (!tisBatteriesCharacteristic.HasCCC)
+        var tisBatteriesCharacteristic = tisBatteryCharacteristic.HasValue ? tisBatteryCharacteristic.Value : default;
+        if (tisBatteryCharacteristic.HasValue && !tisBatteriesCharacteristic.HasCCC)
             return new InvalidOperationException("TIS Battery characterstic doesn't support CCC");
 
-        var tisTagTypesCharacteristic = tisTagTypeCharacteristic.Value;
-        if (!tisTagTypesCharacteristic.HasCCC)
+        var tisTagTypesCharacteristic = tisTagTypeCharacteristic.HasValue ? tisTagTypeCharacteristic.Value : default;
+        if (tisTagTypeCharacteristic.HasValue && !tisTagTypesCharacteristic.HasCCC)
             return new InvalidOperationException("TIS Tag Type characterstic doesn't support CCC");
 
         // Only characteristics not yet notifying are switched. Each step is awaited in turn, and a
         // failure leaves the earlier ones enabled.
-        if (!tisNumerCharacteristic.IsNotifying)
+        if (tisNumberCharacteristic.HasValue && !tisNumerCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisNumerCharacteristic, CccValue.Notify, cancellationToken).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS Number characteristic to Notify", result.Exception);
         }
 
-        if (!tisRssisCharacteristic.IsNotifying)
+        if (tisRssiCharacteristic.HasValue && !tisRssisCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisRssisCharacteristic, CccValue.Notify, cancellationToken).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS Number characteristic to Notify", result.Exception);
         }
 
-        if (!tisBatteriesCharacteristic.IsNotifying)
+        if (tisBatteryCharacteristic.HasValue && !tisBatteriesCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisBatteriesCharacteristic, CccValue.Notify, cancellationToken).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS Number characteristic to Notify", result.Exception);
         }
 
-        if (!tisTagTypesCharacteristic.IsNotifying)
+        if (tisTagTypeCharacteristic.HasValue && !tisTagTypesCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisTagTypesCharacteristic, CccValue.Notify, cancellationToken).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS Number characteristic to Notify", result.Exception);
@@ -533,42 +533,42 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         if (!tisNumberCharacteristic && !tisRssiCharacteristic && !tisBatteryCharacteristic && !tisTagTypeCharacteristic)
             return new NotSupportedException("TIS service is not supported by this device");
 
-        var tisNumerCharacteristic = tisNumberCharacteristic.Value;
-        if (!tisNumerCharacteristic.HasCCC)
+        var tisNumerCharacteristic = tisNumberCharacteristic.HasValue ? tisNumberCharacteristic.Value : default;
+        if (tisNumberCharacteristic.HasValue && !tisNumerCharacteristic.HasCCC)
             return new InvalidOperationException("TIS number characterstic doesn't support CCC");
 
-        var tisRssisCharacteristic = tisRssiCharacteristic.Value;
-        if (!tisRssisCharacteristic.HasCCC)
+        var tisRssisCharacteristic = tisRssiCharacteristic.HasValue ? tisRssiCharacteristic.Value : default;
+        if (tisRssiCharacteristic.HasValue && !tisRssisCharacteristic.HasCCC)
             return new InvalidOperationException("TIS RSSI characterstic doesn't support CCC");
 
-        var tisBatteriesCharacteristic = tisBatteryCharacteristic.Value;
-        if (!tisBatteriesCharacteristic.HasCCC)
+        var tisBatteriesCharacteristic = tisBatteryCharacteristic.HasValue ? tisBatteryCharacteristic.Value : default;
+        if (tisBatteryCharacteristic.HasValue && !tisBatteriesCharacteristic.HasCCC)
             return new InvalidOperationException("TIS Battery characterstic doesn't support CCC");
 
-        var tisTagTypesCharacteristic = tisTagTypeCharacteristic.Value;
-        if (!tisTagTypesCharacteristic.HasCCC)
+        var tisTagTypesCharacteristic = tisTagTypeCharacteristic.HasValue ? tisTagTypeCharacteristic.Value : default;
+        if (tisTagTypeCharacteristic.HasValue && !tisTagTypesCharacteristic.HasCCC)
             return new InvalidOperationException("TIS Tag Type characterstic doesn't support CCC");
 
         // CancellationToken.None is used so stopping cannot be cut short halfway.
-        if (tisNumerCharacteristic.IsNotifying)
+        if (tisNumberCharacteristic.HasValue && tisNumerCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisNumerCharacteristic, CccValue.None, CancellationToken.None).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS Number characteristic to None", result.Exception);
         }
 
-        if (tisRssisCharacteristic.IsNotifying)
+        if (tisRssiCharacteristic.HasValue && tisRssisCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisRssisCharacteristic, CccValue.None, CancellationToken.None).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS RSSI characteristic to None", result.Exception);
         }
 
-        if (tisBatteriesCharacteristic.IsNotifying)
+        if (tisBatteryCharacteristic.HasValue && tisBatteriesCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisBatteriesCharacteristic, CccValue.None, CancellationToken.None).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS Battery characteristic to None", result.Exception);
         }
 
-        if (tisTagTypesCharacteristic.IsNotifying)
+        if (tisTagTypeCharacteristic.HasValue && tisTagTypesCharacteristic.IsNotifying)
         {
             var result = await InitCharacteristicAsync(tisTagTypesCharacteristic, CccValue.None, CancellationToken.None).ConfigureAwait(false);
             if (!result) return new InvalidOperationException("Unable to switch TIS Tag Type characteristic to None", result.Exception);
@@ -618,7 +618,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
             var result = await DiscoverServicesAsync(cancellationToken).FreeContext();
             ServicesDiscovered = result.IsSuccess;
 
-            if (!result) return result;
+            if (!result) { await DisconnectAsync().ConfigureAwait(false); return result; }
         }
 
         return Common.Result.Ok();
@@ -1019,10 +1019,12 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
         var command = DeviceCommands.PrepareConnectCommand(Address, addressType, 6, 60, 400, 0);
 
         global::Bluegiga.BLE.Events.Connection.StatusEventHandler handler = (sender, e) => {
+            if (!e.address.ToPhysicalAddress().Equals(Address))
+                return; // status of another device
 
             // A status event counts as connected only when both bits of mask 5 are set in the
-            // flags. Any other status event fails the attempt at once instead of waiting for a
-            // later one.
+            // flags. Any other status event for this address fails the attempt at once instead of
+            // waiting for a later one.
             if ((e.flags & 5) == (5))
                 taskCompletionSource.TrySetResult(e);
             else
