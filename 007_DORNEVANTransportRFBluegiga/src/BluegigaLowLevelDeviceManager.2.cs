@@ -301,13 +301,14 @@ internal sealed class BluegigaLowLevelDeviceManager
         }
         finally
         {
-            // Detaches the handler and then always sends the deactivate command, whether a device
-            // was found, the send failed or the wait was cancelled.
+            // Detaches the handler and then, unless continuous scanning is enabled, sends the
+            // deactivate command, whether a device was found, the send failed or the wait was cancelled.
             bglib.BLEEventGAPScanResponse -= ScanResponseEventHandlerLocal;
             // The same token is passed here, so after cancellation this command may not be sent;
             // its result is discarded.
-            _ = await this.ModuleConnection.SendCommandAsync(cancelScan, cancellationToken)
-                .ConfigureAwait(false);
+            if (!this.ScanningModeEnabled)
+                _ = await this.ModuleConnection.SendCommandAsync(cancelScan, cancellationToken)
+                    .ConfigureAwait(false);
         }
     }
 

@@ -137,8 +137,9 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 			finally
 			{
 				// Scanning is turned off on every exit from this lookup, including failure and
-				// cancellation.
-				await ModuleConnection.SendCommandAsync(deactivateCmd, CancellationToken.None).ConfigureAwait(false);
+				// cancellation, unless continuous scanning is on.
+				if (!ScanningModeEnabled)
+					await ModuleConnection.SendCommandAsync(deactivateCmd, CancellationToken.None).ConfigureAwait(false);
 				bglib.BLEEventGAPScanResponse -= gap_ScanResponse;
 			}
 		}
@@ -244,6 +245,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 
 			// Set only after both the parameter and discovery commands have succeeded.
 			IsInScanning = true;
+			CurrentDiscoveryMode = DiscoveryModeStatus.Start;
 			return Result.Ok();
 		}
 
@@ -274,6 +276,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 			// Cleared only after the end-procedure response. On failure the manager still counts
 			// as scanning.
 			IsInScanning = false;
+			CurrentDiscoveryMode = DiscoveryModeStatus.Stop;
 			return Result.Ok();
 		}
 
