@@ -172,7 +172,7 @@ internal sealed class BluegigaModuleManager
 
                     if (!found)
                     {
-                        SpinWait.SpinUntil(() => !bgPort.IsOpened || !this.queue.IsEmpty);
+                        SpinWait.SpinUntil(() => !bgPort.IsOpened || !this.queue.IsEmpty || cancellationToken.IsCancellationRequested);
                     }
                 }
 
