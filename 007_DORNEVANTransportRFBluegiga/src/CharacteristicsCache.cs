@@ -354,8 +354,8 @@ internal sealed class CharacteristicsCache
             handles.Add(new BleMinMaxHandle(e.start, e.end));
         }
 
-        // Unlike attribute discovery, any completion result counts as success here, so a failed
-        // procedure returns whatever groups were collected.
+        // As in attribute discovery, only a success result completes the read; any other result
+        // code fails it.
         void TaskProceduceCompleted(object? sender, ProcedureCompletedEventArgs e)
         {
             if (e.connection != connection)
@@ -363,7 +363,15 @@ internal sealed class CharacteristicsCache
                 return;
             }
 
-            _ = taskCompletionSource.TrySetResult();
+            var ec = (BledErrorCodes)e.result;
+            if (ec == BledErrorCodes.Success)
+            {
+                _ = taskCompletionSource.TrySetResult();
+            }
+            else
+            {
+                _ = taskCompletionSource.TrySetException(new InvalidOperationException(ErrorCodeConv.ToString(ec)));
+            }
         }
 
         try
