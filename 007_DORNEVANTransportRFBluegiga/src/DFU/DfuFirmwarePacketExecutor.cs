@@ -54,6 +54,14 @@ internal sealed class DfuFirmwarePacketExecutor(BluegigaLowLevelDevice device, C
         // because CreateCommand rejects sizes of zero or less.
         var remainingSize = firmwareSize - info.Offset;
         var size = Math.Min(remainingSize, objectSize);
+        // With the whole image already on the device, its CRC is compared with that of the file.
+        if (remainingSize == 0)
+        {
+            stream.Seek(0, SeekOrigin.Begin);
+            var image = new byte[firmwareSize];
+            await stream.ReadExactlyAsync(image, cancellationToken).ConfigureAwait(false);
+            crc32.Update(image);
+        }
         if (size > 0)
         {
             var result = await createCommand.Invoke(CreateCommandType.DataObject, size, cancellationToken)
@@ -76,7 +84,7 @@ internal sealed class DfuFirmwarePacketExecutor(BluegigaLowLevelDevice device, C
             var startoffset = objectOffset;
             // Keeps sending until the offset lands on an object boundary or the end of the image;
             // on entry startoffset equals objectOffset, so at least one transfer always runs.
-            while (startoffset >= objectOffset || (objectOffset % objectSize != 0 && objectOffset != firmwareSize))
+            while (objectOffset < firmwareSize && (startoffset >= objectOffset || (objectOffset % objectSize != 0 && objectOffset != firmwareSize)))
             {
                 var inputs = new TransferDataInputs(objectOffset, endOffset);
                 var result = await transferCommand.Invoke(inputs, progress, cancellationToken).ConfigureAwait(false);
@@ -101,9 +109,10 @@ internal sealed class DfuFirmwarePacketExecutor(BluegigaLowLevelDevice device, C
             // cumulative CRCs rather than the CRC of one object.
             if ((int)crc32.Value == info.CRC32)
             {
-                // The result of executing is not checked, so a failed execute only shows up in
-                // later steps.
-                await executeCommand.Invoke(cancellationToken).ConfigureAwait(false);
+                // A failed execute aborts the transfer.
+                var executeResult = await executeCommand.Invoke(cancellationToken).ConfigureAwait(false);
+                if (!executeResult)
+                    return new InvalidOperationException("Failed to execute data object", executeResult.Exception);
                 if (firmwareSize == info.Offset)
                     break;
                 var requestedObjectSize = objectSize;
