@@ -74,6 +74,7 @@ internal sealed class DfuInitPacketExecutor(BluegigaLowLevelDevice device, Chara
                     if (!validateResult)
                         return new InvalidOperationException("Failed to send init packet and vaidate",
                             validateResult.Exception);
+                    return Result.Ok();
                 }
                 else
                     resumeSendingInitPacket = true;
@@ -141,7 +142,7 @@ internal sealed class DfuInitPacketExecutor(BluegigaLowLevelDevice device, Chara
         }
 
         // This runs after a verified transfer. The resume path that already executed a complete
-        // packet also reaches here, so execute is sent a second time in that case.
+        // packet returns earlier and does not reach here.
         var executeResult = await executeCommand.Invoke(cancellationToken).ConfigureAwait(false);
         if (!executeResult)
             return new InvalidOperationException("Failed to finalize init packet send", executeResult.Exception);
