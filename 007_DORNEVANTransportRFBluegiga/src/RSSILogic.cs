@@ -38,7 +38,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
         public RSSILogic(IObservable<sbyte> rssi, sbyte initialRssi, sbyte offlineRssi)
         {
             this.initialRssi = initialRssi;
-            accumulation = initialRssi;
+            accumulation = (short)(initialRssi * 9);
             lastValue = initialRssi;
             // BehaviorSubject keeps the latest value, so Sample always has something to emit once
             // readings begin.
