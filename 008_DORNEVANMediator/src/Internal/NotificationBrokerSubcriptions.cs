@@ -141,8 +141,8 @@ namespace DORNEVAN.Mediator.Internal
 
         public void Clear()
         {
-            NotificationBrokerSubcription<TNotification>? cur = head;
             using var _ = gate.EnterScope();
+            NotificationBrokerSubcription<TNotification>? cur = head;
             // Each node is detached so that none keeps an Owner pointing at this list after it is
             // emptied.
             while (cur is not null)
@@ -159,11 +159,18 @@ namespace DORNEVAN.Mediator.Internal
 
         public IEnumerator<NotificationBrokerSubcription<TNotification>> GetEnumerator()
         {
-            // Yields nodes from head to tail in link order.
-            for (NotificationBrokerSubcription<TNotification>? cur = head;
-                 cur is not null;
-                 cur = cur.Next)
-                yield return cur;
+            // Yields nodes from head to tail in link order, as captured when enumeration starts.
+            foreach (NotificationBrokerSubcription<TNotification> node in Snapshot())
+                yield return node;
+        }
+
+        private List<NotificationBrokerSubcription<TNotification>> Snapshot()
+        {
+            using var _ = gate.EnterScope();
+            List<NotificationBrokerSubcription<TNotification>> snapshot = new(Count);
+            for (NotificationBrokerSubcription<TNotification>? cur = head; cur is not null; cur = cur.Next)
+                snapshot.Add(cur);
+            return snapshot;
         }
 
 
