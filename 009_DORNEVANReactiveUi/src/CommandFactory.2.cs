@@ -97,9 +97,9 @@ public static class CommandFactory
     public static AsyncRelayCommand<Unit, Unit> FromTask(IObservable<bool>? canExecute, Func<CancellationToken, Task> execute)
     {
         if (execute is null) throw new ArgumentNullException(nameof(execute));
-        // The continuation maps to Unit whatever the antecedent's outcome, and it is itself
-        // cancelled when the token is cancelled, which then yields a cancelled command.
-        return new AsyncRelayCommand<Unit, Unit>(canExecute, (_, ct) => ct.IsCancellationRequested ? ValueTask.FromCanceled<Unit>(ct) : new ValueTask<Unit>(execute(ct).ContinueWith(е => Unit.Default, ct)));
+        // The continuation maps a completed antecedent to Unit and rethrows its exception otherwise,
+        // and it is itself cancelled when the token is cancelled, which then yields a cancelled command.
+        return new AsyncRelayCommand<Unit, Unit>(canExecute, (_, ct) => ct.IsCancellationRequested ? ValueTask.FromCanceled<Unit>(ct) : new ValueTask<Unit>(execute(ct).ContinueWith(е => { е.GetAwaiter().GetResult(); return Unit.Default; }, ct)));
     }
     
     public static AsyncRelayCommand<Unit, Unit> FromTask(Func<CancellationToken, Task> execute) 
@@ -131,7 +131,7 @@ public static class CommandFactory
         IObservable<bool>? canExecute, Func<TParam, CancellationToken, Task> execute)
     {
         if (execute is null) throw new ArgumentNullException(nameof(execute));
-        return new AsyncRelayCommand<TParam, Unit>(canExecute, (param, ct) => ct.IsCancellationRequested ? ValueTask.FromCanceled<Unit>(ct) : new ValueTask<Unit>(execute(param, ct).ContinueWith(е => Unit.Default, ct)) );
+        return new AsyncRelayCommand<TParam, Unit>(canExecute, (param, ct) => ct.IsCancellationRequested ? ValueTask.FromCanceled<Unit>(ct) : new ValueTask<Unit>(execute(param, ct).ContinueWith(е => { е.GetAwaiter().GetResult(); return Unit.Default; }, ct)) );
     }
     
     public static AsyncRelayCommand<TParam, Unit> FromTask<TParam>(Func<TParam, CancellationToken, Task> execute) 
