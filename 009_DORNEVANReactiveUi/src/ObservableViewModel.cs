@@ -91,6 +91,8 @@ public class ObservableViewModel : ObservableObject<ObservableViewModel>, IDispo
         onViewAppearedSubject.Dispose();
         onViewDisappearedSubject.Dispose();
         
+        viewAppearDisposables.Dispose();
+        
         // Short-life subscriptions are disposed before long-life ones, so nothing registered for a
         // single appearance outlives its base subscriptions.
         shortLifeDisposables.Dispose();
