@@ -143,6 +143,13 @@ public sealed class AnotherSerialPort : ICommunication
         bytesReadObservable.OnCompleted();
         bytesReadObservable.Dispose();
         Close();
+        // The reader thread exits once the exit event is set; its handles are released afterwards.
+        SetEvent(deviceExitEvent);
+        asyncReaderTask.Wait();
+        deviceReadingEvent.Dispose();
+        deviceWriteEvent.Dispose();
+        deviceReadyEvent.Dispose();
+        deviceExitEvent.Dispose();
     }
     private unsafe void AsyncPortReaderWorkerTask()
     {
@@ -279,5 +286,7 @@ public sealed class AnotherSerialPort : ICommunication
                 }
             }
         }
+        localDeviceReadEvent.Dispose();
+        localDeviceNoDataBlockEvent.Dispose();
     }
 }
