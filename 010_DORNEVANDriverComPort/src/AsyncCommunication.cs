@@ -166,6 +166,8 @@ public partial class AsyncCommunication : IAsyncCommunication
         // return false once the queue is empty.
         cancellationTokenSource.Cancel();
         deviceDataChannelWriter.Complete();
+        while (deviceDataChannel.Reader.TryRead(out CommChannelData? pending))
+            pending.SetFailed();
         disposables.Dispose();
         maintainerTask = Task.CompletedTask;
         return ValueTask.CompletedTask;
@@ -288,6 +290,7 @@ public partial class AsyncCommunication : IAsyncCommunication
                                 }
                                 catch (OperationCanceledException)
                                 {
+                                    request.SetFailed();
                                     break;
                                 }
                                 catch (Exception)
@@ -312,6 +315,7 @@ public partial class AsyncCommunication : IAsyncCommunication
                     communication.Close();
                 await communication.DisposeAsync();
                 InvokeConnectionStateChangedIfNotDisconnected(ConnectionState.Released);
+                deviceReadyFlag.Reset();
                 deviceReadyEvent.Reset();
                 deviceExitEvent.Set();
                 deviceReadingDoneEvent.Set();
