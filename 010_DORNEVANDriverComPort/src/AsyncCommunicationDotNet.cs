@@ -216,7 +216,7 @@ namespace DORNEVAN.Driver.ComPort
             }
             
             // This completes only when the maintainer calls SetDone or SetFailed. A request still
-            // queued when the loop stops is never resolved here.
+            // queued when the loop stops is failed by the maintainer.
             bool write = await data.Task;
             return write ? Result.Ok() : Result.InvalidOperation("Error while writing data");
         }
@@ -294,7 +294,8 @@ namespace DORNEVAN.Driver.ComPort
                     
                     connectionAcquired = false;
                     
-                    communication.BaseStream.Dispose();
+                    if(communication.IsOpen)
+                        communication.BaseStream.Dispose();
                     communication.Dispose();
                 }
 
@@ -349,7 +350,7 @@ namespace DORNEVAN.Driver.ComPort
                             // the whole batch, not each request.
                             while (reader.TryRead(out var request))
                             {
-                                if (!communication.BaseStream.CanWrite)
+                                if (!communication.IsOpen || !communication.BaseStream.CanWrite)
                                 {
                                     request.SetFailed();
                                     continue;
@@ -370,8 +371,9 @@ namespace DORNEVAN.Driver.ComPort
                                 }
                                 catch (OperationCanceledException)
                                 {
-                                    // On cancellation the request taken from the queue is left
-                                    // unresolved and the batch is abandoned.
+                                    // On cancellation the request taken from the queue fails
+                                    // and the batch is abandoned.
+                                    request.SetFailed();
                                     break;
                                 }
                                 catch (Exception)
@@ -395,7 +397,8 @@ namespace DORNEVAN.Driver.ComPort
 
                 if(communication.IsOpen) 
                     communication.Close();
-                communication.BaseStream.Dispose();
+                if(communication.IsOpen)
+                    communication.BaseStream.Dispose();
                 communication.Dispose();
                 
                 // When the previous state is NotReady this does nothing, so a dropped port keeps
@@ -404,11 +407,15 @@ namespace DORNEVAN.Driver.ComPort
                 
                 // Closing the gate first makes new writes wait for the next connection instead of
                 // queueing to a closed port.
+                deviceReadyFlag.Reset();
                 deviceReadyEvent.Reset();
                 deviceExitEvent.Set();
                 deviceReadingDoneEvent.Set();
                 deviceWritingDoneEvent.Set();
             }
+
+            while (reader.TryRead(out var pending))
+                pending.SetFailed();
         }
         
         private void ChangeConnectionStatusAnyway(ConnectionState newStatus)
