@@ -196,14 +196,16 @@ namespace DORNEVAN.Driver.ComPort
             cancellationTokenSource.Cancel();
 
             // wait until base data finished
-            var exitEventTask = deviceExitEvent.WaitAsync().AsTask();
+            var exitEventTask = Task.WhenAny(deviceExitEvent.WaitAsync().AsTask(), maintainerTask);
             var readingDoneEventTask = deviceReadingDoneEvent.WaitAsync().AsTask();
             var writingDoneEventTask = deviceWritingDoneEvent.WaitAsync().AsTask();
 
             // Disposal waits until the maintainer has signalled exit and both reading and writing
-            // are done. If no connection was ever made, deviceExitEvent was never set and this
-            // wait does not finish.
+            // are done. If no connection was ever made, the end of the maintainer task stands in
+            // for deviceExitEvent.
             await Task.WhenAll(exitEventTask, readingDoneEventTask, writingDoneEventTask);
+            while (deviceDataChannel.Reader.TryRead(out var pending))
+                pending.SetFailed();
 
             maintainerTask = Task.CompletedTask;
         }
@@ -313,7 +315,7 @@ namespace DORNEVAN.Driver.ComPort
 
                             while (reader.TryRead(out var request))
                             {
-                                if (!communication.BaseStream.CanWrite)
+                                if (!communication.IsOpen || !communication.BaseStream.CanWrite)
                                 {
                                     request.SetFailed();
                                     continue;
@@ -358,6 +360,7 @@ namespace DORNEVAN.Driver.ComPort
                 
                 ChangeConnectionStatusIfNeed(ConnectionState.Disconnected);
                 
+                deviceReadyFlag.Reset();
                 deviceReadyEvent.Reset();
                 deviceExitEvent.Set();
                 deviceReadingDoneEvent.Set();
