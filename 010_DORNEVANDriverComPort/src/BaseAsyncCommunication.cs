@@ -21,9 +21,11 @@ namespace DORNEVAN.Driver.ComPort
     {
         private readonly SafeFlag deviceWriteRequested = new (false);
         private readonly ManualResetEvent deviceWriteEventDone = new (false);
+        private readonly SemaphoreSlim deviceWriteLock = new (1, 1);
         
         private readonly SafeFlag deviceConnectRequested = new (false);
         private readonly ManualResetEvent deviceConnectedEvent = new (false);
+        private readonly SemaphoreSlim deviceConnectLock = new (1, 1);
         
         private readonly SafeFlag deviceDisconnectRequested = new (false);
         /// <summary>
@@ -132,6 +134,27 @@ namespace DORNEVAN.Driver.ComPort
             
             // Mark the open as in progress before the subclass call, so that concurrent callers
             // wait on deviceConnectedEvent.
+            bool connectLockTaken;
+            try
+            {
+                connectLockTaken = await deviceConnectLock
+                    .WaitAsync(TimeSpan.FromMilliseconds(3500), cancellationToken)
+                    .ConfigureAwait(false);
+            }
+            catch (OperationCanceledException)
+            {
+                return Result.Cancelled("Open port operation cancelled by user", cancellationToken);
+            }
+
+            if (!connectLockTaken)
+                return Result.Timedout("Timed out while waiting for device state: READY");
+
+            if (GetConnectionStatus())
+            {
+                deviceConnectLock.Release();
+                return Result.Ok();
+            }
+
             deviceConnectRequested.Set();
             deviceConnectedEvent.Reset();
             
@@ -160,6 +183,7 @@ namespace DORNEVAN.Driver.ComPort
                 // The flag is cleared on success and on failure alike. Otherwise later opens would
                 // keep waiting on it.
                 deviceConnectRequested.Reset();
+                deviceConnectLock.Release();
             }
         }
 
@@ -241,12 +265,19 @@ namespace DORNEVAN.Driver.ComPort
 
             // Writes are serialised: a second writer waits up to 3.5 s for the current write to
             // finish.
-            if (deviceWriteRequested)
             {
                 TimeSpan timeoutBeforeWriteEvent = TimeSpan.FromMilliseconds(3500);
-                var waitWriteResut = await deviceWriteEventDone
-                    .ToTask(timeoutBeforeWriteEvent, cancellationToken)
-                    .FreeContext();
+                bool waitWriteResut;
+                try
+                {
+                    waitWriteResut = await deviceWriteLock
+                        .WaitAsync(timeoutBeforeWriteEvent, cancellationToken)
+                        .ConfigureAwait(false);
+                }
+                catch (OperationCanceledException)
+                {
+                    return Result.Cancelled("Write operation cancelled by user", cancellationToken);
+                }
                 
                 if (!waitWriteResut)
                     return Result.Timedout("Timed out while waiting for device state: WRITE");
@@ -271,6 +302,7 @@ namespace DORNEVAN.Driver.ComPort
                 // the write failed.
                 deviceWriteEventDone.Set();
                 deviceWriteRequested.Reset();
+                deviceWriteLock.Release();
             }
         }
         
