@@ -64,7 +64,10 @@ namespace DORNEVAN.Driver.ComPort
                              if (!source.Task.IsCompleted)
                                  source.TrySetException(ex);
                          }
-                     }, cancellationToken);
+                     }, cancellationToken).ContinueWith(_ => source.TrySetCanceled(cancellationToken),
+                                                        CancellationToken.None,
+                                                        TaskContinuationOptions.OnlyOnCanceled,
+                                                        TaskScheduler.Default);
 
             return source.Task;
         }
