@@ -81,11 +81,11 @@ public static class I18nExtensions
         // Resolved once; the manager is captured for every later culture change.
         var resManager = DynamicResourceResolving.GetStaticResourceManagerFromResourceType(declaringType) ?? throw new InvalidOperationException($"There is not resource manager associated with {declaringType}");
 
-        // StartWith reads the culture when this line runs, not at subscription, and the culture
+        // StartWith reads the culture at each subscription, and the culture
         // stream may then emit its own current value; subscribers can see the text twice.
-        var localizable = cultureObservable
+        var localizable = Observable.Defer(() => cultureObservable
             .Select(c => DynamicResourceResolving.GetLocalizedStringUsingCulture(resManager, propertyName, c))
-            .StartWith(DynamicResourceResolving.GetLocalizedStringUsingCulture(resManager, propertyName, CultureService.GetCurrentCulture()));
+            .StartWith(DynamicResourceResolving.GetLocalizedStringUsingCulture(resManager, propertyName, CultureService.GetCurrentCulture())));
 
         cachedLocalizables.TryAdd(fullName, localizable);
         return localizable;
