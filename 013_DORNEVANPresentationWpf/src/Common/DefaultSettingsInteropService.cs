@@ -83,8 +83,8 @@ internal class DefaultSettingsInteropService : ISettingsInteropService
     }
 
     /// <summary>
-    /// Any read failure, including an empty file, yields an empty dictionary. The next write then
-    /// holds only the current type's entry.
+    /// An empty file yields an empty dictionary; any other read failure propagates. The next write
+    /// then holds only the current type's entry.
     /// </summary>
     private async Task<IDictionary<string, object>> DeserializeOrDefaultAsync(Stream stream, CancellationToken ct)
     {
@@ -92,7 +92,7 @@ internal class DefaultSettingsInteropService : ISettingsInteropService
         {
             return await JsonSerializer.DeserializeAsync<IDictionary<string, object>>(stream, this.serializerOptions, ct);
         }
-        catch
+        catch (JsonException) when (stream.Length == 0)
         {
             return new Dictionary<string, object>();
         }
