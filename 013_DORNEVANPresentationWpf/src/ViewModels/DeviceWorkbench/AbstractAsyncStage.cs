@@ -83,7 +83,8 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench
                     status = await StageCancelled().FreeContext();
                     break;
                 case StageResult.Success:
-                    // On success no hook is awaited, so OnDone is never called from this class.
+                    // On success OnDone is awaited before the Done status is pushed.
+                    await OnDone().FreeContext();
                     status = StageDone();
                     break;
                 default:
