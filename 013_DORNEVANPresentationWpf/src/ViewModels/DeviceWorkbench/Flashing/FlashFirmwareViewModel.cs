@@ -57,7 +57,7 @@ public class FlashFirmwareViewModel : ObservableViewModel {
 		IsNrfFirmwareVersionReady = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(NrfFirmwareVersion.Select(e => e != FirmwareNumericVersion.InvalidVersion), false).DisposeWithin(RegisterSubscription);
 
 		// A descriptor name counts as ready only if it is non-empty and does not contain "n/a".
-		IsDescriptorNameReady = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(DescriptorName.Select(e => e.Contains("n/a") == false && string.IsNullOrEmpty(e) == false), false).DisposeWithin(RegisterSubscription);
+		IsDescriptorNameReady = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(DescriptorName.Select(e => string.IsNullOrEmpty(e) == false && e.Contains("n/a") == false), false).DisposeWithin(RegisterSubscription);
 		IsSerialNumberReady = PropertyFactory.CreateLightweightOneWayPropertyNotifyOnMain(SerialNumber.Select(e => string.IsNullOrEmpty(e) == false), false).DisposeWithin(RegisterSubscription);
 
 		IsFirmwareParsingInProgress = new BooleanNotifier(TaskEx.MainThreadScheduler, false).DisposeWithin(RegisterSubscription);
