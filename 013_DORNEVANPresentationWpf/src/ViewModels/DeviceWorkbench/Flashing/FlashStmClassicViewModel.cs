@@ -193,11 +193,16 @@ public class FlashStmClassicViewModel : ObservableViewModel
             STMFirmwareInfo firmwareInfo = self.classicFirmwareFileModel.FirmwareInfo;
             IntelHexBinaries firmwareBinaries = self.classicFirmwareFileModel.FirmwareBinaries;
                 
-            await self.mediator.FlashDeviceClassicAsync(firmwareInfo, firmwareBinaries, ct);
-
-            // Flips the in-progress flag back off after the device call returns; the run turned it
-            // on at the start, so this relies on every run starting from the off state.
-            self.flashingInProgress.SwitchValue();
+            try
+            {
+                await self.mediator.FlashDeviceClassicAsync(firmwareInfo, firmwareBinaries, ct);
+            }
+            finally
+            {
+                // Turns the in-progress flag off once the device call ends, whether it completes,
+                // fails or is cancelled.
+                self.flashingInProgress.TurnOff();
+            }
         }
             
         // The run is added to calculationDisposables, so Clear in the OK, cancel and save-log
