@@ -227,12 +227,17 @@ public class FlashStmXViewModel : ObservableViewModel
                     HeaderSection header = self.xBinFirmwareFileModel.Header;
                     MetadataSection metadata = self.xBinFirmwareFileModel.Metadata;
 
-                    await self.mediator.FlashDeviceStmXAsync(header, metadata, binaries, ct);
-
-                    // The flag was turned on at the start of this task, so switching it here turns
-                    // it back off. This runs only if FlashDeviceStmXAsync returns without
-                    // throwing.
-                    self.flashingInProgress.SwitchValue();
+                    try
+                    {
+                        await self.mediator.FlashDeviceStmXAsync(header, metadata, binaries, ct);
+                    }
+                    finally
+                    {
+                        // The flag was turned on at the start of this task, so it is turned back
+                        // off here. This runs whether FlashDeviceStmXAsync returns, throws or is
+                        // cancelled.
+                        self.flashingInProgress.TurnOff();
+                    }
                 })
             .DisposeWith(calculationDisposables);
     }
