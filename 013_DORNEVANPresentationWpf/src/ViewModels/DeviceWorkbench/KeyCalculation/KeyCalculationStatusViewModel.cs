@@ -184,17 +184,19 @@ public class KeyCalculationStatusViewModel : ObservableViewModel {
     private async Task<bool> ReadAutostartInKeyAsync(CancellationToken cancellationToken) {
         // Sets the busy flag that disables this same command until the read finishes.
         isLearningProcessDoneReading.IsBusy = true;
+        try {
+            var readInDataResponse = await mediator.AutostartDataAsync(
+                Bussiness.Api.DeviceInteraction.AutostartDataFlags.In,
+                cancellationToken);
 
-        var readInDataResponse = await mediator.AutostartDataAsync(
-            Bussiness.Api.DeviceInteraction.AutostartDataFlags.In,
-            cancellationToken);
+            // An exception from the await skips this line, and the finally block still clears the
+            // busy flag.
+            var result = SetAutostartInKey(readInDataResponse.In);
 
-        // An exception from the await skips this line and also the reset below, so the busy flag
-        // stays set until the view disappears.
-        var result = SetAutostartInKey(readInDataResponse.In);
-
-        isLearningProcessDoneReading.IsBusy = false;
-        return result;
+            return result;
+        } finally {
+            isLearningProcessDoneReading.IsBusy = false;
+        }
     }
 
     /// <summary>
@@ -208,16 +210,18 @@ public class KeyCalculationStatusViewModel : ObservableViewModel {
         // Sets the busy flag that disables this same command and the calculation interaction until
         // the read finishes.
         isCalculationProcessDoneReading.IsBusy = true;
+        try {
+            var readOutDataResponse = await mediator.AutostartDataAsync(
+                Bussiness.Api.DeviceInteraction.AutostartDataFlags.Out,
+                cancellationToken);
 
-        var readOutDataResponse = await mediator.AutostartDataAsync(
-            Bussiness.Api.DeviceInteraction.AutostartDataFlags.Out,
-            cancellationToken);
+            // As with the input key, the finally block clears the busy flag even on an exception.
+            var result = SetAutostartOutKey(readOutDataResponse.Out);
 
-        // As with the input key, an exception skips the busy reset that follows.
-        var result = SetAutostartOutKey(readOutDataResponse.Out);
-
-        isCalculationProcessDoneReading.IsBusy = false;
-        return result;
+            return result;
+        } finally {
+            isCalculationProcessDoneReading.IsBusy = false;
+        }
     }
 
     /// <summary>
