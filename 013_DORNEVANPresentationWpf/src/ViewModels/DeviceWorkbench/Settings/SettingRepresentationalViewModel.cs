@@ -276,7 +276,7 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings
         {
             return (AccessType.Value == PARAM_ACCESS_TYPE.NO_ACCESS)
                 && (DataType.Value == PARAM_DATA_TYPE.NO_DATA)
-                && (OriginalData == null);
+                && (OriginalData.Value is null || OriginalData.Value.Length == 0);
         }
 
         private bool PartiallyProblemRepresentationState()
