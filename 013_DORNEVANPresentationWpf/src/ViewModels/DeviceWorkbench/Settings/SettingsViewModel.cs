@@ -59,9 +59,8 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench.Settings
         protected override void OnViewAppeared(System.Collections.Generic.ICollection<System.IDisposable> disposables)
         {
             // Initialization runs as a scheduled task tied to this view model, and its handle is
-            // registered for disposal with the view model's subscriptions.
-            TaskEx.RunScheduled(TaskEx.DefaultFactory, this, RunSettingsInitialization)
-                .DisposeWithin(RegisterSubscription);
+            // registered for disposal with the view's subscriptions.
+            disposables.Add(TaskEx.RunScheduled(TaskEx.DefaultFactory, this, RunSettingsInitialization));
         }
 
         protected override void OnViewDisappeared()
