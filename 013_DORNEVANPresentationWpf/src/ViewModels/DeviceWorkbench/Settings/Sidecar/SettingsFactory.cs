@@ -229,9 +229,9 @@ public partial class SettingsFactory : ISettingsFactory
 
     /// <summary>
     /// Returns the same group list instance to every caller whose device matches the key, so
-    /// callers share it rather than getting a copy. Only the device type, the STM revision and the
-    /// NRF major and minor numbers go into the key; any other part of the NRF version is not
-    /// considered.
+    /// callers share it rather than getting a copy. Only the device type, the STM revision, the
+    /// NRF major and minor numbers and the STM version go into the key; any other part of the NRF
+    /// version is not considered.
     /// </summary>
     private IEnumerable<SettingCollectionGroup> BuildNewOrGetFromCache(IDeviceProperties deviceProperties)
     {
@@ -240,7 +240,7 @@ public partial class SettingsFactory : ISettingsFactory
         var nrfVersion = deviceProperties.NRFVersion.Value;
         // The four values are folded into one int key. For example, two devices of the same type
         // with STM revision 3 and NRF version 6.4 produce the same key and reuse one built list.
-        var jointHash = HashCode.Combine(deviceConcreteDescriptor, stmRevision, nrfVersion.MajorVersion, nrfVersion.MinorVersion);
+        var jointHash = HashCode.Combine(deviceConcreteDescriptor, stmRevision, nrfVersion.MajorVersion, nrfVersion.MinorVersion, deviceProperties.STMVersion.Value);
 
         if (cachedSettings.TryGetValue(jointHash, out var preBuiltSettings))
         {
@@ -251,7 +251,7 @@ public partial class SettingsFactory : ISettingsFactory
         // at the same moment can each build a list.
         var builtSettings = BuildSettings(deviceProperties);
 
-        cachedSettings.Add(jointHash, builtSettings);
+        cachedSettings[jointHash] = builtSettings;
 
         return builtSettings;
     }
