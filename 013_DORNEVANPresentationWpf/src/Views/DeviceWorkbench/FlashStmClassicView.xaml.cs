@@ -113,12 +113,12 @@ namespace DORNEVAN.Presentation.Wpf.Views.DeviceWorkbench
                     mainWindow.ProcessOnUiDispatcher(e =>
                                                      {
                                                          UpdateProgressBar.ShowError = v;
-                                                         // The taskbar switches to Error whenever IsFailed
-                                                         // emits, even when the value is false; only the
-                                                         // bar's error look follows the value, so a later
-                                                         // stage or progress update is what moves the taskbar
-                                                         // away from Error.
-                                                         e.ProgressState             = TaskbarItemProgressState.Error;
+                                                         // The taskbar switches to Error only when IsFailed
+                                                         // emits true, as the bar's error look follows the
+                                                         // value; a later stage or progress update is what
+                                                         // moves the taskbar away from Error.
+                                                         if (v)
+                                                             e.ProgressState         = TaskbarItemProgressState.Error;
                                                      });
                 })
                 .DisposeWithin(base.RegisterLongLifeSubscription);
@@ -130,10 +130,10 @@ namespace DORNEVAN.Presentation.Wpf.Views.DeviceWorkbench
                                                      {
                                                          UpdateProgressBar.ShowPaused = v;
                                                          // As with IsFailed, the taskbar switches to Paused
-                                                         // on every emission of IsCancelled, whatever its
-                                                         // value, while the bar's paused look follows the
-                                                         // value.
-                                                         e.ProgressState              = TaskbarItemProgressState.Paused;
+                                                         // only when IsCancelled emits true, as the bar's
+                                                         // paused look follows the value.
+                                                         if (v)
+                                                             e.ProgressState          = TaskbarItemProgressState.Paused;
                                                      });
                 })
                 .DisposeWithin(base.RegisterLongLifeSubscription);
