@@ -54,18 +54,20 @@ namespace DORNEVAN.Presentation.Wpf.Views.DeviceWorkbench
             ViewModel.IsFailed.Subscribe(v => mainWindow.ProcessOnUiDispatcher(e =>
                 {
                     UpdateProgressBar.ShowError = v;
-                    // The taskbar goes to Error whatever the value, including false. Only the
+                    // The taskbar goes to Error only when the flag is set. The
                     // window bar follows the flag.
-                    e.ProgressState = TaskbarItemProgressState.Error;
+                    if (v)
+                        e.ProgressState = TaskbarItemProgressState.Error;
                 }))
                 .DisposeWithin(RegisterLongLifeSubscription);
 
             ViewModel.IsCancelled.Subscribe(v => mainWindow.ProcessOnUiDispatcher(e =>
                 {
                     UpdateProgressBar.ShowPaused = v;
-                    // The taskbar goes to Paused whatever the value, including false. Only the
+                    // The taskbar goes to Paused only when the flag is set. The
                     // window bar follows the flag.
-                    e.ProgressState = TaskbarItemProgressState.Paused;
+                    if (v)
+                        e.ProgressState = TaskbarItemProgressState.Paused;
                 }))
                 .DisposeWithin(RegisterLongLifeSubscription);
 
