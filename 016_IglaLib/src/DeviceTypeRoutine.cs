@@ -224,7 +224,7 @@ namespace IglaLib
                     else if (n.StartsWith("raptor"))
                     {
                         if (n.StartsWith("raptor1_120") || n.StartsWith("raptor1_100")) return DEVICE_TYPE.RAPTOR1_120;
-                        if (n.StartsWith("raptor2_120") || n.StartsWith("raptor2_100")) return DEVICE_TYPE.RAPTOR1_120;
+                        if (n.StartsWith("raptor2_120") || n.StartsWith("raptor2_100")) return computeDeviceTypeForDescriptor ? DEVICE_TYPE.RAPTOR1_120 : DEVICE_TYPE.RAPTOR2_120;
                         if (n.StartsWith("raptor1_l")) return DEVICE_TYPE.RAPTOR1_LOW_COST;
                         if (n.StartsWith("raptor1_sl")) return DEVICE_TYPE.RAPTOR1_SMART_LOW_COST;
                         if (n.StartsWith("raptor2_l")) return DEVICE_TYPE.RAPTOR2;
