@@ -56,12 +56,12 @@ namespace IglaLib
         /// </summary>
         public static FirmwareNumericVersion FromData(byte[] data, int skipFirst = 0)
         {
-            return ConvertFromHexData(data, skipFirst, data.Length - skipFirst);
+            return ConvertFromHexData(data, skipFirst, (data?.Length ?? 0) - skipFirst);
         }
 
         public static FirmwareNumericVersion FromBluetoothData(byte[] data, int skipFirst = 0)
         {
-            return ConvertFromHexData(data, skipFirst, data.Length - skipFirst);
+            return ConvertFromHexData(data, skipFirst, (data?.Length ?? 0) - skipFirst);
         }
 
         public static FirmwareNumericVersion FromNumericVersion(NumericVersion numericVersion)
@@ -297,11 +297,11 @@ namespace IglaLib
         }
 
         /// <summary>
-        /// The hash includes the postfix, while Equals(object) ignores it by default.
+        /// The hash ignores the postfix, as Equals(object) does by default.
         /// </summary>
         public override int GetHashCode()
         {
-            return HashCode.Combine(MajorVersion, MinorVersion, PatchVersion, (short)PostfixVersion);
+            return HashCode.Combine(MajorVersion, MinorVersion, PatchVersion);
         }
 
         public override bool Equals(object obj)
