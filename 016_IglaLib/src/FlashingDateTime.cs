@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 
 namespace IglaLib
 {
@@ -54,9 +55,9 @@ namespace IglaLib
             string s = Encoding.ASCII.GetString(data, pos, FlashingDateTime.DataSize);
             try
             {
-                // The parse uses the current culture and no exact format; any parse failure gives
-                // null instead of an exception.
-                DateTime d = DateTime.Parse(s);
+                // The parse uses the invariant culture and the exact compact format with a four-digit
+                // year; any parse failure gives null instead of an exception.
+                DateTime d = DateTime.ParseExact(s, "yyyyMMdd'T'HHmmsszz", CultureInfo.InvariantCulture);
                 return new FlashingDateTime(d);
             }
             catch (Exception)
