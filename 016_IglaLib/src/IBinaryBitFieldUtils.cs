@@ -148,7 +148,9 @@ namespace IglaLib
                     UInt64 mask = (UInt64)(Math.Pow(2, propAttr.Length)) - 1;
                     // ChangeType converts the extracted bits to the property type. A result that
                     // does not fit that type throws.
-                    object newVal = Convert.ChangeType((value >> propAttr.Offset) & mask, property.PropertyType);
+                    object newVal = property.PropertyType.IsEnum
+                        ? Enum.ToObject(property.PropertyType, (value >> propAttr.Offset) & mask)
+                        : Convert.ChangeType((value >> propAttr.Offset) & mask, property.PropertyType);
                     property.SetValue(objT, newVal, null);
                 }
             }
