@@ -5,7 +5,7 @@ namespace IglaLib.Stm.SettingsRev2
     /// <summary>
     /// 16-bit record header: Id in bits 0-10, secure flag in bits 11-12, state in bits 13-15.
     /// </summary>
-    [BitFieldNumberOfBits(2)]
+    [BitFieldNumberOfBits(16)]
     public sealed class SettingsHeader : IBitField
     {
         internal const int HEADER_FIELD_LEN_ID = 11;
