@@ -100,7 +100,7 @@ namespace IglaLib.StmX
             }
             else
             {
-                data.AddRange(Value);
+                data.AddRange(Value ?? new byte[0]);
             }
 
             return data.ToArray();
