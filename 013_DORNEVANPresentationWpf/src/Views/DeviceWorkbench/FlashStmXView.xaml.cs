@@ -91,20 +91,22 @@ namespace DORNEVAN.Presentation.Wpf.Views.DeviceWorkbench
             })
                 .DisposeWithin(RegisterLongLifeSubscription);
 
-            // The taskbar is set to Error on every emission, whether true or false. The page bar,
-            // in contrast, follows the value.
+            // The taskbar is set to Error only when the value is true, as the page bar follows the
+            // value.
             ViewModel.IsFailed.Subscribe(v => mainWindow.ProcessOnUiDispatcher(e =>
             {
-                e.ProgressState = TaskbarItemProgressState.Error;
+                if (v)
+                    e.ProgressState = TaskbarItemProgressState.Error;
                 UpdateProgressBar.ShowError = v;
             }))
                 .DisposeWithin(RegisterLongLifeSubscription);
 
-            // The taskbar is set to Paused on every emission, whether true or false. The page bar,
-            // in contrast, follows the value.
+            // The taskbar is set to Paused only when the value is true, as the page bar follows the
+            // value.
             ViewModel.IsCancelled.Subscribe(v => mainWindow.ProcessOnUiDispatcher(e =>
             {
-                e.ProgressState = TaskbarItemProgressState.Paused;
+                if (v)
+                    e.ProgressState = TaskbarItemProgressState.Paused;
                 UpdateProgressBar.ShowPaused = v;
             }))
                 .DisposeWithin(RegisterLongLifeSubscription);
