@@ -87,6 +87,12 @@ public sealed class CanTransportTests
         var clock = Stopwatch.StartNew();
         Assert.False(await device.ConnectAsync(limit.Token));
         Assert.InRange(clock.Elapsed, TimeSpan.Zero, TimeSpan.FromSeconds(3));
+
+        // The failed connect leaves the device closed, so a retry discovers again and fails too.
+        Assert.False(device.IsConnected);
+        using var retryLimit = new CancellationTokenSource(TimeSpan.FromSeconds(1));
+        Assert.False(await device.ConnectAsync(retryLimit.Token));
+        Assert.False(device.IsConnected);
     }
 
     /// <summary>

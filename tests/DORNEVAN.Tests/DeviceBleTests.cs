@@ -4,7 +4,9 @@ using Author.GlobalConf;
 using DORNEVAN.Bussiness;
 using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Common;
+using DORNEVAN.Bussiness.Domain.DeviceInteraction;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
+using DORNEVAN.Bussiness.Domain.DeviceInteraction.Flashing;
 using DORNEVAN.Bussiness.Domain.Firmware;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
@@ -141,6 +143,22 @@ public sealed class DeviceBleTests : IDisposable
         Assert.Equal(init, device.Dfu.InitPacket);
         Assert.Equal(firmware, device.Dfu.Firmware);
         Assert.False(front!.InBootloader);
+    }
+
+    [Fact]
+    public async Task ABootloaderThatNeverAdvertisesFailsTheFlash_WithAResultAndAnErrorStage()
+    {
+        var device = new SimulatedDevice { Type = DEVICE_TYPE.IGLA_X };
+        await AttachAsync(device);
+        front!.BootloaderAdvertises = false;
+        var stages = new List<(FlashNRFStage, StageStatus)>();
+        using var subscription = Mediator.ObserveNotifications<FlashDeviceStageStatusNotification<FlashNRFStage>>(n => { lock (stages) stages.Add((n.Stage, n.Status)); });
+
+        // The search for the bootloader gives up after 10 s.
+        var result = await FlashNrfAsync(DfuPackage().Path);
+
+        Assert.False(result.IsSuccess);
+        lock (stages) Assert.Contains((FlashNRFStage.StageBootloaderEnabling, StageStatus.Error), stages);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Reactive.Concurrency;
+using System.Reactive.Linq;
 using DORNEVAN.I18N;
 using DORNEVAN.I18N.AppBase;
 using DORNEVAN.Reactive.Ui;
@@ -36,5 +37,23 @@ public class I18NTests
         CultureService.SetCurrentCulture(Russian);
 
         Assert.Equal("Тема приложения", text.Value);
+    }
+
+    [Fact]
+    public void ObservedTextStartsInTheCultureCurrentAtSubscription()
+    {
+        var found = CultureService.GetCurrentCulture();
+        try
+        {
+            CultureService.SetCurrentCulture(English);
+            var text = CultureService.CurrentCultureInfo.ObserveI18n(() => ApplicationSettings.ApplicationThemeModeDarkTitle);
+            CultureService.SetCurrentCulture(Russian);
+
+            Assert.Equal("Тёмная", text.Take(1).Wait());
+        }
+        finally
+        {
+            CultureService.SetCurrentCulture(found);
+        }
     }
 }

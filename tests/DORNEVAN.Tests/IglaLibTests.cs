@@ -102,4 +102,16 @@ public class IglaLibTests
         Assert.True(parser.IsEncriptedFirmware);
         Assert.Equal(128, STMFirmwareInfoFactory.FromData(parser.GetMetainformationData()).MemorySize);
     }
+
+    [Fact]
+    public void Raptor2_120IsFoundByItsAdvertisingNameAsADualModeDevice()
+    {
+        // The BLE name discoverer parses the name twice: the NRF type, then the descriptor type.
+        var nrf = DeviceTypeRoutine.computeDeviceType("Raptor2_120", false, out var ok);
+
+        Assert.True(ok);
+        Assert.Equal(DEVICE_TYPE.RAPTOR2_120, nrf);
+        Assert.True(DeviceTypeRoutine.isDualModeNRF52Device(nrf));
+        Assert.Equal(DEVICE_TYPE.RAPTOR1_120, DeviceTypeRoutine.computeDeviceType("Raptor2_120", true, out _));
+    }
 }

@@ -64,4 +64,20 @@ public class MediatorTests
 
         Assert.Equal([1], received);
     }
+
+    [Fact]
+    public async Task SubscriberDisposingItselfInItsHandlerDoesNotCutOffLaterOnes()
+    {
+        using var provider = BuildProvider(s => s.AddNotificationBroker<Ping>());
+        var mediator = provider.GetRequiredService<MediatorService>();
+        var received = new List<string>();
+        IDisposable? second = null;
+        using var first = mediator.ObserveNotifications<Ping>(_ => received.Add("first"));
+        second = mediator.ObserveNotifications<Ping>(_ => { received.Add("second"); second!.Dispose(); });
+        using var third = mediator.ObserveNotifications<Ping>(_ => received.Add("third"));
+
+        await mediator.PublishNotificationAsync(new Ping(1));
+
+        Assert.Equal(["first", "second", "third"], received);
+    }
 }

@@ -6,6 +6,7 @@ using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Decoding;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.DiscoveryRoutines.Generics;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP10;
@@ -58,6 +59,23 @@ public sealed class ProtocolTests
     }
 
     /// <summary>
+    /// The session clears the stream before each command: a frame cut off before that leaves nothing behind.
+    /// </summary>
+    [Fact]
+    public void ClearDropsAnInterruptedFrame()
+    {
+        var replies = new List<byte[]>();
+        var stream = new UARTStuffedDataStream([new CapturingFilter(replies)], NullLogger.Instance);
+        byte[] wire = [0x00, .. Stuffed(StuffingFrame), 0x00];
+
+        stream.ReceiveData(wire.AsSpan(0, 7));
+        stream.Clear();
+        stream.ReceiveData(wire);
+
+        Assert.Equal(StuffingFrame, Assert.Single(replies));
+    }
+
+    /// <summary>
     /// The first frame a wired device sees: GetParam DEST_DEVICE PARAM_DEVICEID, sent by the name
     /// discoverer through the session, framed for a stuffed USB link; the reply names the type.
     /// </summary>
@@ -80,6 +98,18 @@ public sealed class ProtocolTests
         Assert.Equal(frame, Assert.Single(link.Sent));
         Assert.Equal(DEVICE_TYPE.IGLA_X, device.NRFDeviceType.DeviceType);
         device.Dispose();
+    }
+
+    /// <summary>
+    /// FOpen's arguments, <c>name\0rb\0</c>, written into a buffer that is not zeroed, as the session's is.
+    /// </summary>
+    [Fact]
+    public void FOpenArgumentsTerminateTheNameAndTheMode()
+    {
+        var data = Enumerable.Repeat((byte)0xFF, FOpenArguments.OutputBufferSize("a.txt")).ToArray();
+
+        Assert.Equal(9, FOpenArguments.TryWriteData(FOpenMode.ReadBinary, "a.txt", data));
+        Assert.Equal("a.txt\0rb\0"u8.ToArray(), data);
     }
 
     [Fact]

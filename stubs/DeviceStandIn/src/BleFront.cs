@@ -55,6 +55,9 @@ public sealed partial class BleFront : IDisposable
     /// <summary>True while the device runs its secure DFU bootloader.</summary>
     public bool InBootloader { get; private set; }
 
+    /// <summary>False: the device switched to its bootloader never advertises it (true by default).</summary>
+    public bool BootloaderAdvertises { get; set; } = true;
+
     public BleFront(SimulatedDevice device, byte[]? address = null)
     {
         Device = device;
@@ -144,7 +147,7 @@ public sealed partial class BleFront : IDisposable
     {
         lock (gate)
         {
-            if (!scanning || link is not null || disposed) return;
+            if (!scanning || link is not null || disposed || InBootloader && !BootloaderAdvertises) return;
             var type = (byte)Device.Type;
             if (InBootloader)
             {
