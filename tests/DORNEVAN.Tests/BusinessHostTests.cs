@@ -15,7 +15,7 @@ namespace DORNEVAN.Tests;
 
 /// <summary>
 /// 002's host registration (ConfigureBussinessLayer) in a host built as 013's App.BuildHostAsync builds it, and
-/// J9 (firmware file details and checks) through the mediator calls of the flash screen.
+/// Firmware file details and checks through the mediator calls of the flash screen.
 /// </summary>
 public sealed class BusinessHostTests : IDisposable
 {

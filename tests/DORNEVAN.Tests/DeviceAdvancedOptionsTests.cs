@@ -11,7 +11,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// J13–J19, the advanced options screen: the MediatorService calls of 013's AdvancedOptionsViewModel and its
+/// The advanced options screen: the MediatorService calls of 013's AdvancedOptionsViewModel and its
 /// executing view-models, on the host and USB attach of <see cref="DeviceUsbTests"/>, against the device stand-in;
 /// UIMP 2.0 (IGLA_M) and, where the program has a UIMP 1.0 path, IGLA2.
 /// </summary>

@@ -20,8 +20,8 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// J6 (detect over BLE), J7 over BLE (attach, properties, detach), J12 (NRF firmware over secure DFU) and J21 (the
-/// BLE services and the handlers no screen sends yet) as the app runs them: a host built with
+/// Detection over BLE, attach (properties, detach) over BLE, NRF firmware over secure DFU and the BLE services and
+/// the handlers no screen sends yet as the app runs them: a host built with
 /// ConfigureBussinessLayer, the registration points registered as 013's App does, the MediatorService calls,
 /// against the device stand-in behind its BLE dongle front.
 /// </summary>

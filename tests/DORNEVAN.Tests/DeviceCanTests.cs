@@ -13,8 +13,8 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// J5 (detect over the CAN programmer, with bus speed discovery), J7/J8 (attach, properties, settings) and J11
-/// (classic flashing) over CAN, as the app runs them: a ConfigureBussinessLayer host, the transports' registration
+/// Detection over the CAN programmer (with bus speed discovery), attach (properties, settings) and classic
+/// flashing over CAN, as the app runs them: a ConfigureBussinessLayer host, the transports' registration
 /// points registered as 013's App does, the MediatorService calls of the screens, against the device stand-in
 /// behind its CAN front.
 /// </summary>

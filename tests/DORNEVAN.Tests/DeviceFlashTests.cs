@@ -18,7 +18,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// J10 (StmX flashing) and J11 (classic flashing) over USB as 013's flash screens run them: a ConfigureBussinessLayer
+/// StmX flashing and classic flashing over USB as 013's flash screens run them: a ConfigureBussinessLayer
 /// host, the transports' registration points, the device attached through the mediator, then FlashDeviceStmXAsync /
 /// FlashDeviceClassicAsync with the firmware model the loader makes of a test-made file, against the device stand-in.
 /// </summary>
@@ -101,7 +101,7 @@ public sealed class DeviceFlashTests : IDisposable
         Assert.False(device.InBootloader);
     }
 
-    /// <summary>J9 with an IGLA X (hardware revision 3) attached: files the flash screen must refuse fail their check with a model.</summary>
+    /// <summary>Firmware file checks with an IGLA X (hardware revision 3) attached: files the flash screen must refuse fail their check with a model.</summary>
     [Fact]
     public async Task ARevision0XBinAndAnXBinForAnotherHardwareRevisionFailTheirCheckWithAModel()
     {

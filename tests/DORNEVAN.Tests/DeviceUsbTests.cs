@@ -15,7 +15,7 @@ using DeviceAdvancedOptionsCaps = DORNEVAN.Bussiness.Api.DeviceInteraction.Devic
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// J4 (detect over USB), J7 (attach, properties, capabilities, reload, detach) and J8 (settings) as the app runs
+/// Detection over USB, attach (properties, capabilities, reload, detach) and settings as the app runs
 /// them: a host built with ConfigureBussinessLayer, the transports' registration points registered as 013's App does, the
 /// MediatorService calls of the detection, workbench and settings screens, against the device stand-in.
 /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// J20 (the Calculate tab): autostart data, remote autostart training and the key calculation through the
+/// The Calculate tab: autostart data, remote autostart training and the key calculation through the
 /// remote service, as the mediator calls of 013 run them on a ConfigureBussinessLayer host attached over USB to
 /// the device stand-in, its key service settings pointing at the key service stand-in.
 /// </summary>

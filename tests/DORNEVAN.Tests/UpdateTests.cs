@@ -20,7 +20,7 @@ namespace DORNEVAN.Tests;
 public sealed class UpdateTestsCollection;
 
 /// <summary>
-/// J1 (version check and cleanup at start) and J3 (download, checksum, install) through the mediator calls of the
+/// The version check and cleanup at start and the update (download, checksum, install) through the mediator calls of the
 /// app, on a ConfigureBussinessLayer host whose update settings point at the update repository stand-in.
 /// </summary>
 [Collection(nameof(UpdateTests))]
