@@ -14,7 +14,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// 002's host registration (ConfigureBussinessLayer) in a host built as 013's App.BuildHostAsync builds it, and
+/// DORNEVAN.Bussiness's host registration (ConfigureBussinessLayer) in a host built as DORNEVAN.Presentation.Wpf's App.BuildHostAsync builds it, and
 /// Firmware file details and checks through the mediator calls of the flash screen.
 /// </summary>
 public sealed class BusinessHostTests : IDisposable
@@ -25,7 +25,7 @@ public sealed class BusinessHostTests : IDisposable
 
     public BusinessHostTests()
     {
-        // What 013 registers itself (IEnvironmentService), then the business layer.
+        // What DORNEVAN.Presentation.Wpf registers itself (IEnvironmentService), then the business layer.
         host = new HostBuilder()
             .ConfigureServices((_, s) => s.AddSingleton<IEnvironmentService, DeviceTestHost.TestEnvironment>())
             .ConfigureBussinessLayer(new Version(4, 5, 0, 797), ApplicationBranding.Generic)

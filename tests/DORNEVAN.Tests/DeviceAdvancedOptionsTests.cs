@@ -11,7 +11,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// The advanced options screen: the MediatorService calls of 013's AdvancedOptionsViewModel and its
+/// The advanced options screen: the MediatorService calls of DORNEVAN.Presentation.Wpf's AdvancedOptionsViewModel and its
 /// executing view-models, on the host and USB attach of <see cref="DeviceUsbTests"/>, against the device stand-in;
 /// UIMP 2.0 (IGLA_M) and, where the program has a UIMP 1.0 path, IGLA2.
 /// </summary>
@@ -180,7 +180,7 @@ public sealed class DeviceAdvancedOptionsTests : IDisposable
         Assert.Equal(UserWarningButtonStatus.NotAvailable, (await Mediator.UserWarningButtonAsync(UserWarningButtonMode.Status)).ButtonStatus);
     }
 
-    /// <summary>The alternative service button (no 013 screen sends it): training, then cleaning, each with the status before.</summary>
+    /// <summary>The alternative service button (no DORNEVAN.Presentation.Wpf screen sends it): training, then cleaning, each with the status before.</summary>
     [Fact]
     public async Task AlternativeServiceButtonTrainingLearnsIt_AndCleaningForgetsIt()
     {

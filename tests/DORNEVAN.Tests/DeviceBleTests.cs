@@ -22,7 +22,7 @@ namespace DORNEVAN.Tests;
 /// <summary>
 /// Detection over BLE, attach (properties, detach) over BLE, NRF firmware over secure DFU and the BLE services and
 /// the handlers no screen sends yet as the app runs them: a host built with
-/// ConfigureBussinessLayer, the registration points registered as 013's App does, the MediatorService calls,
+/// ConfigureBussinessLayer, the registration points registered as DORNEVAN.Presentation.Wpf's App does, the MediatorService calls,
 /// against the device stand-in behind its BLE dongle front.
 /// </summary>
 [Collection(SerialPortSettingCollection.Name)]

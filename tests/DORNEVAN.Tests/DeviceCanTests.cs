@@ -15,7 +15,7 @@ namespace DORNEVAN.Tests;
 /// <summary>
 /// Detection over the CAN programmer (with bus speed discovery), attach (properties, settings) and classic
 /// flashing over CAN, as the app runs them: a ConfigureBussinessLayer host, the transports' registration
-/// points registered as 013's App does, the MediatorService calls of the screens, against the device stand-in
+/// points registered as DORNEVAN.Presentation.Wpf's App does, the MediatorService calls of the screens, against the device stand-in
 /// behind its CAN front.
 /// </summary>
 [Collection(SerialPortSettingCollection.Name)]

@@ -18,7 +18,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// StmX flashing and classic flashing over USB as 013's flash screens run them: a ConfigureBussinessLayer
+/// StmX flashing and classic flashing over USB as DORNEVAN.Presentation.Wpf's flash screens run them: a ConfigureBussinessLayer
 /// host, the transports' registration points, the device attached through the mediator, then FlashDeviceStmXAsync /
 /// FlashDeviceClassicAsync with the firmware model the loader makes of a test-made file, against the device stand-in.
 /// </summary>

@@ -21,7 +21,7 @@ namespace DORNEVAN.Tests;
 
 /// <summary>
 /// The host the device tests run on: built with ConfigureBussinessLayer (plus any settings a test needs), the
-/// transports' registration points registered as 013's App does; and the detection screen's scan and attach.
+/// transports' registration points registered as DORNEVAN.Presentation.Wpf's App does; and the detection screen's scan and attach.
 /// </summary>
 internal sealed class DeviceTestHost : IDisposable
 {

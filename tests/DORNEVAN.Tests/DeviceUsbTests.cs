@@ -16,7 +16,7 @@ namespace DORNEVAN.Tests;
 
 /// <summary>
 /// Detection over USB, attach (properties, capabilities, reload, detach) and settings as the app runs
-/// them: a host built with ConfigureBussinessLayer, the transports' registration points registered as 013's App does, the
+/// them: a host built with ConfigureBussinessLayer, the transports' registration points registered as DORNEVAN.Presentation.Wpf's App does, the
 /// MediatorService calls of the detection, workbench and settings screens, against the device stand-in.
 /// </summary>
 [Collection(SerialPortSettingCollection.Name)]

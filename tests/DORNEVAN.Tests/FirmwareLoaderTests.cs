@@ -9,7 +9,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// 002 FirmwareLoaderService (the loader behind FirmwareModelRequest/CheckFirmwareRequirementsRequest) on files
+/// DORNEVAN.Bussiness FirmwareLoaderService (the loader behind FirmwareModelRequest/CheckFirmwareRequirementsRequest) on files
 /// made here: classic Intel HEX, StmX .xbin, Nordic DFU .zip.
 /// </summary>
 public sealed class FirmwareLoaderTests : IDisposable

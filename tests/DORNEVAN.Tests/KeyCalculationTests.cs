@@ -15,7 +15,7 @@ namespace DORNEVAN.Tests;
 
 /// <summary>
 /// The Calculate tab: autostart data, remote autostart training and the key calculation through the
-/// remote service, as the mediator calls of 013 run them on a ConfigureBussinessLayer host attached over USB to
+/// remote service, as the mediator calls of DORNEVAN.Presentation.Wpf run them on a ConfigureBussinessLayer host attached over USB to
 /// the device stand-in, its key service settings pointing at the key service stand-in.
 /// </summary>
 [Collection(SerialPortSettingCollection.Name)]

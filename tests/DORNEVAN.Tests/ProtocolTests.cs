@@ -20,7 +20,7 @@ using Xunit;
 namespace DORNEVAN.Tests;
 
 /// <summary>
-/// The device protocol of 002 (UIMP framing, headers, reply parsing), without a transport.
+/// The device protocol of DORNEVAN.Bussiness (UIMP framing, headers, reply parsing), without a transport.
 /// </summary>
 public sealed class ProtocolTests
 {

@@ -61,7 +61,7 @@ public sealed class UpdateTests : IDisposable
         stream.Write(data);
     }
 
-    // As 013's App builds its host: settings from configuration, then the business layer.
+    // As DORNEVAN.Presentation.Wpf's App builds its host: settings from configuration, then the business layer.
     private static IHost Host(string? baseAddress) => new HostBuilder()
         .ConfigureAppConfiguration(b => b.AddInMemoryCollection(new Dictionary<string, string?> { ["updatesettings:BaseAddress"] = baseAddress }))
         .ConfigureBussinessLayer(new Version(4, 5, 0, 797), ApplicationBranding.Author)

@@ -1,4 +1,4 @@
-// Stand-in for the car-security device: its advanced options, answered with the codes 002's parsers read
+// Stand-in for the car-security device: its advanced options, answered with the codes DORNEVAN.Bussiness's parsers read
 // (README, "Device protocol"). Settings back to their defaults: UIMP 2.0 RunCommand STM 3 / NRF 6
 // ([status][CMD_ID_PARAM_RES u16]), UIMP 1.0 events 0x1165 (user) / 0x1173 (all) to the node; the defaults are
 // the parameter table as it stood at the first frame the device heard; user settings restore the node's
@@ -17,7 +17,7 @@ namespace StandIns.Device;
 
 public sealed partial class SimulatedDevice
 {
-    // CMD_STM_ID_BTNS answers (002) of the alternative service button learning
+    // CMD_STM_ID_BTNS answers (DORNEVAN.Bussiness) of the alternative service button learning
     private const byte ButtonNotSupported = 0, ButtonBusy = 1, ButtonDone = 2, ButtonAccepted = 5, ButtonCleared = 6;
     private const byte NoButton = 0xFF;
 

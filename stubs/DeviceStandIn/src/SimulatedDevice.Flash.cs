@@ -1,5 +1,5 @@
 // Stand-in for the car-security device: its bootloader, flash memory and file system, as the flashing
-// of 002 uses them (README, "Device protocol"). The flash keeps what is written (erased bytes read 0xFF;
+// of DORNEVAN.Bussiness uses them (README, "Device protocol"). The flash keeps what is written (erased bytes read 0xFF;
 // a write only clears bits, so a write without an erase spoils the image) and checks the CRC the
 // program sends against its own: UIMP 1.0 and 2.0 the two's complement of the byte sum of the range,
 // UIMP 2.1 a CRC-32 (polynomial 0x04C11DB7, initial 0, not reflected, inverted, as the .xbin header).

@@ -1,8 +1,8 @@
-// Stand-in for the car-security device (the unit 002 attaches to, reads and configures): a simulated
-// device answering the device protocol of 002 frame by frame, with the byte layouts the program's
+// Stand-in for the car-security device (the unit DORNEVAN.Bussiness attaches to, reads and configures): a simulated
+// device answering the device protocol of DORNEVAN.Bussiness frame by frame, with the byte layouts the program's
 // headers and reply parsers use (see README, "Device protocol"). UIMP 2.0: [src][dst][cmd][group]
 // [id u16 LE] data; UIMP 1.0: [src][dst][cmd] payload. A reply swaps source and destination
-// (DestinationPart.ToSourceCode / SourcePart.ToDestinationCode of 014), a UIMP 2.0 reply sets bit 7
+// (DestinationPart.ToSourceCode / SourcePart.ToDestinationCode of Author.GlobalConf), a UIMP 2.0 reply sets bit 7
 // of the command and keeps group and id. It knows its type, NRF/STM state, versions and revisions,
 // serial, descriptor, manufactory info and a table of parameters that Get/SetParam read and change.
 using System.Buffers.Binary;

@@ -1,5 +1,5 @@
 // Stand-in for the CRC part of the Data.HashFunction library (System.Data.HashFunction.CRC, not served): only what
-// 016's XBinFileParser calls, CRCFactory.Instance.Create(CRCConfig.CRC32_POSIX).ComputeHash(data).Hash. The served
+// IglaLib's XBinFileParser calls, CRCFactory.Instance.Create(CRCConfig.CRC32_POSIX).ComputeHash(data).Hash. The served
 // System.Data.HashFunction.Core package gives the interfaces, HashFunctionBase (ComputeHash) and HashValue.
 using System.Buffers.Binary;
 using System.Data.HashFunction.Core;

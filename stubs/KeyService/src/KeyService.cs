@@ -1,5 +1,5 @@
 // Stand-in for the remote key-calculation service (GSM-Atlas) behind the app's named HTTP client "gsm-atlas"
-// (002 KeyCalculateHandler). HTTP on 127.0.0.1, JSON bodies with camelCase names (the Gsm* classes of 002):
+// (DORNEVAN.Bussiness KeyCalculateHandler). HTTP on 127.0.0.1, JSON bodies with camelCase names (the Gsm* classes of DORNEVAN.Bussiness):
 //   POST calc   {apikey, descriptorId, data: base64 autostart-in data} -> {requestId, status: "queued", numberInQueue, ...};
 //               a descriptor it does not support: {status: "error", result: 201 (AlgoNotSupported)}
 //   POST status {apikey, requestId} -> the request's next state: "in_progress" (progress 50), then "done"

@@ -1,6 +1,6 @@
 // Stand-in for the dependency property helpers of the customised ModernWpf (outside code, not served
 // here): DependencyPropertyBuilder, DependencyPropertyChangedEventArgs<T> and the typed
-// GetValue/SetValue extensions, only the steps 013's widgets use.
+// GetValue/SetValue extensions, only the steps DORNEVAN.Presentation.Wpf's widgets use.
 using System.Windows;
 using System.Windows.Data;
 

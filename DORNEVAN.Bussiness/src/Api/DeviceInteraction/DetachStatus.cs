@@ -1,0 +1,9 @@
+namespace DORNEVAN.Bussiness.Api.DeviceInteraction;
+
+public enum DetachStatus
+{
+    Started,
+    Done,
+    // Names the app (DORNEVAN.Presentation.Wpf) uses
+    Progress = Started,
+}

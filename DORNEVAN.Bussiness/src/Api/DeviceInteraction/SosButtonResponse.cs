@@ -1,0 +1,14 @@
+namespace DORNEVAN.Bussiness.Api.DeviceInteraction
+{
+    /// <summary>
+    /// Error is 0, so a default value reads as an error.
+    /// </summary>
+    public enum SosButtonResponse
+    {
+        Error,
+        NotSupported,
+        Success,
+        // Names the app (DORNEVAN.Presentation.Wpf) uses
+        Done = Success,
+    };
+}

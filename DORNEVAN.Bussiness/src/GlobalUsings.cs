@@ -1,0 +1,35 @@
+// The protocol type names the code uses for the enums of Author.GlobalConf.
+global using GlobalConf = Author.GlobalConf;
+global using ACCESS = Author.GlobalConf.PARAM_ACCESS_TYPE;
+global using DEST_CODE = Author.GlobalConf.SERVER_CODE_TYPE;
+global using DEVICE = Author.GlobalConf.DEVICE_TYPE;
+global using PARAM_DATA = Author.GlobalConf.PARAM_DATA_TYPE;
+global using PARAM_ID = Author.GlobalConf.PARAM_ID_TYPE;
+global using PHY_IFACE = Author.GlobalConf.PHY_IFACE_TYPE;
+// Device protocol (Logic/DeviceInteraction): the other Author.GlobalConf type names it uses.
+global using SOURCE_CODE = Author.GlobalConf.CLIENT_CODE_TYPE;
+global using SOURCE_CODE_T = Author.GlobalConf.CLIENT_CODE_TYPE;
+global using CONF_HOST = Author.GlobalConf.CLIENT_CODE_TYPE;
+global using DEST_CODE_T = Author.GlobalConf.SERVER_CODE_TYPE;
+global using CONF_DEST = Author.GlobalConf.SERVER_CODE_TYPE;
+global using PARAM_ID_T = Author.GlobalConf.PARAM_ID_TYPE;
+global using CMD_GROUP_ID_T = Author.GlobalConf.CMD_GROUP_ID;
+global using CMD_BOOT_ID_T = Author.GlobalConf.CMD_BOOT_ID;
+global using COMMAND_CODE = Author.GlobalConf.COMMAND_CODE_TYPE;
+global using COMMAND_CODE_NRF = Author.GlobalConf.COMMAND_CODE_TYPE;
+global using COMMAND_CODE_UIMP = Author.GlobalConf.COMMAND_CODE_TYPE;
+global using COMMAND_ID_TYPE = Author.GlobalConf.COMMAND_CODE_TYPE;
+global using EVENT_ID = Author.GlobalConf.EVENT_ID_TYPE;
+global using CMD_NRF_ID_MODE = Author.GlobalConf.CMD_NRF_ID_MODE_TYPE;
+global using FW_VERSION = Author.GlobalConf.FW_VERSION_TYPE;
+global using BOOT_STATE = Author.GlobalConf.BOOT_STATE_TYPE;
+global using FLASH_CMD = Author.GlobalConf.FLASH_CMD_TYPE;
+global using CMD_FS_ID_OPEN = Author.GlobalConf.CMD_FS_ID_OPEN_TYPE;
+global using CMD_FS_ID_CLOSE = Author.GlobalConf.CMD_FS_ID_CLOSE_TYPE;
+global using Author.GlobalConf;
+global using DORNEVAN.Common;
+global using System.Buffers.Binary;
+global using System.Runtime.CompilerServices;
+global using System.Runtime.InteropServices;
+global using DeviceProperties = DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
+global using DORNEVAN.Transport;
