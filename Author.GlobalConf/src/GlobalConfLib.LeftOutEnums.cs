@@ -1,4 +1,4 @@
-// Left out of the build (see README): the first commit's GlobalConfLib.2.cs declared these four enums beside
+// Left out of the build (see README): the first commit's GlobalConfLib.2.cs (now GlobalConfLib.CodesAndParams.cs) declared these four enums beside
 // the copies in GlobalConfLib.cs (AUTH_MODE_TYPE, AVB_MODE_TYPE, AZ_ENGINE_TYPE) and Structures.cs (HB_CTL_MODE_TYPE)
 // with other members and values; the callers use the other copies.
 namespace Author.GlobalConf

@@ -1,5 +1,0 @@
-namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
-
-internal partial class IglaSession
-{
-}
