@@ -15,7 +15,7 @@ namespace DORNEVAN.Driver.ComPort
     /// <summary>
     /// Template for async port drivers: subclasses supply open, close, write and status, and this
     /// class keeps concurrent open, close and write calls from overlapping by using a flag plus an
-    /// event per operation.
+    /// event per operation, and a semaphore so that one open and one write run at a time.
     /// </summary>
     public abstract class BaseAsyncCommunication : IAsyncCommunication, IAsyncDisposable
     {
@@ -132,8 +132,8 @@ namespace DORNEVAN.Driver.ComPort
                     return Result.Ok();
             }
             
-            // Mark the open as in progress before the subclass call, so that concurrent callers
-            // wait on deviceConnectedEvent.
+            // One open runs at a time: the lock is taken (up to 3.5 s) and the status checked again;
+            // the flag then marks the open as in progress before the subclass call.
             bool connectLockTaken;
             try
             {
@@ -298,8 +298,8 @@ namespace DORNEVAN.Driver.ComPort
             }
             finally
             {
-                // The event is set before the flag is cleared, so any waiter is released even if
-                // the write failed.
+                // The write lock is released on every exit, so a waiting writer goes on even if
+                // this write failed.
                 deviceWriteEventDone.Set();
                 deviceWriteRequested.Reset();
                 deviceWriteLock.Release();

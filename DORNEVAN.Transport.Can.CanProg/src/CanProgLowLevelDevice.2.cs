@@ -440,7 +440,7 @@ namespace DORNEVAN.Transport.Can.CanProg
                 }
 
                 // Inner loop: Recieve Data until we exchange with maximum packets
-                // Take two of this values: first is packets overall count and second is packets count that device RTRs  
+                // Take the smaller of two values: packets still to receive and packets count that device RTRs  
                 int currentPacketIndex = 0;
                 // Each round reads no more than the device-side count in the response.
                 // packetsToReceive decreases by the same amount, which keeps the outer loop

@@ -159,8 +159,8 @@ internal sealed class BluegigaModuleManager
                 var found = this.queue.TryDequeue(out packet);
                 if (!found)
                 {
-                    // Ten more tries before spinning; the spin ends when the port closes or
-                    // something is queued.
+                    // Ten more tries before spinning; the spin ends when the port closes, something
+                    // is queued or cancellation is requested.
                     for (var i = 0; i < 10; i++)
                     {
                         found = this.queue.TryDequeue(out packet);

@@ -198,8 +198,8 @@ namespace IglaLib
                         if (n.StartsWith("igla_pro2")) return DEVICE_TYPE.IGLA2_PRO;
                         if (n.StartsWith("igla2_pro")) return DEVICE_TYPE.IGLA2_PRO;
                         // With computeDeviceTypeForDescriptor set, second-generation names fold
-                        // into the matching first-generation type. This happens here and on the
-                        // slvr and _c lines below.
+                        // into the matching first-generation type. This happens here, on the
+                        // slvr and _c lines below, and for raptor2_120/raptor2_100.
                         if (n.StartsWith("igla1_100") || (n.StartsWith("igla2_100") & computeDeviceTypeForDescriptor)) return DEVICE_TYPE.IGLA1_100;
                         if (n.StartsWith("igla2_100")) return DEVICE_TYPE.IGLA2_100;
                         if (n.StartsWith("igla1_300")) return DEVICE_TYPE.Igla1_300;

@@ -146,8 +146,8 @@ namespace IglaLib
                 if (propAttr != null)
                 {
                     UInt64 mask = (UInt64)(Math.Pow(2, propAttr.Length)) - 1;
-                    // ChangeType converts the extracted bits to the property type. A result that
-                    // does not fit that type throws.
+                    // Enum properties get the extracted bits through Enum.ToObject, others through
+                    // ChangeType; a result that does not fit a non-enum type throws.
                     object newVal = property.PropertyType.IsEnum
                         ? Enum.ToObject(property.PropertyType, (value >> propAttr.Offset) & mask)
                         : Convert.ChangeType((value >> propAttr.Offset) & mask, property.PropertyType);

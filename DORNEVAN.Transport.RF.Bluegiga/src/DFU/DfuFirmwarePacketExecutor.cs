@@ -83,7 +83,8 @@ internal sealed class DfuFirmwarePacketExecutor(BluegigaLowLevelDevice device, C
             var objectOffset = info.Offset;
             var startoffset = objectOffset;
             // Keeps sending until the offset lands on an object boundary or the end of the image;
-            // on entry startoffset equals objectOffset, so at least one transfer always runs.
+            // on entry startoffset equals objectOffset, so at least one transfer runs unless the whole
+            // image is already on the device.
             while (objectOffset < firmwareSize && (startoffset >= objectOffset || (objectOffset % objectSize != 0 && objectOffset != firmwareSize)))
             {
                 var inputs = new TransferDataInputs(objectOffset, endOffset);

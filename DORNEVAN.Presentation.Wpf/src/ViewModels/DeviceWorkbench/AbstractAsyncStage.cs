@@ -11,8 +11,8 @@ namespace DORNEVAN.Presentation.Wpf.ViewModels.DeviceWorkbench
 {
     /// <summary>
     /// Runs one stage of a staged device operation and reports its progress through StatusChanged.
-    /// Subclasses supply the hooks: OnStart, then OnRunning, then OnCancelled or OnError depending
-    /// on the result.
+    /// Subclasses supply the hooks: OnStart, then OnRunning, then OnDone, OnCancelled or OnError
+    /// depending on the result.
     /// </summary>
     public abstract class AbstractAsyncStage<TStageGroup> : IAsyncStage<TStageGroup>, IDisposable
     {

@@ -36,8 +36,8 @@ public static class AwaiterExtensions
     public static TaskAwaiter GetAwaiter(this DateTimeOffset dateTimeOffset)
     {
         var now = DateTimeOffset.UtcNow;
-        // A date in the past gives a negative span, and Task.Delay rejects spans below -1 ms.
-        // Exactly -1 ms waits forever.
+        // A date in the past gives a negative span; it is clamped to zero, so the await completes
+        // at once.
         var timeSpan = dateTimeOffset - now;
         if (timeSpan < TimeSpan.Zero)
         {

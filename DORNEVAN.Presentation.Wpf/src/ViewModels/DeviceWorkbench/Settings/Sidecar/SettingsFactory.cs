@@ -238,8 +238,9 @@ public partial class SettingsFactory : ISettingsFactory
         var deviceConcreteDescriptor = deviceProperties.NRFDeviceType.Value;
         var stmRevision = deviceProperties.STMRevision.Value;
         var nrfVersion = deviceProperties.NRFVersion.Value;
-        // The four values are folded into one int key. For example, two devices of the same type
-        // with STM revision 3 and NRF version 6.4 produce the same key and reuse one built list.
+        // The five values are folded into one int key. For example, two devices of the same type
+        // with STM revision 3, NRF version 6.4 and the same STM version produce the same key and
+        // reuse one built list.
         var jointHash = HashCode.Combine(deviceConcreteDescriptor, stmRevision, nrfVersion.MajorVersion, nrfVersion.MinorVersion, deviceProperties.STMVersion.Value);
 
         if (cachedSettings.TryGetValue(jointHash, out var preBuiltSettings))

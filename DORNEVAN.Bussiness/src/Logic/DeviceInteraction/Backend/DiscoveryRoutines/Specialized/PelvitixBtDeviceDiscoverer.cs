@@ -88,7 +88,7 @@ internal sealed class PelvitixBtDeviceDiscoverer : IDeviceDiscoverer
 		var client = new IglaSession(device, logger) { OverrideDestType = deviceTypeIDENTITY.NRFDeviceTypeToServerCode() };
 		device.UpdateBootloaderMode(false);
 		// Published before any read, so subscribers first see the values left from the previous
-		// pass.
+		// pass, the bootloader flag already cleared.
 		await mediator.PublishNotificationAsync(new DeviceStateChangeCommand(device.LowLevelDevice.DeviceType, device), cancellationToken);
 
 		var version = ((await client.GetNRFVersionAsync(DefaultCommandArguments, cancellationToken)

@@ -17,7 +17,7 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Requests.v
         private bool dataAdded;
 
         /// <summary>
-        /// Called on every ToByteArray; implementations append payload to the shared builder.
+        /// Called on the first ToByteArray only; implementations append payload to the shared builder.
         /// </summary>
         protected abstract void AddData(ICommandByteArrayBuilder commandByteArrayBuilder);
 

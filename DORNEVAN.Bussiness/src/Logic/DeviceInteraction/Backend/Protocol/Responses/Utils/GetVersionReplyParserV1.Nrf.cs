@@ -21,8 +21,8 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Responses.
         {
             var versionSize = this.IsFirmwareMessageNew ? VersionSizeNew : VersionSizeOld;
 
-            // The version starts at byte 4. Both 16-bit fields are big-endian; for example 00 02
-            // 00 05 gives 2.5.
+            // The version starts at byte 4. In 8-byte replies both 16-bit fields are big-endian; for
+            // example 00 02 00 05 gives 2.5.
             var v = this.Data.Span.Slice(0 + 4, versionSize);
 
             // Old 6-byte replies carry one byte each for major and minor, so 07 09 gives 7.9.
