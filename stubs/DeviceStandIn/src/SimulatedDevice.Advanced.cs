@@ -59,7 +59,7 @@ public sealed partial class SimulatedDevice
         {
             (true, CMD_GROUP_ID.CMD_GROUP_ID_STM, (short)CMD_STM_ID.CMD_STM_ID_ADD_IGNORE_BTNS) => [[(byte)IgnoreLearningStatus()]],
             (false, CMD_GROUP_ID.CMD_GROUP_ID_STM, (short)CMD_STM_ID.CMD_STM_ID_ADD_IGNORE_BTNS) when status == CMD_STATUS.START => [[(byte)StartIgnoreLearning(), IgnoreLearningTimeout]],
-            (false, CMD_GROUP_ID.CMD_GROUP_ID_STM, (short)CMD_STM_ID.CMD_STM_ID_ADD_IGNORE_BTNS) when status == CMD_STATUS.STOP => [[StopIgnoreLearning()]],
+            (false, CMD_GROUP_ID.CMD_GROUP_ID_STM, (short)CMD_STM_ID.CMD_STM_ID_ADD_IGNORE_BTNS) when status == CMD_STATUS.STOP => [[(byte)StopIgnoreLearning()]],
             // a reset runs a while: first "running", then "done"
             (false, CMD_GROUP_ID.CMD_GROUP_ID_STM, (short)CMD_STM_ID.CMD_STM_ID_DEFAULT_SETT) when data.Length >= 3
                 => [[(byte)CMD_STATUS.CMD_STATUS_RUN], [(byte)RestoreDefaults(SERVER_CODE_TYPE.STM, all)]],
@@ -82,8 +82,8 @@ public sealed partial class SimulatedDevice
         byte[]? answer = (EVENT_ID_TYPE)BinaryPrimitives.ReadInt16BigEndian(request[3..]) switch
         {
             EVENT_ID_TYPE.EVENT_ID_PIN_BTN_IGNOR_MODE_START when value == TRG.START => [(byte)(StartIgnoreLearning() == CMD_STATUS.RUNNING ? TRG.TRG_READY : TRG.TRG_ERROR), IgnoreLearningTimeout],
-            EVENT_ID_TYPE.EVENT_ID_PIN_BTN_IGNOR_MODE_START when value == TRG.STOP => [(byte)(StopIgnoreLearning() == ButtonAccepted ? TRG.TRG_CANCELED : TRG.TRG_ERROR)],
-            EVENT_ID_TYPE.EVENT_ID_PIN_BTN_IGNOR_MODE_START => [(byte)(IgnoreLearningStatus() == CMD_STATUS.OK ? TRG.TRG_READY : TRG.TRG_CANCELED)],
+            EVENT_ID_TYPE.EVENT_ID_PIN_BTN_IGNOR_MODE_START when value == TRG.STOP => [(byte)(StopIgnoreLearning() == CMD_STATUS.OK ? TRG.TRG_CANCELED : TRG.TRG_ERROR)],
+            EVENT_ID_TYPE.EVENT_ID_PIN_BTN_IGNOR_MODE_START => [(byte)(IgnoreLearningStatus() == CMD_STATUS.RUNNING ? TRG.TRG_READY : TRG.TRG_CANCELED)],
             EVENT_ID_TYPE.EVENT_ID_PIN_BTN_IGNOR_LIST_CLEAR => [(byte)Trg(Write(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_PIN_BTN_IGNOR, [0]) is [] ? CMD_STATUS.CMD_STATUS_NA : CMD_STATUS.OK)],
             EVENT_ID_TYPE.EVENT_ID_USER_SETT_IN_DFLT_SET => [(byte)Trg(RestoreDefaults(node, false))],
             EVENT_ID_TYPE.SET_ALL_SETTINGS_TO_DEFAULT => [(byte)Trg(RestoreDefaults(node, true))],
@@ -150,14 +150,14 @@ public sealed partial class SimulatedDevice
         return CMD_STATUS.RUNNING;
     }
 
-    private byte StopIgnoreLearning()
+    private CMD_STATUS StopIgnoreLearning()
     {
         ignoreLearningEnds = default;
-        return ButtonAccepted;
+        return CMD_STATUS.OK;
     }
 
-    /// <summary>The status the program's parser takes for a lasting run (OK); RUNNING once it has ended.</summary>
-    private CMD_STATUS IgnoreLearningStatus() => DateTime.UtcNow < ignoreLearningEnds ? CMD_STATUS.OK : CMD_STATUS.RUNNING;
+    /// <summary>RUNNING while a run lasts; OK (stopped) once it has ended.</summary>
+    private CMD_STATUS IgnoreLearningStatus() => DateTime.UtcNow < ignoreLearningEnds ? CMD_STATUS.RUNNING : CMD_STATUS.OK;
 
     private bool Refuses(ReadOnlySpan<byte> data) => MemoryMarshal.TryRead(data, out CMD_NRF_ID_MODE_TYPE mode) && RefusedModes.Contains(mode);
 }

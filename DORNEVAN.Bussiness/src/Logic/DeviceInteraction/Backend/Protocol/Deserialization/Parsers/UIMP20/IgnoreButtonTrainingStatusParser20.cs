@@ -9,7 +9,7 @@ using DORNEVAN.Common;
 using Author.GlobalConf;
 
 /// <summary>
-/// Reads a training status reply; only OK is success.
+/// Reads a training status reply; only RUNNING (training goes on) is success.
 /// </summary>
 internal readonly struct IgnoreButtonTrainingStatusParser20(
     ) : IUserDataProcessor 
@@ -25,11 +25,11 @@ internal readonly struct IgnoreButtonTrainingStatusParser20(
                 .From(new InvalidOperationException("Insufficient length to get run command result"));
         }
 
-        // RUNNING surfaces as OperationCanceledException, which callers can tell apart from the
+        // OK (stopped) surfaces as OperationCanceledException, which callers can tell apart from the
         // InvalidOperationException returned for ERROR.
         return Unsafe.As<byte, CMD_STATUS>(ref MemoryMarshal.GetReference(bytes)) switch {
-            CMD_STATUS.OK => Result.Ok(),
-            CMD_STATUS.RUNNING => Result.From(new OperationCanceledException("Ignore button training is stopped on device")),
+            CMD_STATUS.RUNNING => Result.Ok(),
+            CMD_STATUS.OK => Result.From(new OperationCanceledException("Ignore button training is stopped on device")),
             CMD_STATUS.NOT_SUPPORTED => Result.From(new NotSupportedException("Ignore button traning command is not supported by device")),
             CMD_STATUS.ERROR => Result.From(new InvalidOperationException("Error occured on executing ignore button traning command")),
             _ => Result.From(new InvalidOperationException("Unknow state of command"))

@@ -8,7 +8,7 @@ using DORNEVAN.Common;
 using Author.GlobalConf;
 
 /// <summary>
-/// Reads a stop reply using CMD_STM_ID_BTNS; only OK is success.
+/// Reads a stop reply as a CMD_STATUS; only OK is success.
 /// </summary>
 internal readonly struct IgnoreButtonTrainingStopParser20(
     ) : IUserDataProcessor 
@@ -17,19 +17,18 @@ internal readonly struct IgnoreButtonTrainingStopParser20(
         ReadOnlySpan<byte> bytes
         )
     {
-        // The minimum length is the size of CMD_STM_ID_BTNS, so it follows that enum's underlying
-        // type.
-        if (bytes.Length < Unsafe.SizeOf<CMD_STM_ID_BTNS>()) {
+        // The minimum length is the size of CMD_STATUS, so it follows that enum's underlying type.
+        if (bytes.Length < Unsafe.SizeOf<CMD_STATUS>()) {
             return Result
                 .From(new InvalidOperationException("Insufficient length to get run command result"));
         }
 
         // RUNNING is reported as OperationCanceledException, kept apart from the ERROR case.
-        return Unsafe.As<byte, CMD_STM_ID_BTNS>(ref MemoryMarshal.GetReference(bytes)) switch {
-            CMD_STM_ID_BTNS.OK => Result.Ok(),
-            CMD_STM_ID_BTNS.RUNNING => Result.From(new OperationCanceledException("Ignore button training is still running on device")),
-            CMD_STM_ID_BTNS.NOT_SUPPORTED => Result.From(new NotSupportedException("Ignore button traning command is not supported by device")),
-            CMD_STM_ID_BTNS.ERROR => Result.From(new InvalidOperationException("Error occured on executing ignore button traning command")),
+        return Unsafe.As<byte, CMD_STATUS>(ref MemoryMarshal.GetReference(bytes)) switch {
+            CMD_STATUS.OK => Result.Ok(),
+            CMD_STATUS.RUNNING => Result.From(new OperationCanceledException("Ignore button training is still running on device")),
+            CMD_STATUS.NOT_SUPPORTED => Result.From(new NotSupportedException("Ignore button traning command is not supported by device")),
+            CMD_STATUS.ERROR => Result.From(new InvalidOperationException("Error occured on executing ignore button traning command")),
             _ => Result.From(new InvalidOperationException("Unknow state of command"))
         };
     }
