@@ -10,6 +10,7 @@ using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.Generic;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP10;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.Parsers.UIMP20;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Deserialization.PrePass;
 using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend.Protocol.Headers;
 using DORNEVAN.Common;
@@ -56,6 +57,18 @@ public sealed class ProtocolTests
         stream.ReceiveData(wire.AsSpan(7));
 
         Assert.Equal(StuffingFrame, Assert.Single(replies));
+    }
+
+    /// <summary>Two frames read in one chunk both come out of the decoder of unstuffed replies.</summary>
+    [Fact]
+    public void StuffedRepliesOfOneChunkAllComeOut()
+    {
+        byte[] wire = [0x00, .. Stuffed(StuffingFrame), 0x00, .. Stuffed([0x01, 0x02, 0x03]), 0x00];
+        var replies = new List<byte[]>();
+
+        using var subscription = Observable.Return(wire).ToUnstuffed(NullLogger.Instance).Subscribe(replies.Add);
+
+        Assert.Equal([StuffingFrame, [0x01, 0x02, 0x03]], replies);
     }
 
     /// <summary>
@@ -140,6 +153,14 @@ public sealed class ProtocolTests
         Assert.IsType<NotSupportedException>(pipeline.Deserialize([.. header, (byte)TRG.OFF]).Exception);
         Assert.IsType<InvalidOperationException>(pipeline.Deserialize([.. header, (byte)TRG.ERR]).Exception);
         Assert.IsType<InvalidOperationException>(pipeline.Deserialize([.. header]).Exception);
+    }
+
+    /// <summary>A UIMP 2.1 file open answered OK or running has opened the file.</summary>
+    [Fact]
+    public void Uimp21FileOpenReplyTakesOkAndRunningAsOpened()
+    {
+        Assert.True(new FileOpenParser21().Execute([(byte)CMD_STATUS.OK]).IsSuccess);
+        Assert.True(new FileOpenParser21().Execute([(byte)CMD_STATUS.RUNNING]).IsSuccess);
     }
 
     private sealed class CapturingFilter(List<byte[]> replies) : IReplyFilter

@@ -56,11 +56,13 @@ internal sealed class DecodingLogic: IDisposable
     }
 
     /// <summary>
-    /// Returns at most one frame per call; bytes after the first complete frame in the same chunk
-    /// are not scanned, so they are not buffered.
+    /// Returns at most one frame per call; consumed tells how many bytes were taken, so the caller
+    /// passes the rest of the chunk again.
     /// </summary>
-    public DecodingResult DecodeBytes(ReadOnlySpan<byte> eventData)
+    public DecodingResult DecodeBytes(ReadOnlySpan<byte> eventData, out int consumed)
     {
+        consumed = eventData.Length;
+
         if (this.IsDisposed)
             throw new ObjectDisposedException(nameof(StuffedRepliesDecoder));
 
@@ -93,6 +95,7 @@ internal sealed class DecodingLogic: IDisposable
                     var result = output[..unstuffedLength];
 
                     this.rawDataPosition = 0;
+                    consumed = i + 1;
 
                     // Copies out, because unstuffedDataBlock is reused on the next call.
                     return new DecodingResult(result.ToArray());

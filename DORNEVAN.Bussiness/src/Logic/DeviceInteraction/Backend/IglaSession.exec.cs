@@ -233,8 +233,6 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
             if (cancellationToken.IsCancellationRequested)
                 return Result.Cancelled<byte[]>(cancellationToken);
 
-            _ = argument.Input.Bytes;
-
             var frame = new RunCommandV2<CMD_FS_ID>(
                     new SourcePart(OverrideSourceCode),
                     new DestinationPart(OverrideDestType ?? DEST_CODE.STM),
@@ -249,8 +247,9 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend
 
             var command = new DeviceOperation<byte[]>(Device);
             
-            // The read request carries no payload, only the frame.
-            var data = PrepareCommand.FromStruct(Device, in frame);
+            // The read request carries the byte count asked for, 4 bytes in the same order as the
+            // length in the reply.
+            var data = PrepareCommand.FromStructAndAdditionalData(Device, in frame, BitConverter.GetBytes(argument.Input.Bytes));
 
             return command.ExecuteAsync(data, pipeline, argument, cancellationToken);
         }

@@ -35,12 +35,13 @@ internal sealed class StuffedRepliesDecoder: IObservable<byte[]>
 
                 logger.ZeroLogDebug("Bytes received: {0}", rawDataHex);
 
-                var result = decodingLogic.DecodeBytes(rawData);
-                if (result.IsCommandReady)
+                // Emits only complete frames, each one of the chunk; chunks that end mid-frame
+                // produce nothing until their terminating zero arrives.
+                for (var result = decodingLogic.DecodeBytes(rawData, out var consumed); result.IsCommandReady;
+                     result = decodingLogic.DecodeBytes(rawData, out consumed))
                 {
-                    // Emits only complete frames; chunks that end mid-frame produce nothing until
-                    // their terminating zero arrives.
                     obs.OnNext(result.Data);
+                    rawData = rawData[consumed..];
                 }
             }, obs.OnError, obs.OnCompleted);
 

@@ -8,7 +8,7 @@ using DORNEVAN.Common;
 using Author.GlobalConf;
 
 /// <summary>
-/// Only RUNNING means success here; OK, like any unlisted value, becomes an invalid-status error.
+/// OK and RUNNING both mean the file is open; any unlisted value becomes an invalid-status error.
 /// </summary>
 internal readonly struct FileOpenParser21(
     ) : IUserDataProcessor 
@@ -28,7 +28,7 @@ internal readonly struct FileOpenParser21(
                 );
 
         return status switch {
-            CMD_STATUS.RUNNING => Result.Ok(),
+            CMD_STATUS.OK or CMD_STATUS.RUNNING => Result.Ok(),
             CMD_STATUS.ERROR => Result.From(new InvalidOperationException("Failed to open file")),
             _ => Result.From(new InvalidOperationException("Invalid status for open file command"))
         };
