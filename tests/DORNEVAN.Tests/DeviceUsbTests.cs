@@ -5,6 +5,9 @@ using DORNEVAN.Bussiness;
 using DORNEVAN.Bussiness.Api.DeviceInteraction;
 using DORNEVAN.Bussiness.Common;
 using DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Backend;
+using DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend;
+using DORNEVAN.Common;
 using DORNEVAN.Mediator;
 using IglaLib;
 using StandIns.Device;
@@ -131,5 +134,17 @@ public sealed class DeviceUsbTests : IDisposable
 
         device.Answering = false;
         await Assert.ThrowsAsync<TimeoutException>(async () => await Mediator.GetParamAsync(SERVER_CODE_TYPE.STM, PARAM_ID_TYPE.PARAM_ID_AZ_TIME));
+    }
+
+    /// <summary>The BLE radio power asked of a wired device: its transport has no SLS service.</summary>
+    [Fact]
+    public async Task RadioPowerOfAWiredDeviceIsNotSupported()
+    {
+        await AttachAsync(new SimulatedDevice());
+
+        var result = await Mediator.QueryAsync<SetRadioPowerRequest, Result, SetRadioPowerHandler,
+            IglaCentralDispatcherBehavior<SetRadioPowerHandler, SetRadioPowerRequest, Result>>(new SetRadioPowerRequest(-8));
+
+        Assert.True(result.ErrorIs<NotSupportedException>());
     }
 }

@@ -35,11 +35,10 @@ namespace DORNEVAN.Bussiness.Logic.DeviceInteraction.Frontend
                 return Result.InvalidOperation("Unable to get device from current session");
             }
 
-            // Unlike the missing-device case, a device without the SLS extension throws instead of
-            // returning a failed result, so callers must catch it.
+            // A device without the SLS extension gives a NotSupported result.
             if (device.LowLevelDevice is not IBleSlsServiceExtension ext)
             {
-                throw new NotSupportedException("Unable to get SLS service support in device");
+                return Result.NotSupported("Unable to get SLS service support in device");
             }
 
             // The request's Rssi is sent as the power value, with a 5 second timeout.
