@@ -657,8 +657,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
             using var cts1 = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken.None);
             cts1.CancelAfter(DefaultTimeoutTimeSpan);
 
-            await deviceManager.EndScanningAsync(cts1.Token)
-                .RetryAsync(3, cancellationToken)
+            await TaskEx.RetryAsync(() => deviceManager.EndScanningAsync(cts1.Token), 3, cancellationToken)
                 .OverrideExceptionHandlerWithIgnoreAll()
                 .ConfigureAwait(false);
         }
@@ -745,8 +744,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
                 using var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken.None);
                 cts.CancelAfter(DefaultTimeoutTimeSpan);
 
-                await deviceManager.BeginScanningAsync(cts.Token)
-                    .RetryAsync(5, CancellationToken.None)
+                await TaskEx.RetryAsync(() => deviceManager.BeginScanningAsync(cts.Token), 5, CancellationToken.None)
                     .OverrideExceptionHandlerWithIgnoreAll()
                     .ConfigureAwait(false);
             }

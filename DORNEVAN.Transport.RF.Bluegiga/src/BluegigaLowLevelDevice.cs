@@ -598,7 +598,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
             using var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken.None);
             cts.CancelAfter(DefaultTimeoutTimeSpan);
 
-            await deviceManager.EndScanningAsync(cts.Token).RetryAsync(3, cancellationToken).OverrideExceptionHandlerWithIgnoreAll().ConfigureAwait(false);
+            await TaskEx.RetryAsync(() => deviceManager.EndScanningAsync(cts.Token), 3, cancellationToken).OverrideExceptionHandlerWithIgnoreAll().ConfigureAwait(false);
         }
 
         // The connect attempt is bounded both by the caller's token and by DefaultTimeout (5.5 s).
@@ -683,7 +683,7 @@ internal sealed class BluegigaLowLevelDevice : ILowLevelDevice, IBleBootloaderSw
                 using var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken.None);
                 cts.CancelAfter(DefaultTimeoutTimeSpan);
 
-                await deviceManager.BeginScanningAsync(cts.Token).RetryAsync(5, CancellationToken.None).OverrideExceptionHandlerWithIgnoreAll().ConfigureAwait(false);
+                await TaskEx.RetryAsync(() => deviceManager.BeginScanningAsync(cts.Token), 5, CancellationToken.None).OverrideExceptionHandlerWithIgnoreAll().ConfigureAwait(false);
             }
         }
     }

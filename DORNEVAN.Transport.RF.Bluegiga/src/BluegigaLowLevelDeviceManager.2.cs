@@ -243,8 +243,12 @@ internal sealed class BluegigaLowLevelDeviceManager
         }
         finally
         {
-            // Only the handler is removed here; the scan started above is left running.
+            // Detaches the handler and then, unless continuous scanning is enabled, ends the scan
+            // started above, as the lookup by address does.
             bglib.BLEEventGAPScanResponse -= ScanResponseEventHandlerLocal;
+            if (!this.ScanningModeEnabled)
+                _ = await this.ModuleConnection.SendCommandAsync(DeviceCommands.Prebuilt.DeactivateScanning, CancellationToken.None)
+                    .ConfigureAwait(false);
         }
     }
 
@@ -304,10 +308,10 @@ internal sealed class BluegigaLowLevelDeviceManager
             // Detaches the handler and then, unless continuous scanning is enabled, sends the
             // deactivate command, whether a device was found, the send failed or the wait was cancelled.
             bglib.BLEEventGAPScanResponse -= ScanResponseEventHandlerLocal;
-            // The same token is passed here, so after cancellation this command may not be sent;
-            // its result is discarded.
+            // CancellationToken.None, so the command is sent after a cancellation too; its result is
+            // discarded.
             if (!this.ScanningModeEnabled)
-                _ = await this.ModuleConnection.SendCommandAsync(cancelScan, cancellationToken)
+                _ = await this.ModuleConnection.SendCommandAsync(cancelScan, CancellationToken.None)
                     .ConfigureAwait(false);
         }
     }

@@ -191,6 +191,10 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 			}
 			finally
 			{
+				// As in the lookup by address, scanning ends with the lookup unless continuous
+				// scanning is on.
+				if (!ScanningModeEnabled)
+					await ModuleConnection.SendCommandAsync(DeviceCommands.Prebuilt.DeactivateScanning, CancellationToken.None).ConfigureAwait(false);
 				bglib.BLEEventGAPScanResponse -= gap_ScanResponse;
 			}
 		}

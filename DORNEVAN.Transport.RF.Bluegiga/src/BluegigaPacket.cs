@@ -11,7 +11,8 @@ internal sealed class BluegigaPacket : IValueTaskSource
 {
     private readonly ReadOnlyMemory<byte> data;
     /// <summary>
-    /// Never reset, so its version stays fixed and each packet backs a single ValueTask.
+    /// Reset only when the pool takes the packet back; the reset moves its version on, so each use
+    /// backs a single ValueTask.
     /// </summary>
     private ManualResetValueTaskSourceCore<bool> valueTaskSource;
     private int completed;
@@ -51,6 +52,15 @@ internal sealed class BluegigaPacket : IValueTaskSource
         {
             this.valueTaskSource.SetException(ex);
         }
+    }
+
+    /// <summary>
+    /// Clears the outcome of the last use before the pool hands the packet out again.
+    /// </summary>
+    internal void Reset()
+    {
+        this.valueTaskSource.Reset();
+        this.completed = 0;
     }
 
     #region BluegigaPacket<--->ValueTaskSource impelmentation

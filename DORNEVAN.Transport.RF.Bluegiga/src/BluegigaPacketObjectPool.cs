@@ -39,9 +39,13 @@ internal sealed class BluegigaPacketObjectPool
     public void Return(BluegigaPacket obj)
     {
         // Count and Add are separate steps, so concurrent returns can push the bag slightly past
-        // the cap. Packets that are not empty are dropped for the collector.
+        // the cap. Packets that are not empty are dropped for the collector; a kept one loses the
+        // outcome of its last use.
         if (isEmpty(obj) && m_items.Count < m_maxCapacity)
+        {
+            obj.Reset();
             m_items.Add(obj);
+        }
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]

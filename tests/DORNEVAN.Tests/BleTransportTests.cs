@@ -4,7 +4,9 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Text;
 using Author.GlobalConf;
+using DORNEVAN.Common;
 using DORNEVAN.Common.Async;
+using DORNEVAN.Common.Threading;
 using DORNEVAN.Driver.ComPort;
 using DORNEVAN.Transport;
 using DORNEVAN.Transport.Extensions;
@@ -83,6 +85,33 @@ public sealed class BleTransportTests
         using var device = result.Value;
         Assert.Equal("IGLA-BLE", device.AdvertisingData.LocalName);
         Assert.Null(device.AdvertisingData.DeviceType);
+    }
+
+    [Fact]
+    public async Task LookupByNameFindsTheDevice_AndEndsTheScanItStarted()
+    {
+        using var pty = new PseudoTerminal();
+        using var dongle = new Dongle(pty, Advert(0, NameAd));
+        using var services = Services(pty);
+        var manager = (IBleDeviceByAddress)BleManager(services);
+
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        var result = await manager.GetDeviceByNameAsync(name => name == "IGLA-BLE", cts.Token);
+
+        Assert.True(result);
+        Assert.Equal((6, 4), dongle.Commands.Last());
+        result.Value.Dispose();
+    }
+
+    /// <summary>The retry the BLE device stops and restarts scanning with: each pass runs the work again.</summary>
+    [Fact]
+    public async Task RetryRunsTheWorkAgainUntilItSucceeds()
+    {
+        var runs = 0;
+        var result = await TaskEx.RetryAsync(() => Task.FromResult(++runs < 3 ? Result.InvalidOperation("busy") : Result.Ok()), 5, CancellationToken.None);
+
+        Assert.True(result);
+        Assert.Equal(3, runs);
     }
 
     /// <summary>A gap scan-response event (06 00) from Address at -60 dBm.</summary>

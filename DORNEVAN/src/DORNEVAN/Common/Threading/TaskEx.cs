@@ -214,13 +214,13 @@ public static partial class TaskEx
     
     /// <summary>
     /// Failures come back as a Result built from an exception through implicit conversion; nothing
-    /// is thrown. The token is checked once before any await, never between passes. A retryCount of
-    /// 0 returns the maximum-retry error without awaiting, and a negative one returns
-    /// ArgumentOutOfRangeException.
+    /// is thrown. Each pass starts the work again. The token is checked once before any await, never
+    /// between passes. A retryCount of 0 returns the maximum-retry error without starting the work,
+    /// and a negative one returns ArgumentOutOfRangeException.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static async Task<Result> RetryAsync(
-        this Task<Result> self, 
+        this Func<Task<Result>> self, 
         int retryCount, 
         CancellationToken cancellationToken)
     {
@@ -237,7 +237,7 @@ public static partial class TaskEx
         var retry = 0;
         while (retry < retryCount)
         {
-            var result = await self.ConfigureAwait(false);
+            var result = await self().ConfigureAwait(false);
             // A Result is tested as a boolean here; a true value ends the loop and is returned
             // unchanged.
             if (result)
@@ -252,12 +252,13 @@ public static partial class TaskEx
     }
 
     /// <summary>
-    /// Same rules as the non-generic overload: the token is checked only at entry, 0 returns the
-    /// maximum-retry error without awaiting, and a negative count returns an error result.
+    /// Same rules as the non-generic overload: each pass starts the work again, the token is checked
+    /// only at entry, 0 returns the maximum-retry error without starting the work, and a negative
+    /// count returns an error result.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static async Task<Result<T>> RetryAsync<T>(
-        this Task<Result<T>> self, 
+        this Func<Task<Result<T>>> self, 
         int retryCount, 
         CancellationToken cancellationToken)
     {
@@ -274,7 +275,7 @@ public static partial class TaskEx
         var retry = 0;
         while (retry < retryCount)
         {
-            var result = await self.ConfigureAwait(false);
+            var result = await self().ConfigureAwait(false);
             if (result)
             {
                 return result;
@@ -288,7 +289,7 @@ public static partial class TaskEx
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static async ValueTask<Result> RetryAsync(
-        this ValueTask<Result> self, 
+        this Func<ValueTask<Result>> self, 
         int retryCount, 
         CancellationToken cancellationToken)
     {
@@ -302,12 +303,10 @@ public static partial class TaskEx
             return new ArgumentOutOfRangeException(nameof(retryCount));
         } 
         
-        // A ValueTask may be awaited only once, so it is turned into a Task a single time; the
-        // loop then awaits that same Task on every pass, which a Task allows.
-        var task = self.AsTask();
+        // Each pass starts the work again and awaits its new ValueTask once.
         for (var retry = 0; retry < retryCount; retry++)
         {
-            var result = await task.ConfigureAwait(false);
+            var result = await self().ConfigureAwait(false);
             if (result)
             {
                 return result;
@@ -319,7 +318,7 @@ public static partial class TaskEx
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static async ValueTask<Result<T>> RetryAsync<T>(
-        this ValueTask<Result<T>> self, 
+        this Func<ValueTask<Result<T>>> self, 
         int retryCount, 
         CancellationToken cancellationToken)
     {
@@ -333,12 +332,9 @@ public static partial class TaskEx
             return new ArgumentOutOfRangeException(nameof(retryCount));
         } 
         
-        // The single AsTask conversion is needed for the same reason as in the non-generic
-        // ValueTask overload.
-        var task = self.AsTask();
         for (var retry = 0; retry < retryCount; retry++)
         {
-            var result = await task.ConfigureAwait(false);
+            var result = await self().ConfigureAwait(false);
             if (result)
             {
                 return result;
