@@ -169,11 +169,10 @@ namespace DORNEVAN.Driver.ComPort
                 throw new ObjectDisposedException(nameof(CommSerialPort));
 
             // Reset the ready event first so new writes block, then wait up to 1.5 s for a read or
-            // write in progress. WaitAll waits until both events are signalled, so an idle port
-            // still waits the full 1.5 s.
+            // write in progress to end (both events cleared); an idle port does not wait.
             deviceExitEvent.Set();
             deviceReadyEvent.Reset();
-            WaitHandle.WaitAll(new WaitHandle[] {deviceReadingEvent, deviceWriteEvent}, 1500);
+            SpinWait.SpinUntil(() => !deviceReadingEvent.WaitOne(0) && !deviceWriteEvent.WaitOne(0), 1500);
             
             if (IsOpened)
             {

@@ -245,11 +245,10 @@ namespace dornevan.common
                     // shown here takes _syncRoot.
                     lock (_syncRoot)
                         DeleteOldMeasuremenetsFromQueue(MAX_MEASUREMENT_AGE_MINUTES);
-                    // After an exception the sleep is skipped, so a failure right away triggers
-                    // another purge attempt.
-                    Thread.Sleep(SLEEP_MILLISECONDS_BEFORE_NEXT_DELETE_REQUEST);
                 }
                 catch (Exception e) { Log.Fatal("An exception has occured in the deletion thread! Message: " + e.Message); }
+                // The sleep follows a failed purge too, so the next attempt waits its turn.
+                Thread.Sleep(SLEEP_MILLISECONDS_BEFORE_NEXT_DELETE_REQUEST);
             }
         }
 	}

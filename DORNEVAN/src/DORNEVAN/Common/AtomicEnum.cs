@@ -7,7 +7,7 @@ public static class AtomicEnum
 {
     public static void Set<TEnum>(ref EnumWrapper<TEnum> input, TEnum value) where TEnum : struct, Enum
     {
-        Interlocked.Exchange(ref Unsafe.As<EnumWrapper<TEnum>, int>(ref input), Unsafe.As<TEnum, int>(ref value));
+        Interlocked.Exchange(ref Unsafe.As<EnumWrapper<TEnum>, int>(ref input), EnumWrapper<TEnum>.ToInt32(value));
     }
 
     public static TEnum Get<TEnum>(ref EnumWrapper<TEnum> input) where TEnum : struct, Enum
@@ -23,7 +23,7 @@ public static class AtomicEnum
     /// </summary>
     public static EnumWrapper<TEnum> Exchange<TEnum>(ref EnumWrapper<TEnum> input, TEnum value) where TEnum : struct, Enum
     {
-        int result = Interlocked.Exchange(ref Unsafe.As<EnumWrapper<TEnum>, int>(ref input), Unsafe.As<TEnum, int>(ref value));
+        int result = Interlocked.Exchange(ref Unsafe.As<EnumWrapper<TEnum>, int>(ref input), EnumWrapper<TEnum>.ToInt32(value));
         return Unsafe.As<int, EnumWrapper<TEnum>>(ref result);
     }
 }

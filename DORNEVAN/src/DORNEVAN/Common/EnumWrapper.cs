@@ -16,7 +16,19 @@ public readonly struct EnumWrapper<TEnum>(TEnum value) : IEqualityOperators<Enum
     /// <summary>
     /// Comparing and hashing this int avoids boxing and the generic Enum equality path.
     /// </summary>
-    private readonly int value = Unsafe.As<TEnum, int>(ref value);
+    private readonly int value = ToInt32(value);
+
+    /// <summary>
+    /// Widens a 1- or 2-byte enum instead of reading 4 bytes from it; an 8-byte enum keeps its low
+    /// 32 bits.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    internal static int ToInt32(TEnum value) => Unsafe.SizeOf<TEnum>() switch
+    {
+        1 => Unsafe.As<TEnum, byte>(ref value),
+        2 => Unsafe.As<TEnum, ushort>(ref value),
+        _ => Unsafe.As<TEnum, int>(ref value),
+    };
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static bool operator==(EnumWrapper<TEnum> left, EnumWrapper<TEnum> right) {
@@ -45,7 +57,7 @@ public readonly struct EnumWrapper<TEnum>(TEnum value) : IEqualityOperators<Enum
 
     public bool Equals(TEnum other)
     {
-        return value == Unsafe.As<TEnum, int>(ref other);
+        return value == ToInt32(other);
     }
 
     /// <summary>

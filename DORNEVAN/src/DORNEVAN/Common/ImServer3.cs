@@ -803,9 +803,9 @@ namespace dornevan.common
                 id = mes._uniqueId;
                 mes._serverTag = _tag;               
                 mes._timestamp = DateTime.UtcNow;
-                // The return value is ignored, so a measurement refused for overflow is still sent
-                // to the queue. It then has no Result entry and no timeout tracking.
-                _InsertMeasurement(owner, mes, timeout, initialRetries);
+                // A measurement refused for overflow is not sent.
+                if (!_InsertMeasurement(owner, mes, timeout, initialRetries))
+                    return false;
 
                 // The request flags are saved here and restored after posting, because the same
                 // message object is reused for reposts. A later retry then sees the caller's

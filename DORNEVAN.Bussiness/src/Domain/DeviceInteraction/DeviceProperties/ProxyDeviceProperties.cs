@@ -9,7 +9,7 @@ namespace DORNEVAN.Bussiness.Domain.DeviceInteraction.DeviceProperties;
 /// Subscribers to WatchChanges keep their subscriptions when UpdateFromDeviceProperties points the
 /// proxy at another device.
 /// </summary>
-public class ProxyDeviceProperties : IDeviceProperties
+public class ProxyDeviceProperties : IProxyDeviceProperties
 {
     #region proxied values
 

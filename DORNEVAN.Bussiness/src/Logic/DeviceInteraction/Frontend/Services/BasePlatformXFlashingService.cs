@@ -222,7 +222,19 @@ internal abstract class BasePlatformXFlashingService : ILegacyFlashingService<Fl
 		foreach (ReadOnlyMemoryPacket<byte> block in firmwareSequence)
 		{
 			var data         = new WriteFlashData(baseAddress, block);
-			StageResult result = await OnWriteFirmwareAsync(session, data, cancellationToken);
+			StageResult result;
+			try
+			{
+				result = await OnWriteFirmwareAsync(session, data, cancellationToken);
+			}
+			catch (TaskCanceledException)
+			{
+				return StageResult.Interrupted;
+			}
+			catch (Exception)
+			{
+				return StageResult.Failure;
+			}
 
 			if (result == StageResult.Interrupted)
 			{
