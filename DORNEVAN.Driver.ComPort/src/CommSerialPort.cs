@@ -101,9 +101,10 @@ namespace DORNEVAN.Driver.ComPort
                                                // Set for the duration of the read so Close can wait
                                                // for it to end.
                                                deviceReadingEvent.Set(); 
-                                               serialPort.Read(dataBits, 0, stillReceived);
+                                               var readed = serialPort.Read(dataBits, 0, stillReceived);
                                                
-                                               obs.OnNext(dataBits);
+                                               // Read may return fewer bytes than asked for; only those are passed on.
+                                               obs.OnNext(dataBits.AsSpan(0, readed).ToArray());
                                            }
                                            catch (Exception e)
                                            {

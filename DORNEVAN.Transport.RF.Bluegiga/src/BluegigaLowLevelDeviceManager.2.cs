@@ -468,9 +468,14 @@ internal sealed class BluegigaLowLevelDeviceManager
         byte[] command = DeviceCommands.Prebuilt.ScanForAllDevicesCommand;
 
         // The flag is set and OnGAPScanResponse is subscribed only once the dongle answers the
-        // discover command, so a failed send leaves both untouched.
+        // discover command with success, so a failed send or an error result leaves both untouched.
         void DiscoverResponseHandler(object sender, DiscoverEventArgs e)
         {
+            if (e.result != 0)
+            {
+                taskCompletionSource.TrySetException(new InvalidOperationException(ErrorCodeConv.ToString(e.result)));
+                return;
+            }
             taskCompletionSource.TrySetResult();
             this.ScanningModeEnabled = true;
             bglib.BLEEventGAPScanResponse += this.OnGAPScanResponse;

@@ -359,6 +359,11 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 			var cmd = DeviceCommands.Prebuilt.ScanForAllDevicesCommand;
 			void gap_Discover(object sender, DiscoverEventArgs e)
 			{
+				if (e.result != 0)
+				{
+					taskCompletionSource.TrySetException(new InvalidOperationException(ErrorCodeConv.ToString(e.result)));
+					return;
+				}
 				taskCompletionSource.TrySetResult();
 				this.ScanningModeEnabled = true;
 				// The cache handler is attached only once the module confirms discovery, and
@@ -437,7 +442,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 		/// <summary>
 		/// Merges a device's advertising packets and its scan response into one cache entry and
 		/// reports each device once. A scannable advert (0 or 6) makes a scan response expected,
-		/// and the report waits for it. A non-connectable advert (2) reports at once only if no
+		/// and the report waits for it. A non-connectable advert (2) is stored and reported at once only if no
 		/// scannable advert was seen first. A scan response (4) is stored and reported only after a
 		/// scannable advert, and is dropped otherwise.
 		/// </summary>
@@ -472,6 +477,7 @@ namespace DORNEVAN.Transport.RF.Bluegiga
 					{
 						if (!deviceInfo.ScannableExpected)
 						{
+							AdvertisingDataParser.Parse(e.data).ForEach(deviceInfo.AdvertisingData.Add);
 							processReport = true;
 						}
 						break;

@@ -70,6 +70,28 @@ public sealed class BleTransportTests
     }
 
     [Fact]
+    public async Task ScanKeepsTheDataOfANonConnectableAdvert_AndFailsWhenTheDongleRefusesDiscovery()
+    {
+        using (var pty = new PseudoTerminal())
+        using (var dongle = new Dongle(pty, Advert(2, NameAd)))
+        using (var services = Services(pty))
+        {
+            var manager = BleManager(services);
+            var found = manager.DeviceFound.FirstAsync().Timeout(TimeSpan.FromSeconds(10)).ToTask();
+            Assert.True(await manager.SignalStartScanningAsync(CancellationToken.None));
+            using var device = await found;
+            Assert.Equal("IGLA-BLE", device.AdvertisingData.LocalName);
+        }
+
+        using (var pty = new PseudoTerminal())
+        using (var dongle = new Dongle(pty) { DiscoverResult = 0x0181 })
+        using (var services = Services(pty))
+        {
+            Assert.False(await BleManager(services).SignalStartScanningAsync(CancellationToken.None));
+        }
+    }
+
+    [Fact]
     public async Task LookupByAddressSkipsAScanResponseWithoutName()
     {
         using var pty = new PseudoTerminal();
@@ -131,6 +153,9 @@ public sealed class BleTransportTests
 
         public ConcurrentQueue<(int Class, int Id)> Commands { get; } = new();
 
+        /// <summary>The result the dongle answers discover with; not 0: an error, and no adverts follow.</summary>
+        public ushort DiscoverResult { get; init; }
+
         public Dongle(PseudoTerminal pty, params byte[][] adverts)
         {
             this.pty = pty;
@@ -148,8 +173,9 @@ public sealed class BleTransportTests
                 catch (TimeoutException) { continue; }
                 pty.Read(header[1], TimeSpan.FromSeconds(1));
                 Commands.Enqueue((header[2], header[3]));
-                pty.Write([0x00, 0x02, header[2], header[3], 0x00, 0x00]);
-                if ((header[2], header[3]) == (6, 2))
+                var result = (header[2], header[3]) == (6, 2) ? DiscoverResult : (ushort)0;
+                pty.Write([0x00, 0x02, header[2], header[3], (byte)result, (byte)(result >> 8)]);
+                if ((header[2], header[3]) == (6, 2) && result == 0)
                     foreach (var advert in adverts) pty.Write(advert);
             }
         }

@@ -59,13 +59,9 @@ internal partial class EventsParser
     internal static bool IsSpeedSelector(ReadOnlySpan<byte> bytes)
         => !bytes.IsEmpty && bytes[0] == (byte)'$';
 
-    /// <summary>
-    /// Matches any line starting with 'F', FILTER lines included, so IsFilterChanged must be tested
-    /// before this.
-    /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal static bool IsErrorStatus(ReadOnlySpan<byte> bytes)
-        => !bytes.IsEmpty && bytes[0] == (byte)'F';
+        => !bytes.IsEmpty && bytes.StartsWith("ERR"u8);
 
     /// <summary>
     /// Prefix match only, so bytes after READY are ignored.

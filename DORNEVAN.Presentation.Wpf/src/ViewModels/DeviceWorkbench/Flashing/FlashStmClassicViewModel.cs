@@ -170,7 +170,10 @@ public class FlashStmClassicViewModel : ObservableViewModel
         
     private void SaveLogCommandFunc()
     {
-        calculationDisposables.Clear();
+        // Writes the lines shown so far to a file the user picks; a running flash goes on.
+        var dialog = new Microsoft.Win32.SaveFileDialog { DefaultExt = ".txt", Filter = "Log (*.txt)|*.txt" };
+        if (dialog.ShowDialog() == true)
+            System.IO.File.WriteAllLines(dialog.FileName, Log);
     }
         
     private void StartFlashing()
@@ -205,8 +208,8 @@ public class FlashStmClassicViewModel : ObservableViewModel
             }
         }
             
-        // The run is added to calculationDisposables, so Clear in the OK, cancel and save-log
-        // handlers disposes the running task's registration; this is the only path by which a run
+        // The run is added to calculationDisposables, so Clear in the OK and cancel handlers
+        // disposes the running task's registration; this is the only path by which a run
         // is stopped from this screen.
         TaskEx.RunThreadTaskScheduled(this, Runner).DisposeWith(calculationDisposables);
     }

@@ -197,7 +197,10 @@ public class FlashStmXViewModel : ObservableViewModel
     
     private void SaveLogCommandFunc()
     {
-        calculationDisposables.Clear();
+        // Writes the lines shown so far to a file the user picks; a running flash goes on.
+        var dialog = new Microsoft.Win32.SaveFileDialog { DefaultExt = ".txt", Filter = "Log (*.txt)|*.txt" };
+        if (dialog.ShowDialog() == true)
+            System.IO.File.WriteAllLines(dialog.FileName, Log);
     }
 
     #endregion
@@ -207,7 +210,7 @@ public class FlashStmXViewModel : ObservableViewModel
     private void StartFlashing()
     {
         ResetViewModel();
-        // The flashing task is owned by calculationDisposables, so the cancel, finish and save-log
+        // The flashing task is owned by calculationDisposables, so the cancel and finish
         // actions end it by clearing that collection. Each start or retry adds a new task to the
         // same collection.
         TaskEx.RunThreadTaskScheduled(
