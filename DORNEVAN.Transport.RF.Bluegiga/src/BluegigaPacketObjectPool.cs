@@ -28,7 +28,7 @@ internal sealed class BluegigaPacketObjectPool
     {
         // TryTake favours items added by the same thread, which keeps reuse mostly local to each
         // thread.
-        return m_items.TryTake(out var item) ? item : new BluegigaPacket();
+        return m_items.TryTake(out var item) ? item : new BluegigaPacket(ReadOnlyMemory<byte>.Empty);
     }
 
     /// <summary>
