@@ -121,7 +121,8 @@ public sealed class BleTransportTests
         var result = await manager.GetDeviceByNameAsync(name => name == "IGLA-BLE", cts.Token);
 
         Assert.True(result);
-        Assert.Equal((6, 4), dongle.Commands.Last());
+        // The lookup posts end-procedure without waiting for its answer: give the dongle time to read it.
+        Assert.True(SpinWait.SpinUntil(() => dongle.Commands.LastOrDefault() == (6, 4), TimeSpan.FromSeconds(5)));
         result.Value.Dispose();
     }
 
